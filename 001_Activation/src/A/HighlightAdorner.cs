@@ -1,0 +1,46 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Media;
+
+namespace A
+{
+    internal sealed class HighlightAdorner : Adorner
+    {
+        private RQF target;
+
+        /// <summary>
+        /// The pen width comes from ConstantPool and is read once per adorner instance.
+        /// </summary>
+        private Pen borderPen = new System.Windows.Media.Pen((System.Windows.Media.Brush)A.EMU.J(), A.ConstantPool.ReadDouble(1368));
+
+        public HighlightAdorner(System.Windows.UIElement adornedElement) : base(adornedElement)
+        {
+            this.target = A.YPZ.J(adornedElement);
+            // Construction fails here instead of rendering later without a target.
+            if (this.target == null)
+            {
+                throw new Cymevik.Core.CymevikException(A.StringPool.Get(5950), A.StringPool.Get(6023));
+            }
+        }
+
+        protected override System.Windows.Size MeasureOverride(System.Windows.Size constraint)
+        {
+            System.Windows.Size result = A.YMU.J(this, constraint);
+            A.SMU.J(this);
+            return result;
+        }
+
+        protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
+        {
+            A.NMU.J(this, drawingContext);
+            // The rectangle is built, then adjusted by two pool constants, before it is drawn.
+            System.Windows.Rect r = default(System.Windows.Rect);
+            A.GMU.J(ref r, A.WMU.J(A.IMU.J(this)));
+            A.HMU.J(ref r, A.ConstantPool.ReadDouble(1352), A.ConstantPool.ReadDouble(1360));
+            // The null brush draws only the outline, so the adorned cell stays visible.
+            A.RMU.J(drawingContext, null, borderPen, r);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Windows;
+
+namespace A
+{
+    /// <summary>
+    /// Carries the new alignment when TextJustificationSelector changes.
+    /// </summary>
+    internal sealed class TextJustificationChangedEventArgs : EventArgs
+    {
+        public TextJustificationChangedEventArgs(System.Windows.HorizontalAlignment textAlignment)
+        {
+            A.IBU.J(this, textAlignment);
+        }
+
+        public System.Windows.HorizontalAlignment TextAlignment { get; private set; }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Security.Cryptography;
+
+internal static class DataProtector {
+	private static readonly byte[] entropy;
+
+	public static byte[] Protect(byte[] data, DataProtectionScope scope)
+	{
+		return ProtectedData.Protect(data, entropy, scope);
+	}
+
+	public static byte[] Unprotect(byte[] data, DataProtectionScope scope)
+	{
+		return ProtectedData.Unprotect(data, entropy, scope);
+	}
+
+	/// <summary>
+	/// Bits needed to hold value, 0 for 0; 0x1234 gives 13.
+	/// </summary>
+	public static int BitLength(uint value)
+	{
+		if (value == 0)
+		{
+			return 0;
+		}
+		int num = 0;
+		if ((value & 0xFFFF0000u) != 0)
+		{
+			value >>= 16;
+			num += 16;
+		}
+		if ((value & 0xFF00u) != 0)
+		{
+			value >>= 8;
+			num += 8;
+		}
+		if ((value & 0xF0u) != 0)
+		{
+			value >>= 4;
+			num += 4;
+		}
+		if ((value & 0xCu) != 0)
+		{
+			value >>= 2;
+			num += 2;
+		}
+		if ((value & 2u) != 0)
+		{
+			num++;
+		}
+		return num + 1;
+	}
+
+	static DataProtector()
+	{
+		Random random = new Random();
+		// Entropy (64 to 127 bytes) is new each run, so data only unprotects within the run that
+		// protected it.
+		byte[] array = new byte[random.Next(64, 128)];
+		using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
+		{
+			generator.GetBytes(array);
+		}
+		entropy = array;
+	}
+}

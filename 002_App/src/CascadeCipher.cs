@@ -1,0 +1,217 @@
+/// <summary>
+/// Chains several block ciphers. Each inner cipher runs in ECB without padding, and this class does
+/// its own CBC-style chaining. The key is the inner keys concatenated in sorted order.
+/// </summary>
+internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgorithm {
+    private readonly System.Security.Cryptography.SymmetricAlgorithm[] algorithms;
+    private readonly int largestBlockSize;
+    public CascadeCipher(params System.Security.Cryptography.SymmetricAlgorithm[] algorithms) {
+        // Cloned so the sort leaves the caller's array order alone. The cipher objects are shared
+        // and have their Mode and Padding overwritten below. An empty array throws
+        // IndexOutOfRangeException.
+        algorithms = (System.Security.Cryptography.SymmetricAlgorithm[])algorithms.Clone();
+        // Largest block size first. Array.Sort is unstable, so ciphers with equal block sizes may
+        // take either order, which changes which key bytes each one receives.
+        System.Array.Sort<System.Security.Cryptography.SymmetricAlgorithm>(algorithms, (first, second) => second.BlockSize.CompareTo(first.BlockSize));
+        this.algorithms = algorithms;
+        int num = 0;
+        foreach (System.Security.Cryptography.SymmetricAlgorithm symmetricAlgorithm in algorithms) {
+            num += symmetricAlgorithm.KeySize;
+            symmetricAlgorithm.Mode = System.Security.Cryptography.CipherMode.ECB;
+            symmetricAlgorithm.Padding = System.Security.Cryptography.PaddingMode.None;
+        }
+        // BlockSize reports the smallest block, while GetBlockSize and the IV use the largest.
+        // Example: ciphers with 128- and 64-bit blocks and keys give BlockSize 64, KeySize 192 (24
+        // key bytes) and a 16-byte IV.
+        this.BlockSizeValue = algorithms[algorithms.Length - 1].BlockSize;
+        this.LegalBlockSizesValue = new System.Security.Cryptography.KeySizes[1]
+        {
+            new System.Security.Cryptography.KeySizes(this.BlockSizeValue, this.BlockSizeValue, 0)
+        };
+        this.KeySizeValue = num;
+        this.LegalKeySizesValue = new System.Security.Cryptography.KeySizes[1]
+        {
+            new System.Security.Cryptography.KeySizes(num, num, 0)
+        };
+        this.largestBlockSize = algorithms[0].BlockSize;
+        this.Mode = System.Security.Cryptography.CipherMode.ECB;
+        this.Padding = System.Security.Cryptography.PaddingMode.None;
+    }
+    public int GetBlockSize() {
+        return this.largestBlockSize;
+    }
+    public override byte[] IV {
+        get {
+            return base.IV;
+        }
+        set {
+            // Length is checked only when a transform is created.
+            this.IVValue = (byte[])value.Clone();
+        }
+    }
+    public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
+        return this.CreateTransform(rgbKey, rgbIV, false);
+    }
+    public override System.Security.Cryptography.ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
+        return this.CreateTransform(rgbKey, rgbIV, true);
+    }
+    private System.Security.Cryptography.ICryptoTransform CreateTransform(byte[] keyBytes, byte[] ivBytes, bool isEncrypting) {
+        if (keyBytes.Length * 8 != this.KeySize) {
+            throw new System.ArgumentException(StringResolver.GetString(1913259867), StringResolver.GetString(1913259891));
+        }
+        if (ivBytes.Length * 8 != this.GetBlockSize()) {
+            throw new System.ArgumentException(StringResolver.GetString(1913259896), StringResolver.GetString(1913259793));
+        }
+        // The transform holds the key and IV arrays by reference.
+        return new CascadeCipher.CascadeTransform(this.algorithms, keyBytes, ivBytes, isEncrypting);
+    }
+    public override void GenerateIV() {
+        throw new System.NotSupportedException();
+    }
+    public override void GenerateKey() {
+        throw new System.NotSupportedException();
+    }
+    private sealed class CascadeTransform : System.Security.Cryptography.ICryptoTransform, System.IDisposable {
+        private readonly byte[] key;
+        private readonly byte[] iv;
+        private readonly System.Security.Cryptography.SymmetricAlgorithm[] algorithms;
+        private System.Security.Cryptography.ICryptoTransform[] transforms;
+        private readonly bool isEncrypting;
+        private readonly int blockSize;
+        public CascadeTransform(System.Security.Cryptography.SymmetricAlgorithm[] algorithms, byte[] keyBytes, byte[] ivBytes, bool isEncrypting) {
+            this.key = keyBytes;
+            this.iv = ivBytes;
+            this.algorithms = algorithms;
+            this.isEncrypting = isEncrypting;
+            this.blockSize = algorithms[algorithms.Length - 1].BlockSize / 8;
+        }
+        public int InputBlockSize {
+            get {
+                return this.blockSize;
+            }
+        }
+        public int OutputBlockSize {
+            get {
+                return this.blockSize;
+            }
+        }
+        public bool CanTransformMultipleBlocks {
+            get {
+                return true;
+            }
+        }
+        public bool CanReuseTransform {
+            get {
+                return true;
+            }
+        }
+        public void Dispose() {
+            // transforms is rebuilt on the next call, so the transform still works after Dispose.
+            if (this.transforms != null) {
+                foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
+                    if (transform != null) {
+                        transform.Dispose();
+                    }
+                }
+                this.transforms = null;
+            }
+        }
+        /// <summary>
+        /// Built on first use. Each cipher takes the next KeySize/8 key bytes in sorted order, with
+        /// a zero IV of its own block size.
+        /// </summary>
+        private void EnsureTransforms() {
+            System.Security.Cryptography.SymmetricAlgorithm[] array = this.algorithms;
+            int num3 = array.Length;
+            if (this.transforms == null) {
+                System.Security.Cryptography.ICryptoTransform[] array2 = new System.Security.Cryptography.ICryptoTransform[num3];
+                int num2 = 0;
+                for (int num5 = 0; num5 < num3; num5++) {
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = array[num5];
+                    int num6 = algorithm.KeySize / 8;
+                    byte[] bytes = new byte[num6];
+                    System.Buffer.BlockCopy(this.key, num2, bytes, 0, num6);
+                    num2 += num6;
+                    byte[] bytes2 = new byte[algorithm.BlockSize / 8];
+                    array2[num5] = this.isEncrypting ? algorithm.CreateEncryptor(bytes, bytes2) : algorithm.CreateDecryptor(bytes, bytes2);
+                }
+                this.transforms = array2;
+            }
+        }
+        /// <summary>
+        /// Without padding, the output has the same length as the input.
+        /// </summary>
+        public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount) {
+            byte[] array = new byte[inputCount];
+            this.TransformBlock(inputBuffer, inputOffset, inputCount, array, 0);
+            return array;
+        }
+        public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+            // Works in place on the output, so input and output may be the same buffer.
+            System.Buffer.BlockCopy(inputBuffer, inputOffset, outputBuffer, outputOffset, inputCount);
+            this.EnsureTransforms();
+            if (this.isEncrypting) {
+                this.EncryptBuffer(outputBuffer, outputOffset, inputCount);
+            } else {
+                this.DecryptBuffer(outputBuffer, outputOffset, inputCount);
+            }
+            return inputCount;
+        }
+        private void EncryptBuffer(byte[] buffer, int offset, int count) {
+            // The chain restarts from the IV on every call, so no state carries across separate
+            // calls.
+            byte[] chain = new byte[this.iv.Length];
+            System.Buffer.BlockCopy(this.iv, 0, chain, 0, chain.Length);
+            int num2 = 0;
+            foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
+                int num = transform.InputBlockSize;
+                // Bytes covered by whole blocks of this cipher, rounded down; this needs a
+                // power-of-two block size. With 16- and 8-byte blocks and 45 bytes, the first
+                // cipher takes 0..31, the second 32..39, and bytes 40..44 stay as plaintext.
+                int num3 = count - num2 & ~(num - 1);
+                int num4 = num2 + num3;
+                for (int num5 = num2; num5 < num4; num5 += num) {
+                    int num6 = num5 + offset;
+                    CascadeTransform.XorBlock(buffer, num6, chain, 0, num);
+                    transform.TransformBlock(buffer, num6, num, buffer, num6);
+                    // Each ciphertext block becomes the chain value, and a smaller cipher later
+                    // uses only its first bytes.
+                    System.Buffer.BlockCopy(buffer, num6, chain, 0, num);
+                }
+                num2 = num4;
+                if (num4 == count) {
+                    break;
+                }
+            }
+        }
+        private void DecryptBuffer(byte[] buffer, int offset, int count) {
+            byte[] chain = new byte[this.iv.Length];
+            System.Buffer.BlockCopy(this.iv, 0, chain, 0, chain.Length);
+            byte[] saved = new byte[chain.Length];
+            int num3 = 0;
+            foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
+                int num = transform.InputBlockSize;
+                int num4 = count - num3 & ~(num - 1);
+                int num5 = num3 + num4;
+                for (int num6 = num3; num6 < num5; num6 += num) {
+                    int num7 = num6 + offset;
+                    // The ciphertext is saved before decrypting in place because it is the next
+                    // chain value.
+                    System.Buffer.BlockCopy(buffer, num7, saved, 0, num);
+                    transform.TransformBlock(buffer, num7, num, buffer, num7);
+                    CascadeTransform.XorBlock(buffer, num7, chain, 0, num);
+                    System.Buffer.BlockCopy(saved, 0, chain, 0, num);
+                }
+                num3 = num5;
+                if (num5 == count) {
+                    break;
+                }
+            }
+        }
+        private static void XorBlock(byte[] target, int targetOffset, byte[] source, int sourceOffset, int count) {
+            for (int i = 0; i < count; i++) {
+                target[targetOffset + i] ^= source[sourceOffset + i];
+            }
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Base class for the stream implementations, with shared closing and single byte handling.
+/// </summary>
+internal abstract partial class StreamBase :
+    IDisposable
+{
+
+	public abstract bool CanRead();
+	public abstract void SetPosition(long position);
+	public abstract long Seek2(long offset, int origin);
+	public abstract void SetLength(long length);
+
+	#region Stream Overrides
+
+	/// <summary>
+	/// Closes the stream and releases its resources.
+	/// </summary>
+	public virtual void Close()
+	{
+		// Release(true) runs before SuppressFinalize. Dispose goes through Close, so an override
+		// of Close covers both paths.
+		this.Release(true);
+		GC.SuppressFinalize(this);
+	}
+
+	public void Dispose()
+	{
+		this.Close();
+	}
+
+	protected virtual void Release(bool disposing)
+	{
+	}
+
+	/// <summary>
+	/// A one-byte Read that returns zero bytes means end of stream and maps to -1. This allocates
+	/// on every call, so subclasses override it.
+	/// </summary>
+	public virtual int ReadByte()
+	{
+	    byte[] _b = new byte[1];
+		if (this.Read(_b, 0, 1) == 0)
+		{
+			return -1;
+		}
+		return _b[0];
+	}
+
+	public virtual void WriteByte(byte value)
+	{
+		var _b = new byte[1];
+		_b[0] = value;
+		this.Write(_b, 0, 1);
+	}
+
+	#endregion
+}
