@@ -5,7 +5,7 @@ using System.Net.Sockets;
 
 #nullable enable
 
-sealed class NtpClock : IClock
+sealed partial class NtpClock : IClock
 {
     private NtpClock()
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-internal sealed class TempDirectory : IDisposable
+internal sealed partial class TempDirectory : IDisposable
 {
     #region Variables
 
@@ -19,7 +19,7 @@ internal sealed class TempDirectory : IDisposable
     {
         Guid guid = Guid.NewGuid();
 
-        string fileName = Path.Combine(parentDirectory, guid.ToString(".temp"));
+        string fileName = Path.Combine(parentDirectory, guid.ToString() + ".temp");
         SetPath(fileName);
         Directory.CreateDirectory(GetPath());
     }

@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class TempFile : System.IDisposable {
+internal sealed partial class TempFile : System.IDisposable {
     private string tempPath;
 
     /// <summary>

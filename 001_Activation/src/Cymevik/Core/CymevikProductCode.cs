@@ -7,7 +7,7 @@ namespace Cymevik.Core
     /// </summary>
     [System.Runtime.Serialization.DataContractAttribute(Namespace = "http://www.vendor.example/")]
     [ProtoBuf.ProtoContractAttribute(UseProtoMembersOnly = true, SkipConstructor = true)]
-    public sealed class CymevikProductCode
+    public sealed partial class CymevikProductCode
     {
         /// <summary>
         /// Used when the code has only three parts. ToString also omits the quantity when it equals
