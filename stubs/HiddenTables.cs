@@ -1,6 +1,7 @@
-// Stand-in for the program's hidden string and constant tables (see DESIGN.md and README.md).
-// The tables are not part of these sources and are not decoded: each read returns the id or
-// offset it was given, as invariant decimal text for a string and as the value itself for a number.
+// Stand-in for the program's hidden string and constant tables (see README.md). The tables are
+// not part of these sources and are not decoded: each read returns the id or offset it was given,
+// as invariant decimal text for a string and as the value itself for a number. The decoder that
+// the program applies to a hidden string read from them decodes none.
 using System.Globalization;
 
 internal static class StringTable
@@ -21,6 +22,18 @@ internal static class StringResolver
     internal static string GetString(int id)
     {
         return id.ToString(CultureInfo.InvariantCulture);
+    }
+}
+
+internal static class StringUtil
+{
+    /// <summary>
+    /// Decodes a hidden string that is stored encoded; the stand-in decodes none and returns the
+    /// text as given.
+    /// </summary>
+    internal static string Decode(string text)
+    {
+        return text;
     }
 }
 

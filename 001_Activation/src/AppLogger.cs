@@ -8,7 +8,7 @@ using System.Net.Mail;
 using System.Reflection;
 using System.Text;
 using System.Windows;
-using Activation.Dialogs;
+using App.Player;
 using log4net;
 using log4net.Appender;
 
@@ -211,9 +211,9 @@ public static class AppLogger {
 		}
 	}
 
-	public static void ShowVersionDialog(System.Windows.Window a, EditionModel b) {
+	public static void ShowVersionDialog(System.Windows.Window a, LicenseManager b) {
 		// Reports the version of the assembly that called this method, or null if none is found.
-		new UpdateWindow(a, b, Assembly.GetCallingAssembly()?.GetName()?.Version).ShowDialog();
+		new KeyEntryWindow(a, b, Assembly.GetCallingAssembly()?.GetName()?.Version).ShowDialog();
 	}
 
 	public static void OpenLogFolder(string a) {
@@ -226,14 +226,14 @@ public static class AppLogger {
 	}
 
 	private static void OpenFolder(string a, string b) {
-		ShellLauncher.a(a, b, "CyteTro", false, "Password");
+		ZipUtility.CompressDirectory(a, b, "CyteTro", false, "Password");
 	}
 
 	/// <summary>
 	/// a is the path of the file attached. Send is synchronous. The finally block disposes
 	/// everything even when Send throws, and the exception still reaches the caller.
 	/// </summary>
-	internal static void SendErrorReport(string a, EditionModel b, Version c, string d, System.Windows.Window e) {
+	internal static void SendErrorReport(string a, LicenseManager b, Version c, string d, System.Windows.Window e) {
 		StringBuilder stringBuilder = null;
 		MailMessage mailMessage = null;
 		SmtpClient smtpClient = null;
@@ -252,18 +252,18 @@ public static class AppLogger {
 			stringBuilder.AppendLine(string.Concat(new object[] {
 				"CPU: ", Environment.ProcessorCount, " cores, .NET ", Environment.Version
 			}));
-			stringBuilder.AppendLine("Memory: " + WorkingSetReader.a().ToString());
-			stringBuilder.AppendLine("Current UTC: " + EditionModel.b().ToString());
-			// Without a licence for which anq() is true, the user is asked for details instead.
-			if (b != null && b.anq()) {
-				stringBuilder.AppendLine("User: '" + b.d() + "' from customer: '" + b.e());
-				stringBuilder.AppendLine("Eligible versions: " + b.f());
-				stringBuilder.AppendLine("Expires: " + b.ann().ToLongDateString());
+			stringBuilder.AppendLine("Memory: " + MemoryInfo.GetUsedMemory().ToString());
+			stringBuilder.AppendLine("Current UTC: " + DateTime.UtcNow.ToString());
+			// Without a licence that loads, the user is asked for details instead.
+			if (b != null && b.LoadLicense()) {
+				stringBuilder.AppendLine("User: '" + b.GetLicenseFieldOne() + "' from customer: '" + b.GetLicenseFieldTwo());
+				stringBuilder.AppendLine("Eligible versions: " + b.GetLicenseFieldThree());
+				stringBuilder.AppendLine("Expires: " + b.GetExpiryDate().ToLongDateString());
 			} else {
-				InputDialog inputDialog = new InputDialog(e, "Please provide your first and last name for our records.", false);
+				DetailsWindow inputDialog = new DetailsWindow(e, "Please provide your first and last name for our records.", false);
 				// The dialog is modal. Its fields are read afterwards whatever way it was closed.
 				inputDialog.ShowDialog();
-				stringBuilder.AppendLine("User: '" + inputDialog.Name + " " + inputDialog.Alias + "' from customer: '" + inputDialog.Email);
+				stringBuilder.AppendLine("User: '" + inputDialog.GetFullName() + " " + inputDialog.GetCompany() + "' from customer: '" + inputDialog.GetEmail());
 				stringBuilder.AppendLine("User holds no error reporting valid license for this output, we ask that you attach a valid license or demo request key to this report, an request a fix or accomodation. Thank you!");
 				stringBuilder.AppendLine("We monitor this email address closely. Thank you for the confidence in our tools.");
 			}

@@ -15,6 +15,15 @@ internal static class DataProtector {
 	}
 
 	/// <summary>
+	/// The licence feature mask of a feature number: feature n is bit n - 1, and 0 has no bit, so
+	/// BitLength turns a mask back into its number.
+	/// </summary>
+	public static uint ToFeatureMask(uint featureId)
+	{
+		return featureId == 0 ? 0u : 1u << (int)(featureId - 1);
+	}
+
+	/// <summary>
 	/// Bits needed to hold value, 0 for 0; 0x1234 gives 13.
 	/// </summary>
 	public static int BitLength(uint value)

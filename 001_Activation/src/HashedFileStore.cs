@@ -7,7 +7,7 @@ public static class HashedFileStore
 	public static T LoadFromFile<T>(string path)
 	{
 		ArgumentGuard.a(path, "Json path cannot be null or empty.");
-		return zb.a<T>(HashedFileStore.ReadText(path));
+		return JsonHelper.Deserialize<T>(HashedFileStore.ReadText(path));
 	}
 	public static void SaveToFile<T>(this T value, string path)
 	{
@@ -19,7 +19,7 @@ public static class HashedFileStore
 		{
 			Directory.CreateDirectory(directory);
 		}
-		HashedFileStore.WriteText(path, zb.c(value, false));
+		HashedFileStore.WriteText(path, JsonHelper.Serialize(value, false));
 	}
 	public static string ComputeHashHex<T>(this T value)
 	{

@@ -95,7 +95,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static SplashPanel BuildGridWithOptions(this MusicSection section, GridBuildOptions options)
     {
-        ArgumentGuard.a<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -109,7 +109,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static SplashPanel BuildGrid(this MusicSection section, bool showGridLines)
     {
-        ArgumentGuard.a<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -124,7 +124,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static Grid BuildGridElement(this MusicSection section, GridBuildOptions options)
     {
-        ArgumentGuard.a<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -139,7 +139,7 @@ internal static class SectionGridBuilder
     /// </summary>
     private static SplashPanel CreateGrid(MusicSection section)
     {
-        ArgumentGuard.a<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
 
         var grid = new SplashPanel
         {
@@ -165,8 +165,8 @@ internal static class SectionGridBuilder
     /// </summary>
     private static void AddCells(this Grid grid, MusicCell[,] cells, bool readOnly, GridBuildOptions options)
     {
-        ArgumentGuard.a<Grid>(grid, StringTable.a(-2074923891));
-        ArgumentGuard.a<MusicCell[,]>(cells, StringTable.a(-2074923848));
+        ArgumentGuard.NotNull<Grid>(grid, StringTable.a(-2074923891));
+        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.a(-2074923848));
 
         for (var i = 0; i < cells.GetLength(0); i++)
         {
@@ -237,8 +237,8 @@ internal static class SectionGridBuilder
     /// </summary>
     private static void AddLabels(this Grid grid, MusicCell[,] cells, bool showGridLines)
     {
-        ArgumentGuard.a<Grid>(grid, StringTable.a(-2074923891));
-        ArgumentGuard.a<MusicCell[,]>(cells, StringTable.a(-2074923848));
+        ArgumentGuard.NotNull<Grid>(grid, StringTable.a(-2074923891));
+        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.a(-2074923848));
 
         for (var i = 0; i < cells.GetLength(0); i++)
         {

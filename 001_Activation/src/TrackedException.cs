@@ -16,6 +16,17 @@ public class TrackedException : Exception
 
     public TrackedException(Guid id, string message, Exception innerException) : base(message, innerException) => SetErrorId(id);
 
+    /// <summary>
+    /// A new error id; the details follow the message on a line of their own.
+    /// </summary>
+    public TrackedException(string message, string details) : this(Guid.NewGuid(), message + Environment.NewLine + details, null)
+    {
+    }
+
+    public TrackedException(string message, Exception innerException) : this(Guid.NewGuid(), message, innerException)
+    {
+    }
+
     // This constructor is needed for serialization.
     protected TrackedException(SerializationInfo info, StreamingContext context) : base(info, context)
     {

@@ -6,7 +6,7 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
     private System.Collections.Generic.Dictionary<string, System.Windows.Media.FontFamily> fonts;
     private TempDirectory tempDirectory;
     public FontCatalog(System.Collections.Generic.IEnumerable<string> directoryPaths) {
-        ArgumentValidator.a<System.Collections.Generic.IEnumerable<string>>(directoryPaths, StringResolver.GetString(1913266950));
+        ArgumentGuard.NotNull<System.Collections.Generic.IEnumerable<string>>(directoryPaths, StringResolver.GetString(1913266950));
         this.LoadFonts(directoryPaths);
     }
     public System.Windows.Media.FontFamily this[string key] {
@@ -47,7 +47,7 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
         return true;
     }
     private void LoadFonts(System.Collections.Generic.IEnumerable<string> directoryPaths) {
-        AppLog.DebugMessage(StringResolver.GetString(1913266964), false);
+        AppLogger.DebugMasked(StringResolver.GetString(1913266964), false);
         try {
             // An exception from enumerating a folder propagates out of the constructor; the
             // finally block only logs.
@@ -69,8 +69,8 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
                         // A file that fails is logged and skipped; the remaining files still load.
                         System.IO.File.WriteAllBytes(this.tempDirectory.CreateTempFile(StringResolver.GetString(1913267007)), ProtectedAssemblyLoader.ProtectAssembly(item, (System.Reflection.Assembly)null));
                     } catch (System.Exception ex) {
-                        AppLog.DebugMessage(StringResolver.GetString(1913267140) + item, false);
-                        AppLog.ReportException(ex);
+                        AppLogger.DebugMasked(StringResolver.GetString(1913267140) + item, false);
+                        AppLogger.ReportException(ex);
                     }
                 }
                 // The shared folder holds files from every folder seen so far, so later passes
@@ -84,10 +84,10 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
                     // A later family with the same name replaces the earlier one.
                     this.fonts[VisualTreeUtils.GetFontFamilyName(item2)] = item2;
                 }
-                AppLog.DebugMessage(stringBuilder.ToString(), false);
+                AppLogger.DebugMasked(stringBuilder.ToString(), false);
             }
         } finally {
-            AppLog.DebugMessage(StringResolver.GetString(1913267166), false);
+            AppLogger.DebugMasked(StringResolver.GetString(1913267166), false);
         }
     }
     public bool ContainsKey(string key) {

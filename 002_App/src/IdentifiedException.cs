@@ -14,6 +14,9 @@ public class IdentifiedException : Exception
     {
         this.SetErrorId(errorId);
     }
+    public IdentifiedException(String message, Exception innerException) : this(Guid.NewGuid(), message, innerException)
+    {
+    }
     protected IdentifiedException(SerializationInfo info, StreamingContext context) : base(info, context)
     {
         if(info != null)
@@ -40,8 +43,8 @@ public class IdentifiedException : Exception
     public void AddData(string key, string value, bool isSensitive)
     {
         // A repeated key overwrites the earlier value. Sensitive values are passed through
-        // ArgumentValidator.a before storage.
-        this.data[key] = isSensitive == false ? value : ArgumentValidator.a(value);
+        // ArgumentGuard.Obfuscate before storage.
+        this.data[key] = isSensitive == false ? value : ArgumentGuard.Obfuscate(value);
     }
     public void AddFormattedData<T>(String key, T value, bool isSensitive)
     {

@@ -80,7 +80,7 @@ public sealed class LicenseManager : IDisposable
 		    string firstName, string lastName, string emailAddress, string commentReason = null)
 	    {
 		    // A fresh GUID per request gives each request its own transaction id.
-		    TransactionId = IdEncoder.Encode(Guid.NewGuid().ToByteArray());
+		    TransactionId = ArgumentGuard.ToBase64String(Guid.NewGuid().ToByteArray());
 		    ItemCode = itemCode;
 		    FirstName = firstName;
 		    LastName = lastName;
@@ -92,7 +92,7 @@ public sealed class LicenseManager : IDisposable
 
 	    public override string ToString()
 	    {
-		    return ObjectDumper.ToJson(this, true);
+		    return JsonHelper.Serialize(this, true);
 	    }
 
 	    public override int GetHashCode()
@@ -164,7 +164,7 @@ public sealed class LicenseManager : IDisposable
         public ActivationResponse(bool successful, string details)
         {
             Successful = successful;
-            Details = ArgumentValidator.Encode(details);
+            Details = ArgumentGuard.Encode(details);
             Timestamp2 = DateTime.UtcNow;
         }
     }
@@ -251,7 +251,7 @@ public sealed class LicenseManager : IDisposable
             // CurrentUser scope.
             if (licenseServiceSettingsKey != null && licenseServiceSettingsKey.Length > 0)
             {
-                licenseProductKeyToCache = ArgumentValidator.BytesToString(
+                licenseProductKeyToCache = ArgumentGuard.BytesToString(
                     DataProtector.Unprotect(
                         licenseServiceSettingsKey,
                         DataProtectionScope.CurrentUser));
@@ -317,7 +317,7 @@ public sealed class LicenseManager : IDisposable
 
     public static string GetMachineCodeHash()
     {
-        return ArgumentValidator.ToHex(LicenseManager.machineCode);
+        return ArgumentGuard.c(LicenseManager.machineCode);
     }
 
     public static byte[] GetMachineCodeBytes()
@@ -546,7 +546,7 @@ public sealed class LicenseManager : IDisposable
 
     public bool CheckClockSkew(ILog logger)
     {
-        ArgumentValidator.NotNull(logger, StringResolver.GetString(1913267577));
+        ArgumentGuard.NotNull(logger, StringResolver.GetString(1913267577));
 
         bool istrue;
         // A licence without an expiry date reports DateTime.MaxValue, so no network time is
@@ -566,7 +566,7 @@ public sealed class LicenseManager : IDisposable
             if (!istrue)
             {
                 logger.Debug(
-                    ArgumentValidator.Encode(
+                    ArgumentGuard.Encode(
                         string.Format(StringResolver.GetString(1913267460), istrue, insNetwork, insSystem)));
             }
         }

@@ -9,3 +9,16 @@ internal static class Startup
         dc.tu();
     }
 }
+
+internal static class dc
+{
+    /// <summary>
+    /// The program's start: the application, its markup and its message loop.
+    /// </summary>
+    internal static void tu()
+    {
+        Activation.Dialogs.MusicEditorApp app = new Activation.Dialogs.MusicEditorApp();
+        app.InitializeComponent();
+        app.Run();
+    }
+}

@@ -24,7 +24,7 @@ public sealed class SplashScreenHost : SplashScreen
 
 	public void ShowWhile(TimeSpan minimumDuration, Action action)
 	{
-		ArgumentValidator.NotNull(action, StringResolver.GetString(1913271194));
+		ArgumentGuard.NotNull(action, StringResolver.GetString(1913271194));
 		// Only one showing at a time. A call made while the screen is up does nothing.
 		lock (syncRoot)
 		{
@@ -42,8 +42,8 @@ public sealed class SplashScreenHost : SplashScreen
 					}
 					catch (Exception innerException)
 					{
-						IdentifiedException exception = new IdentifiedException(StringResolver.GetString(1913271277), innerException);
-						AppLog.ReportException(exception);
+						TrackedException exception = new TrackedException(StringResolver.GetString(1913271277), innerException);
+						AppLogger.ReportException(exception);
 						throw;
 					}
 					timer.Stop();

@@ -20,6 +20,13 @@ public sealed class TransparentOverlay : IDisposable
     }
 
     /// <summary>
+    /// An empty overlay in the middle of the screen, for dialogs that need an owner to centre on.
+    /// </summary>
+    public TransparentOverlay() : this(0, 0, 0, 0, WindowStartupLocation.CenterScreen)
+    {
+    }
+
+    /// <summary>
     /// The weight argument sets the window's width.
     /// </summary>
     private TransparentOverlay(double height, double weight, double top, double left, WindowStartupLocation startUpLocation)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Windows;
 using System.Windows.Input;
+using App.Player;
 
 using LogicNP.CryptoLicensing;
 
@@ -21,7 +22,7 @@ namespace Activation.Dialogs
 
         public ActivationDialog(string licenseFilepath, bool freeDayMode, Cymevik.Core.Wpf.CymevikFreeEditions hfe = Cymevik.Core.Wpf.CymevikFreeEditions.None)
         {
-            ArgumentGuard.ThrowIfNull(licenseFilepath, StringTable.Get(-2074896735));
+            ArgumentGuard.NotNull(licenseFilepath, StringTable.Get(-2074896735));
             InitializeComponent();
 
             if (freeDayMode)
@@ -51,7 +52,7 @@ namespace Activation.Dialogs
 
             this.originalLicenseFilepath = licenseFilepath;
             this.originalLicenseDirectory = Path.GetDirectoryName(licenseFilepath);
-            this.machineIdTextBox.Text = StringTable.Get(-2074896052) + EditionModel.GetMachineId();
+            this.machineIdTextBox.Text = StringTable.Get(-2074896052) + LicenseManager.GetMachineCodeHash();
         }
 
         #region Helpers
@@ -69,7 +70,7 @@ namespace Activation.Dialogs
 
             try
             {
-                var rw = new InputDialog(this, StringTable.Get(-2074896013) + this.edition.GetProductName() + StringTable.Get(-2074896179), true);
+                var rw = new DetailsWindow(this, StringTable.Get(-2074896013) + this.edition.GetProductName() + StringTable.Get(-2074896179), true);
                 var worker = new ActivationWorker
                 {
                     owner = this,
@@ -78,11 +79,11 @@ namespace Activation.Dialogs
 
                 if (rw.ShowDialog() == true)
                 {
-                    WorkerResult result = ProgressRunner.Run(
+                    WorkerResult result = ProgressDialog.Show(
                         this,
                         StringTable.Get(-2074896131),
                         worker.SendActivationRequest,
-                        new ProgressOptions(false, false, true, StringTable.Get(-2074896251)));
+                        new DialogOptions(false, false, true, StringTable.Get(-2074896251)));
 
                     if (result.HasError())
                     {
@@ -98,7 +99,7 @@ namespace Activation.Dialogs
 
         private sealed class ActivationWorker
         {
-            public InputDialog credentials;
+            public DetailsWindow credentials;
             public ActivationDialog owner;
 
             internal void SendActivationRequest()
@@ -106,11 +107,11 @@ namespace Activation.Dialogs
                 try
                 {
                     string json = JsonHelper.Serialize(
-                        new EditionModel.LicenseRequestData(
+                        new LicenseManager.LicenseRequestData(
                             new Cymevik.Core.CymevikProductCode(owner.edition.GetProductCode()),
-                            credentials.Name(),
-                            credentials.Alias(),
-                            credentials.Email(),
+                            credentials.GetFullName(),
+                            credentials.GetCompany(),
+                            credentials.GetEmail(),
                             null),
                         false);
 
@@ -120,7 +121,7 @@ namespace Activation.Dialogs
                     var licenseRequestDataInBase64 = ArgumentGuard
                         .ToBase64String(System.Text.Encoding.UTF8.GetBytes(json + owner.edition.GetSigningKey()), true);
 
-                    var client = new RestSharp.RestClient(EditionModel.GetApiBaseUrl());
+                    var client = new RestSharp.RestClient(LicenseManager.GetServiceUrl());
                     var request = new RestSharp.RestRequest(owner.edition.GetEndpoint(), RestSharp.Method.GET);
                     request.AddParameter(StringTable.Get(-2074896596), licenseRequestInBase64);
                     request.AddParameter(StringTable.Get(-2074896675), licenseRequestDataInBase64);
@@ -133,19 +134,19 @@ namespace Activation.Dialogs
                         return;
                     }
 
-                    EditionModel.ActivationResponse a0 = JsonHelper.Deserialize<EditionModel.ActivationResponse>(response.Content);
-                    if (a0.IsSuccess)
+                    LicenseManager.ActivationResponse a0 = JsonHelper.Deserialize<LicenseManager.ActivationResponse>(response.Content);
+                    if (a0.Successful)
                     {
                         owner.Dispatcher.Invoke<MessageBoxResult>(owner.CloseThisDialogButtonCancelUpdate);
                     }
                     else
                     {
                         AppLogger.ErrorMasked(StringTable.Get(-2074896742), false);
-                        AppLogger.ErrorMasked(a0.Message, false);
+                        AppLogger.ErrorMasked(a0.Details, false);
                         AppLogger.DebugMasked(
-                            StringTable.Get(-2074896716) + credentials.Name() +
-                            StringTable.Get(-2074897833) + credentials.Alias() +
-                            StringTable.Get(-2074897615) + credentials.Email(), false);
+                            StringTable.Get(-2074896716) + credentials.GetFullName() +
+                            StringTable.Get(-2074897833) + credentials.GetCompany() +
+                            StringTable.Get(-2074897615) + credentials.GetEmail(), false);
 
                         owner.Dispatcher.Invoke<MessageBoxResult>(owner.CloseThisDialogButtonYesUpdate);
                     }
@@ -228,7 +229,7 @@ namespace Activation.Dialogs
         private void Button2_Click(object sender, RoutedEventArgs e)
         {
             string licenseReplacementKey = null;
-            EditionModel licenseManager = null;
+            LicenseManager licenseManager = null;
             var originalCursor = this.Cursor;
             try
             {
@@ -237,14 +238,14 @@ namespace Activation.Dialogs
 
                 AppLogger.DebugLabeled(StringTable.Get(-2074896221), licenseReplacementKey, true);
 
-                licenseManager = new EditionModel(LicenseMode.Unspecified, null, null);
-                licenseManager.SetKey(licenseReplacementKey);
+                licenseManager = new LicenseManager(ActivationMode.Default, null, null);
+                licenseManager.SetLicenseCode(licenseReplacementKey);
                 LicenseStatus result = licenseManager.GetStatus();
                 AppLogger.DebugLabeled(StringTable.Get(-2074896311), result.ToString(), false);
 
                 if (result == StatusRequiringRefresh)
                 {
-                    licenseManager.RefreshActivation();
+                    licenseManager.DeleteDeactivationRecord();
                     result = licenseManager.GetStatus();
                 }
 
@@ -255,15 +256,16 @@ namespace Activation.Dialogs
                         Directory.CreateDirectory(this.originalLicenseDirectory);
                     }
 
-                    licenseManager.SetMode(LicenseMode.Activated);
-                    licenseManager.Save(this.originalLicenseFilepath);
-                    licenseManager.Reload();
+                    licenseManager.SetStorageMode(ActivationMode.File);
+                    licenseManager.SetFileStoragePath(this.originalLicenseFilepath);
+                    licenseManager.SaveLicense();
+                    licenseManager.LoadLicense();
 
                     this.DialogResult = true;
                     return;
                 }
 
-                AppLogger.ErrorMasked(licenseManager.GetStatusMessage(), false);
+                AppLogger.ErrorMasked(licenseManager.GetStatusSummary(), false);
 
                 MessageBox.Show(this, StringTable.Get(-2074896271), StringTable.Get(-2074895448), MessageBoxButton.OK, MessageBoxImage.Error);
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using App.Player;
 using CmdLine;
 using EnumsNET;
 using Cymevik.Core.Wpf;
@@ -25,7 +26,7 @@ namespace Activation.Dialogs
         {
             XmlConfigurator.Configure();
             AppLogger.Initialize(StringTable.Get(-2074877465));
-            EditionModel.Configure(StringTable.Get(-2074872328), SectionGridBuilder.PublicKeyBlob, AppData.Editions);
+            LicenseManager.Initialize(StringTable.Get(-2074872328), SectionGridBuilder.PublicKeyBlob, AppData.Editions);
             // A null exception is ignored, so the first three handlers never report a null.
             AppDomain.CurrentDomain.UnhandledException += (sender, e) => HandleUnhandledException((Exception)e.ExceptionObject);
             TaskScheduler.UnobservedTaskException += (sender, e) => HandleUnhandledException(e.Exception);
@@ -56,11 +57,11 @@ namespace Activation.Dialogs
         private MusicEditorEditions CheckLicense(ManualResetEvent licenseChecked)
         {
             AppLogger.DebugMasked(StringTable.Get(-2074872349), false);
-            EditionModel license = null;
+            LicenseManager license = null;
             try
             {
-                license = new EditionModel(LicenseMode.Stored, AppData.DataFilePath, null);
-                bool loaded = license.Load();
+                license = new LicenseManager(ActivationMode.File, AppData.DataFilePath, null);
+                bool loaded = license.LoadLicense();
                 AppLogger.DebugMasked(string.Format(StringTable.Get(-2074872448), AppData.DataFilePath, loaded), true);
                 LicenseStatus status = NotCheckedStatus;
                 if (loaded)
@@ -72,14 +73,14 @@ namespace Activation.Dialogs
                     if (FlagEnums.HasAllFlags(status, ActivationRequiredStatus))
                     {
                         AppLogger.DebugMasked(StringTable.Get(-2074872490), true);
-                        using (ActivationProgress progress = new ActivationProgress())
+                        using (TransparentOverlay progress = new TransparentOverlay())
                         {
-                            ProgressOptions options = new ProgressOptions(false, false, true, StringTable.Get(-2074872470));
+                            DialogOptions options = new DialogOptions(false, false, true, StringTable.Get(-2074872470));
                             // The lambda overwrites status with the activation result. Messages go
                             // through Dispatcher.Invoke so the message box is shown on the UI
                             // thread whichever thread reports them.
-                            ProgressRunner.Run(progress.GetReporter(), StringTable.Get(-2074872560),
-                                () => status = license.Activate(status, AppData.DataFilePath,
+                            ProgressDialog.Show(progress.OverlayWindow(), StringTable.Get(-2074872560),
+                                () => status = license.ApplyLicenseUpdate(status, AppData.DataFilePath,
                                     message => Dispatcher.Invoke(() => MessageBox.Show(message)),
                                     AppLogger.GetLogger(), null),
                                 options);
@@ -101,7 +102,7 @@ namespace Activation.Dialogs
                     }
                     // The status is read again after the dialog, which was given the same data
                     // file path.
-                    license.Load();
+                    license.LoadLicense();
                     status = license.GetStatus();
                 }
 
@@ -118,14 +119,14 @@ namespace Activation.Dialogs
                 // the tracked error below.
                 if (status == ValidStatus)
                 {
-                    AppLogger.DebugMasked(string.Format(StringTable.Get(-2074871927), license.GetLicense().Features), true);
-                    return Enums.ToObject<MusicEditorEditions>(license.GetEdition().GetValue());
+                    AppLogger.DebugMasked(string.Format(StringTable.Get(-2074871927), license.GetCryptoLicense().Features), true);
+                    return Enums.ToObject<MusicEditorEditions>(license.GetActiveFeature().GetId());
                 }
 
                 TrackedException error = new TrackedException(StringTable.Get(-2074872726), StringTable.Get(-2074872827));
                 error.AddData(StringTable.Get(-2074871835), status.ToString(), true);
                 AppLogger.HandleException(error, false);
-                AppLogger.DebugMasked(license.GetStatusDetails(), true);
+                AppLogger.DebugMasked(license.GetStatusExceptions(), true);
                 return MusicEditorEditions.Unlicensed;
             }
             finally
@@ -146,9 +147,9 @@ namespace Activation.Dialogs
                 if (!IsAlreadyRunning())
                 {
                     instanceSignal = new AutoResetEvent(false);
-                    TimedWatcher watcher = new TimedWatcher(StringTable.Get(-2074871973), instanceSignal);
+                    SplashScreenHost watcher = new SplashScreenHost(StringTable.Get(-2074871973), instanceSignal);
                     // The callback blocks until CheckLicense has set licenseChecked.
-                    watcher.Start(TimeSpan.FromSeconds(3d), () => licenseChecked.WaitOne());
+                    watcher.ShowWhile(TimeSpan.FromSeconds(3d), () => licenseChecked.WaitOne());
                 }
 
                 string version = Assembly.GetExecutingAssembly()?.GetName()?.Version?.ToString();
@@ -201,9 +202,9 @@ namespace Activation.Dialogs
                 bool valid;
                 // This second load is independent of CheckLicense, and its model is disposed once
                 // the result is read.
-                using (EditionModel model = new EditionModel(LicenseMode.Stored, AppData.DataFilePath, null))
+                using (LicenseManager model = new LicenseManager(ActivationMode.File, AppData.DataFilePath, null))
                 {
-                    valid = model.Load() && model.Validate(AppLogger.GetLogger());
+                    valid = model.LoadLicense() && model.CheckClockSkew(AppLogger.GetLogger());
                 }
 
                 Properties[StringTable.Get(-2074872248)] = valid;

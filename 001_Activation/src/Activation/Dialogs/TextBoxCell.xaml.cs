@@ -1083,7 +1083,7 @@ namespace Activation.Dialogs
 
         internal void ReplaceSelection(string text, bool moveCaret)
         {
-            ArgumentGuard.a<string>(text, StringTable.a(-2074926284));
+            ArgumentGuard.NotNull<string>(text, StringTable.a(-2074926284));
             // Stops OnTextChanged from cleaning or expanding the inserted text. The finally
             // restores processing even if the assignment throws. The text must not be null.
             suppressTextProcessing = true;

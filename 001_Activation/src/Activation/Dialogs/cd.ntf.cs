@@ -4,7 +4,7 @@ namespace Activation.Dialogs
     {
         private System.Version version;
 
-        private EditionModel edition;
+        private LicenseManager edition;
 
         internal System.Windows.Controls.Grid rootGrid;
 
@@ -20,7 +20,7 @@ namespace Activation.Dialogs
 
         private bool contentLoaded;
 
-        public UpdateWindow(System.Windows.Window owner = null, EditionModel edition = null, System.Version version = null)
+        public UpdateWindow(System.Windows.Window owner = null, LicenseManager edition = null, System.Version version = null)
         {
             InitializeComponent();
             if (owner != null)

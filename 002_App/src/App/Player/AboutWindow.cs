@@ -34,7 +34,7 @@ namespace App.Player
 			{
 				if (!nLicense.LoadLicense() || nLicense.GetStatus() != LicenseStatus.Valid)
 				{
-					throw new IdentifiedException(StringResolver.GetString(1913266255), StringResolver.GetString(1913266292));
+					throw new TrackedException(StringResolver.GetString(1913266255), StringResolver.GetString(1913266292));
 				}
                 // The values are copied into fields inside the using block. The manager is
                 // disposed afterwards, and the properties read only these fields.
@@ -65,7 +65,7 @@ namespace App.Player
 			}
 			catch (Exception ex)
 			{
-				AppLog.ReportException(new IdentifiedException(StringResolver.GetString(1913266389), ex));
+				AppLogger.ReportException(new TrackedException(StringResolver.GetString(1913266389), ex));
 			}
 			finally
 			{

@@ -46,13 +46,13 @@ namespace App.Player
                 case CymevikFreeEditions.CarnaticReader:
                     // Arguments bind in constructor order: resource path, product code, display
                     // name, salt.
-                    editionInfo = new EditionInfo("Help and support", "ReaderSupport",
-                        "backup_system_db.db.1/<app-id>",
+                    editionInfo = new EditionInfo("backup_system_db.db.1/<app-id>", "ReaderSupport",
+                        "Help and support",
                         "<client-validator-key>");
                     break;
                 case Cymevik.Core.Wpf.CymevikFreeEditions.BackupLite:
-                    editionInfo = new EditionInfo("Help and support", "BackupLiteSupport",
-                        "lite-licensing-backup2/<app-id>",
+                    editionInfo = new EditionInfo("lite-licensing-backup2/<app-id>", "BackupLiteSupport",
+                        "Help and support",
                         "<client-validator-key>");
                     break;
                 default:
@@ -105,11 +105,11 @@ namespace App.Player
                 // validation.
                 if (lrw.ShowDialog() == true)
                 {
-                    WorkResult dp = ProgressDialog.Show(this, "Trying to send email...", () =>
+                    WorkerResult dp = ProgressDialog.Show(this, "Trying to send email...", () =>
                     {
                         try
                         {
-                            var mll = ObjectDumper.Serialize(
+                            var mll = JsonHelper.Serialize(
                                 new LicenseManager.LicenseRequestData(
                                     new Cymevik.Core.CymevikProductCode(editionInfo.GetProductCode()),
                                     lrw.GetFullName(),
@@ -120,11 +120,11 @@ namespace App.Player
 
                             // The payload is the UTF-8 bytes of the serialized request.
                             var dataBytes = System.Text.Encoding.UTF8.GetBytes(mll);
-                            var data = ArgumentValidator.Encode(dataBytes);
+                            var data = ArgumentGuard.ToBase64String(dataBytes);
                             // The signature is taken over the same serialized text with the
                             // edition salt appended. Changing the serialization or the salt
                             // changes the signature.
-                            var signature = ArgumentValidator.Hash(System.Text.Encoding.UTF8.GetBytes(mll + editionInfo.GetSalt()), true);
+                            var signature = ArgumentGuard.ToBase64String(System.Text.Encoding.UTF8.GetBytes(mll + editionInfo.GetSalt()), true);
 
                             var client = new RestClient(LicenseManager.GetServiceUrl());
                             // For a GET, RestSharp sends the data and signature parameters in the
@@ -135,7 +135,7 @@ namespace App.Player
                             request.AddParameter("signature", signature);
                             var response = client.Execute(request);
 
-                            AppLog.DebugConcatenated(response.Content, string.Format(" [({0}) {1}]", response.StatusCode, response.StatusDescription), false);
+                            AppLogger.DebugLabeled(response.Content, string.Format(" [({0}) {1}]", response.StatusCode, response.StatusDescription), false);
 
                             // Any status other than 200 shows the generic error. This includes a
                             // request that never got a response, because RestSharp reports that as
@@ -147,38 +147,38 @@ namespace App.Player
                             }
 
                             // Only a 200 body is deserialized.
-                            var responseObj = ObjectDumper.Deserialize<LicenseManager.ActivationResponse>(response.Content);
+                            var responseObj = JsonHelper.Deserialize<LicenseManager.ActivationResponse>(response.Content);
                             if (responseObj.Successful)
                             {
                                 this.Dispatcher.Invoke(() => ShowRequestSent());
                             }
                             else
                             {
-                                AppLog.ErrorMessage("No response from web server", false);
-                                AppLog.ErrorMessage(responseObj.Details, false);
-                                AppLog.DebugMessage($"First name: [{lrw.GetFullName()}], last name: [{lrw.GetCompany()}], {lrw.GetEmail()}", false);
+                                AppLogger.ErrorMasked("No response from web server", false);
+                                AppLogger.ErrorMasked(responseObj.Details, false);
+                                AppLogger.DebugMasked($"First name: [{lrw.GetFullName()}], last name: [{lrw.GetCompany()}], {lrw.GetEmail()}", false);
 
                                 this.Dispatcher.Invoke(() => ShowRequestFailed());
                             }
                         } catch (Exception ex)
                         {
-                            this.Dispatcher.Invoke(() => AppLog.ShowErrorDialog(ex, this));
+                            this.Dispatcher.Invoke(() => AppLogger.ShowErrorDialog(ex, this));
                         }
                     }, new DialogOptions(false, false, true, "Sending request..."));
                     // The lambda catches its own exceptions, so a failure here comes from outside
                     // it.
-                    if (dp.HasFailed()) {
-                        AppLog.ShowErrorDialog(dp.GetException(), this);
+                    if (dp.HasError()) {
+                        AppLogger.ShowErrorDialog(dp.GetError(), this);
                     }
                 }
             } catch(Exception ex)
             {
-                AppLog.ShowErrorDialog(ex, this);
+                AppLogger.ShowErrorDialog(ex, this);
             }
         }
         void M_ShowAbout(object sender, RoutedEventArgs e)
         {
-            AppLog.ShowAbout(this, null);
+            AppLogger.ShowVersionDialog(this, null);
         }
         /// <summary>
         /// Checks the key in default storage mode first. Only a key whose status is Valid is then
@@ -196,13 +196,13 @@ namespace App.Player
                 this.Cursor = Cursors.Wait;
 
                 // Logs only the key length, never the key text.
-                AppLog.DebugConcatenated("ND.END.1.2: ", $"(key length {licenseKey?.Length ?? 0})", true);
+                AppLogger.DebugLabeled("ND.END.1.2: ", $"(key length {licenseKey?.Length ?? 0})", true);
 
                 licenseMethods = new LicenseManager(ActivationMode.Default, null, null);
                 licenseMethods.SetLicenseCode(licenseKey);
 
                 var status = licenseMethods.GetStatus();
-                AppLog.DebugConcatenated("ND.END.1.3: ", status.ToString(), false);
+                AppLogger.DebugLabeled("ND.END.1.3: ", status.ToString(), false);
 
                 // A Deactivated status gets one more check after its deactivation record is
                 // deleted.
@@ -228,7 +228,7 @@ namespace App.Player
                 }
                 else
                 {
-                    AppLog.ErrorMessage(licenseMethods.GetStatusSummary(), false);
+                    AppLogger.ErrorMasked(licenseMethods.GetStatusSummary(), false);
                     MessageBox.Show(this, @"The punctuation is mandatory (dots and dashes):
 License key is *invalid*
 Please contact customer support for registration details

@@ -158,7 +158,7 @@ namespace App.Player
             }
             catch (Exception exception)
             {
-                AppLog.ShowError(StringTable.a(1913273755), exception, this);
+                AppLogger.ReportElementError(StringTable.a(1913273755), exception, this);
             }
         }
 
@@ -181,7 +181,7 @@ namespace App.Player
 
         private void MediaElement_MediaFailed(object sender, ExceptionRoutedEventArgs e)
         {
-            AppLog.ReportException(e.ErrorException);
+            AppLogger.ReportException(e.ErrorException);
             MessageBox.Show(StringTable.a(1913272896) + currentFile + StringTable.a(1913272924) + Environment.NewLine + e.ErrorException.Message, StringTable.a(1913272939), MessageBoxButton.OK, MessageBoxImage.Hand);
             e.Handled = true;
         }
@@ -424,7 +424,7 @@ namespace App.Player
                 {
                     SetPosition(sliderValue);
                 }
-                positionText.Text = StringUtil.a(sliderValue, true);
+                positionText.Text = ConversionExtensions.FormatDuration(sliderValue, true);
             }
         }
 
@@ -439,7 +439,7 @@ namespace App.Player
                 ClearSelectionEnd();
             }
             selectionStart = sliderValue;
-            selectionStartText.Text = StringUtil.a(TimeSpan.FromMilliseconds(sliderValue), true);
+            selectionStartText.Text = ConversionExtensions.FormatDuration(TimeSpan.FromMilliseconds(sliderValue), true);
             UpdateTimelineControls();
         }
 
@@ -454,7 +454,7 @@ namespace App.Player
                 ClearSelectionStart();
             }
             selectionEnd = sliderValue;
-            selectionEndText.Text = StringUtil.a(TimeSpan.FromMilliseconds(sliderValue), true);
+            selectionEndText.Text = ConversionExtensions.FormatDuration(TimeSpan.FromMilliseconds(sliderValue), true);
             UpdateTimelineControls();
         }
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
+using WorkResult = WorkerResult;
 
 namespace App.Player {
     /// <summary>

@@ -49,13 +49,13 @@ namespace App.Player
                     // The temporary file lives only for the open and send calls.
                     using (var downloadedFile = new TempFile("error-logs", null))
                     {
-                        AppLog.OpenLogFolder(downloadedFile.GetFilePath());
-                        AppLog.SendErrorReport(downloadedFile.GetFilePath(), licenseMethods, latestVersion, url, this);
+                        AppLogger.OpenLogFolder(downloadedFile.GetFilePath());
+                        AppLogger.SendErrorReport(downloadedFile.GetFilePath(), licenseMethods, latestVersion, url, this);
                     }
                 } catch (Exception ex)
                 {
-                    AppLog.ReportException(ex);
-                    Dispatcher.Invoke(() => AppLog.ShowErrorDialog(ex, this.Owner));
+                    AppLogger.ReportException(ex);
+                    Dispatcher.Invoke(() => AppLogger.ShowErrorDialog(ex, this.Owner));
                 }
 
                 // Closes the dialog with true even after a failure has been shown.

@@ -48,7 +48,7 @@ namespace RenneTo.MusicEditor.Core
         /// <param name="section"></param>
         public MusicSection(MusicSection section)
         {
-            ArgumentGuard.AssertNotNull(section, StringTable.Get(-2074875141));
+            ArgumentGuard.NotNull(section, StringTable.Get(-2074875141));
 
             Name = section.Name;
             // ToArray gives the copy its own widths array, so resizing or replacing widths on one
@@ -86,7 +86,7 @@ namespace RenneTo.MusicEditor.Core
         /// <param name="columnWidths"></param>
         public MusicSection(string name, int rowCount, IEnumerable<double> columnWidths)
         {
-            ArgumentGuard.AssertNotNull(columnWidths, StringTable.Get(-2074875159));
+            ArgumentGuard.NotNull(columnWidths, StringTable.Get(-2074875159));
 
             ColumnWidths = columnWidths.ToArray();
             Name = name;

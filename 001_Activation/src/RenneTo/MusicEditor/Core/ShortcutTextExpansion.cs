@@ -96,7 +96,7 @@ namespace RenneTo.MusicEditor.Core
 
         public bool Add(ShortcutTextExpansion pair)
         {
-            ArgumentGuard.AssertNotNull(pair, StringTable.Get(-2074875314));
+            ArgumentGuard.NotNull(pair, StringTable.Get(-2074875314));
             // Shortcuts are unique ignoring case. Adding "Abc" when "abc" exists returns false and
             // leaves the stored entry unchanged.
             if (Pairs.Any(p => p.Shortcut.Equals(pair.Shortcut, System.StringComparison.OrdinalIgnoreCase)))
@@ -115,7 +115,7 @@ namespace RenneTo.MusicEditor.Core
 
         public void Add(IEnumerable<ShortcutTextExpansion> pairs)
         {
-            ArgumentGuard.AssertNotNull(pairs, StringTable.Get(-2074875271));
+            ArgumentGuard.NotNull(pairs, StringTable.Get(-2074875271));
             // The existing entries go into the set first, so when the comparer finds a duplicate,
             // the stored entry is kept and the incoming one is dropped. The order of Pairs
             // afterwards follows the set's enumeration.
@@ -141,7 +141,7 @@ namespace RenneTo.MusicEditor.Core
         /// </returns>
         public bool Replace(ShortcutTextExpansion pair)
         {
-            ArgumentGuard.AssertNotNull(pair, StringTable.Get(-2074875314));
+            ArgumentGuard.NotNull(pair, StringTable.Get(-2074875314));
             var origPair = Pairs.FirstOrDefault(p => p.Shortcut.Equals(pair.Shortcut, System.StringComparison.OrdinalIgnoreCase));
             if (origPair == null)
             {

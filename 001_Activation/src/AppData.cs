@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+
+internal static class AppData
+{
+    /// <summary>
+    /// The stored licence file.
+    /// </summary>
+    internal static readonly string DataFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CyteTro", "CyteTro.lic");
+
+    /// <summary>
+    /// Licence features, highest priority first; the last one is what a licence without any of
+    /// them gets.
+    /// </summary>
+    internal static readonly LicenseManager.FeatureDefinition[] Editions =
+    {
+        new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Base, nameof(MusicEditorEditions.Base)),
+        new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Unlicensed, nameof(MusicEditorEditions.Unlicensed))
+    };
+}
