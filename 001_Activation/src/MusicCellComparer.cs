@@ -17,6 +17,6 @@ public sealed class MusicCellComparer : IEqualityComparer<MusicCell>
 		{
 			return 0;
 		}
-		return obj.GetHashCode();
+		return (int)obj.CellType;
 	}
 }

@@ -246,7 +246,7 @@ namespace A
                     try
                     {
                         string expansionName = Path.GetFileName(fileName);
-                        expansionsByName.Add(expansionName, QK.F<ShortcutTextExpansions>(fileName));
+                        expansionsByName.Add(expansionName, QK.F(fileName));
                     }
                     catch (Exception e)
                     {
@@ -267,24 +267,22 @@ namespace A
         }
 
         /// <summary>
-        /// The section used for page breaks: one left-aligned comment cell and no comment box.
+        /// The section used for page breaks: one left-aligned comment (page-break) cell.
         /// </summary>
         private static MusicSection createBlankSection()
         {
-            MusicSection section = new MusicSection(GJU.J(8717));
-            section.ShowCommentBox = false;
+            MusicSection section = new MusicSection(GJU.J(8717), 1, new[] { 1d });
 
             MusicCell blankCell = new MusicCell
             {
-                Type = MusicCellType.Comment,
-                Value = GJU.J(8717),
-                TextExpansion = string.Empty,
-                Justification = HorizontalAlignment.Left,
-                IsBold = false,
-                IsUnderlined = false
+                CellType = MusicCellType.Comment,
+                Text = GJU.J(8717),
+                Alignment = HorizontalAlignment.Left,
+                Bold = false,
+                Underline = false
             };
 
-            section.AddRow(blankCell, 0, int.MaxValue);
+            section.AddCell(blankCell, 0, 0);
 
             return section;
         }
@@ -494,7 +492,7 @@ namespace A
                 description = !string.IsNullOrEmpty(_lastDocumentPath) ? Path.GetFileName(_lastDocumentPath) : GJU.J(8738);
             }
 
-            MusicDocument music = new MusicDocument(description, _grids.Select(element => element.Section));
+            MusicDocument music = new MusicDocument(description, _grids.Select(element => element.Section).ToList(), _selectedFont);
             GHU.J(music, mgBase.FontSize);
             HHU.J(music, _isLandscape);
             RHU.J(music, _docMargin);
@@ -698,7 +696,7 @@ namespace A
                     int columnIndex = Grid.GetColumn(cell);
 
                     // the lyric belongs to the note cell in the row above it
-                    return CGU.J(_grids[gridIndex].Section, rowIndex - 1, columnIndex).Type == MusicCellType.Note;
+                    return CGU.J(_grids[gridIndex].Section, rowIndex - 1, columnIndex).CellType == MusicCellType.Note;
             }
 
             return true;
@@ -790,12 +788,12 @@ namespace A
                 return;
             }
 
-            boldButton.IsChecked = musicCell.IsBold;
-            underlineButton.IsChecked = musicCell.IsUnderlined;
-            doubleUnderlineButton.IsChecked = musicCell.IsDoubleUnderlined;
+            boldButton.IsChecked = musicCell.Bold;
+            underlineButton.IsChecked = musicCell.Underline;
+            doubleUnderlineButton.IsChecked = musicCell.DoubleUnderline;
 
             fontColorPicker.F(MFF.J(FXU.J(musicCell)));
-            justificationPicker.F(musicCell.Justification);
+            justificationPicker.F(musicCell.Alignment);
 
             L();
         }
@@ -991,7 +989,7 @@ namespace A
                         // A single expansion is applied at once: its value is split on the
                         // WJU.J(2488) character and each part fills one lyric cell. With several
                         // choices a menu opens, and the handler passed to VWU.J applies the pick.
-                        UpdateSimpleCells(sourceTextBox, expansions[0].Value.Split((char)WJU.J(2488)));
+                        UpdateSimpleCells(sourceTextBox, expansions[0].ExpansionText.Split((char)WJU.J(2488)));
                     }
                     else
                     {
@@ -3039,11 +3037,11 @@ namespace A
                         // Text and every format property are copied, so the targets take on the
                         // look of the source cells as well as their text.
                         targetCell.U(musicCell.Text);
-                        AXU.F(targetCell, musicCell.Justification);
+                        AXU.F(targetCell, musicCell.Alignment);
                         JXU.F(targetCell, MFF.J(FXU.J(musicCell)));
-                        targetCell.FontWeight = musicCell.IsBold ? FontWeights.Bold : FontWeights.Normal;
-                        TKU.F(targetCell, musicCell.IsUnderlined);
-                        VKU.F(targetCell, musicCell.IsDoubleUnderlined);
+                        targetCell.FontWeight = musicCell.Bold ? FontWeights.Bold : FontWeights.Normal;
+                        TKU.F(targetCell, musicCell.Underline);
+                        VKU.F(targetCell, musicCell.DoubleUnderline);
                     }
                 }
             }), DispatcherPriority.Background);
@@ -3220,7 +3218,7 @@ namespace A
 
             // The new state is the opposite of the focused cell's state, and it is applied to
             // every selected cell, so a mixed range becomes uniform.
-            bool isBold = !musicCell.IsBold;
+            bool isBold = !musicCell.Bold;
             boldButton.IsChecked = isBold;
 
             FontWeight fontWeight = isBold ? FontWeights.Bold : FontWeights.Normal;
@@ -3231,13 +3229,13 @@ namespace A
                 {
                     musicCell = cell.Cell;
 
-                    musicCell.IsBold = isBold;
+                    musicCell.Bold = isBold;
                     cell.FontWeight = fontWeight;
                 }
             }
             else
             {
-                musicCell.IsBold = isBold;
+                musicCell.Bold = isBold;
                 _lastFocusedCell.FontWeight = fontWeight;
             }
         }
@@ -3255,7 +3253,7 @@ namespace A
                 return;
             }
 
-            bool isUnderlined = !musicCell.IsUnderlined;
+            bool isUnderlined = !musicCell.Underline;
             underlineButton.IsChecked = isUnderlined;
 
             // Turning single underline on clears the double-underline button, and the
@@ -3291,7 +3289,7 @@ namespace A
                 return;
             }
 
-            bool isDoubleUnderlined = !musicCell.IsDoubleUnderlined;
+            bool isDoubleUnderlined = !musicCell.DoubleUnderline;
             doubleUnderlineButton.IsChecked = isDoubleUnderlined;
 
             if (isDoubleUnderlined)

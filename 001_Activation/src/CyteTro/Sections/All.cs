@@ -88,12 +88,9 @@ namespace CyteTro.Sections
         EditSectionWindow.LoadBasicSections(str1);
         if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
         {
-          MusicSection blankLineSection = new MusicSection("blankline");
-          blankLineSection.IgnoreInPlay = true;
+          MusicSection blankLineSection = new MusicSection("blankline", 1, new[] { 1d });
           MusicCell blankLineCell = new MusicCell();
-          blankLineCell.Type = MusicCellType.Note;
-          blankLineCell.Label = string.Empty;
-          blankLineCell.NotationLabel = string.Empty;
+          blankLineCell.CellType = MusicCellType.Note;
           blankLineCell.Alignment = HorizontalAlignment.Center;
           PZU.J(blankLineCell, true);
           XZU.J(blankLineCell, true);

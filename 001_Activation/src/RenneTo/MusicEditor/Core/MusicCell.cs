@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using ProtoBuf;
+using ColorSurrogate = ByteColor;
 
 namespace RenneTo.MusicEditor.Core {
   /// <summary>

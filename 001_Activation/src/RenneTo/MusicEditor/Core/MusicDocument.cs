@@ -56,7 +56,7 @@ namespace RenneTo.MusicEditor.Core {
       // makes loading fail.
       set {
         if (!IsValidWholeNoteTime(value))
-          throw new ArgumentOutOfRangeException(nameof(WholeNoteTime), value, "Whole note time must be in the range from 60 to 240 and divisable by 4 (62 and 66 excepted)");
+          throw new ArgumentOutOfRangeException(nameof(WholeNoteTime), value, "Whole note time must be 40 to 60 in steps of 2, 84 to 108 in steps of 4, or one of 63, 66, 69, 72, 76, 80, 112, 116, 120, 126, 132, 138, 144, 152, 160, 168, 176, 184, 192, 200 and 208");
         _wholeNoteTime = value;
       }
     }

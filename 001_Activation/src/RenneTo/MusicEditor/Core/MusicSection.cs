@@ -173,6 +173,7 @@ namespace RenneTo.MusicEditor.Core
         public void AddCell(MusicCell cell, int row, int column)
         {
             Section[row, column] = cell;
+            _cellTypes = null;
         }
 
         /// <summary>
@@ -181,7 +182,7 @@ namespace RenneTo.MusicEditor.Core
         public MusicCell this[int x, int y]
         {
             get { return Section[x, y]; }
-            set { Section[x, y] = value; }
+            set { Section[x, y] = value; _cellTypes = null; }
         }
 
         public override bool Equals(object obj)
@@ -243,11 +244,9 @@ namespace RenneTo.MusicEditor.Core
 
         public override int GetHashCode()
         {
-            // Everything is combined with XOR, so the result does not depend on order. Swapping
-            // two cells or two widths gives the same hash.
+            // Everything == compares is combined with XOR, so the result does not depend on order.
+            // Swapping two cells or two widths gives the same hash.
             return 142 ^
-                   Name.GetHashCode() ^
-                   AutoRepeat.GetHashCode() ^
                    RowCount ^ 
                    ColumnCount ^
                    GetColumnWidthHashCode() ^
@@ -256,8 +255,8 @@ namespace RenneTo.MusicEditor.Core
 
         private int GetColumnWidthHashCode()
         {
-            // The width hash is computed on the first call and then reused for the life of the
-            // object.
+            // The width hash is computed on the first call and then reused until the widths
+            // change.
             if (!_columnWidthHashCode.HasValue)
             {
                 // Equal widths cancel each other under XOR. For example, {2.0, 2.0} hashes to 0,
@@ -324,7 +323,7 @@ namespace RenneTo.MusicEditor.Core
 
         /// <summary>
         /// The first call scans every cell and builds a set of cell types. Later calls answer from
-        /// that set alone.
+        /// that set alone until cells are replaced through this section.
         /// </summary>
         public bool ContainsMusicCellOfType(MusicCellType type)
         {
@@ -362,6 +361,7 @@ namespace RenneTo.MusicEditor.Core
                 }
 
                 this.ColumnWidths = widthArray;
+                _columnWidthHashCode = null;
             }
             catch (Exception exception)
             {
@@ -387,6 +387,8 @@ namespace RenneTo.MusicEditor.Core
             // Section must be assigned after the loop. ColumnCount above still reads the old grid
             // to find where the new columns start.
             Section = newSection;
+            _columnWidthHashCode = null;
+            _cellTypes = null;
         }
     }
 }
