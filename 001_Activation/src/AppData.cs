@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 
 internal static class AppData
 {
@@ -17,4 +18,10 @@ internal static class AppData
         new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Base, nameof(MusicEditorEditions.Base)),
         new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Unlicensed, nameof(MusicEditorEditions.Unlicensed))
     };
+
+    /// <summary>
+    /// Letters that are no swara (S R G M P D N, in either case): a Note cell drops them and
+    /// refuses a paste that holds one.
+    /// </summary>
+    internal static readonly Regex NamePattern = new Regex("[A-Za-z-[DGMNPRSdgmnprs]]");
 }

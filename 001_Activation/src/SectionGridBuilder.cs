@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
+using A;
 using Activation.Dialogs;
 using RenneTo.MusicEditor.Core;
 using RenneTo.MusicEditor.UI.Properties;
@@ -296,7 +297,7 @@ internal static class SectionGridBuilder
             return;
 
         // This call on the layer runs whether or not show is set, before any new adorner is added.
-        AdornerHelper.a(adornerLayer, element);
+        adornerLayer.RemoveAdorners(element);
 
         if (show)
             adornerLayer.Add(createAdorner(element));

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
+using RQF = Activation.Dialogs.MusicCellTextBox;
 
 namespace A
 {
@@ -27,14 +28,14 @@ namespace A
 
         protected override System.Windows.Size MeasureOverride(System.Windows.Size constraint)
         {
-            System.Windows.Size result = A.YMU.J(this, constraint);
+            System.Windows.Size result = base.MeasureOverride(constraint);
             A.SMU.J(this);
             return result;
         }
 
         protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
         {
-            A.NMU.J(this, drawingContext);
+            base.OnRender(drawingContext);
             // The rectangle is built, then adjusted by two pool constants, before it is drawn.
             System.Windows.Rect r = default(System.Windows.Rect);
             A.GMU.J(ref r, A.WMU.J(A.IMU.J(this)));

@@ -702,7 +702,7 @@ namespace A
             return true;
         }
 
-        private bool IsRangeSelected
+        internal bool IsRangeSelected
         {
             get
             {
@@ -3113,6 +3113,15 @@ namespace A
             {
                 RFF.J(new CymevikException(GJU.J(16522), ex), false, this);
             }
+        }
+
+        /// <summary>
+        /// A cell's Cut: the selected range is copied, then cleared once the user confirms.
+        /// </summary>
+        internal void CutToClipboard()
+        {
+            CopyToClipboard();
+            clearSelectedCells();
         }
 
         private void SendApplicationLogsCommand(object sender, ExecutedRoutedEventArgs e)

@@ -92,7 +92,7 @@ namespace A
             string[] array = A.GPZ.J;
             if (A.RBU.J(this.expansionsByKey, text, ref array))
             {
-                A.YBU.J(this, array);
+                Expansion = array;
                 A.BFU.J(e, A.ConstantPool.ReadInt32(1376) != 0);
             }
             else
@@ -100,16 +100,16 @@ namespace A
                 text = A.SBU.J(keyConverter, (object)A.CPU.J(e));
                 if (A.XLU.J(text) == A.ConstantPool.ReadInt32(1380))
                 {
-                    if (A.EBU.J((System.Windows.Input.Key)A.ConstantPool.ReadInt32(1384)) == UnconstrainedMelody.Flags.HasAll<System.Windows.Input.ModifierKeys>(A.SCU.J(), (System.Windows.Input.ModifierKeys)A.ConstantPool.ReadInt32(1388)))
+                    if (A.EBU.J((System.Windows.Input.Key)A.ConstantPool.ReadInt32(1384)) == EnumsNET.FlagEnums.HasAllFlags<System.Windows.Input.ModifierKeys>(A.SCU.J(), (System.Windows.Input.ModifierKeys)A.ConstantPool.ReadInt32(1388)))
                     {
                         text = A.OBU.J(text);
                     }
-                    A.BBU.J(this, text);
+                    KeyText = text;
                 }
             }
             // Both paths end here, so this state is set on every key press.
             A.MBU.J(this, A.ConstantPool.ReadInt32(1392) != 0);
-            A.LBU.J(this, e);
+            KeyboardEvent = e;
         }
 
         public System.Windows.Input.KeyEventArgs KeyboardEvent { get; private set; }
@@ -123,7 +123,7 @@ namespace A
             System.Windows.Controls.MenuItem menuItem = A.RPZ.J(sender);
             if (menuItem != null)
             {
-                A.YBU.J(this, A.HPZ.J(A.NVU.J(menuItem)));
+                Expansion = A.HPZ.J(A.NVU.J(menuItem));
                 A.MBU.J(this, A.ConstantPool.ReadInt32(1396) != 0);
             }
             A.BFU.J(e, A.ConstantPool.ReadInt32(1400) != 0);

@@ -10,7 +10,7 @@ namespace A
     {
         public TextJustificationChangedEventArgs(System.Windows.HorizontalAlignment textAlignment)
         {
-            A.IBU.J(this, textAlignment);
+            TextAlignment = textAlignment;
         }
 
         public System.Windows.HorizontalAlignment TextAlignment { get; private set; }

@@ -126,7 +126,6 @@ namespace Activation.Dialogs
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 SizeToContent = SizeToContent.WidthAndHeight
             };
-            this.colorWindow.DragMove();
             this.colorWindow.KeyDown += new KeyEventHandler(this.ColorWindow_KeyDown);
             colorPickerControl.AddColorChanged(new EventHandler(this.ColorControl_ColorChanged));
             colorPickerControl.AddDragDelta(new DragDeltaEventHandler(this.ColorControl_DragDelta));

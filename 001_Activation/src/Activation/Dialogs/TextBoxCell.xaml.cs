@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using RenneTo.MusicEditor.Core;
+using TextContext = A.TJU;
 
 namespace Activation.Dialogs
 {
@@ -286,7 +287,7 @@ namespace Activation.Dialogs
             // Only a found context is cached; a null lookup is repeated on the next call.
             if (textContext == null)
             {
-                textContext = AdornerHelper.a<TextContext>(this);
+                textContext = VisualTreeUtils.FindAncestor<TextContext>(this);
             }
             return textContext;
         }
@@ -329,7 +330,7 @@ namespace Activation.Dialogs
             }
             if (CellType != MusicCellType.Blank)
             {
-                SetDisplayText(cell.Text);
+                SetTextSilently(cell.Text);
             }
             if (CellType != MusicCellType.PageBreak)
             {
@@ -374,7 +375,7 @@ namespace Activation.Dialogs
                     if (box.GetTextContext() != null)
                     {
                         e.CancelCommand();
-                        box.GetTextContext().aep();
+                        box.GetTextContext().PasteFromClipboard();
                     }
                 }
                 else
@@ -478,7 +479,7 @@ namespace Activation.Dialogs
         {
             if (e.ChangedButton == MouseButton.Left && CellType == MusicCellType.Label)
             {
-                InputDialog2 dialog = new InputDialog2(AdornerHelper.a<Window>(this), StringTable.a(-2074878328), StringTable.a(-2074878277), Text);
+                InputDialog2 dialog = new InputDialog2(VisualTreeUtils.FindAncestor<Window>(this), StringTable.a(-2074878328), StringTable.a(-2074878277), Text);
                 dialog.SetFontFamily(FontFamily);
                 dialog.SetQuestionVisible(false);
                 dialog.SetFontSize(FontSize);
@@ -773,7 +774,7 @@ namespace Activation.Dialogs
         {
             try
             {
-                TextContext.aev(e);
+                TextContext.initDragEventHandler(e);
             }
             catch (Exception ex)
             {
@@ -785,7 +786,7 @@ namespace Activation.Dialogs
         {
             try
             {
-                TextContext.aev(e);
+                TextContext.initDragEventHandler(e);
             }
             catch (Exception ex)
             {
@@ -797,7 +798,7 @@ namespace Activation.Dialogs
         {
             try
             {
-                TextContext.aev(e);
+                TextContext.initDragEventHandler(e);
             }
             catch (Exception ex)
             {
@@ -809,7 +810,7 @@ namespace Activation.Dialogs
         {
             try
             {
-                TextContext.aev(e);
+                TextContext.initDragEventHandler(e);
             }
             catch (Exception ex)
             {
@@ -821,12 +822,12 @@ namespace Activation.Dialogs
         {
             try
             {
-                string payload = TextContext.a(e);
+                string payload = TextContext.droppedFilePath(e);
                 if (string.IsNullOrEmpty(payload))
                 {
                     return;
                 }
-                TextContext context = AdornerHelper.a<TextContext>(this);
+                TextContext context = VisualTreeUtils.FindAncestor<TextContext>(this);
                 if (context == null)
                 {
                     return;
@@ -835,7 +836,7 @@ namespace Activation.Dialogs
                 // payload after the drop event completes. The context is looked up afresh, not
                 // taken from the cache.
                 e.Handled = true;
-                Dispatcher.BeginInvoke(new Action(() => context.a(payload)), new object[0]);
+                Dispatcher.BeginInvoke(new Action(() => context.LoadDocument(payload)), new object[0]);
             }
             catch (Exception ex)
             {
@@ -882,7 +883,7 @@ namespace Activation.Dialogs
                 TextContext context = GetTextContext();
                 if (context != null)
                 {
-                    context.aer();
+                    context.CopyToClipboard();
                 }
             }
             catch (Exception ex)
@@ -899,7 +900,7 @@ namespace Activation.Dialogs
                 TextContext context = GetTextContext();
                 if (context != null)
                 {
-                    context.aet();
+                    context.CutToClipboard();
                 }
             }
             catch (Exception ex)
@@ -915,7 +916,7 @@ namespace Activation.Dialogs
                 e.Handled = true;
                 // With no text context, Copy and Cut are disabled. These bindings replace the
                 // TextBox's own handling.
-                e.CanExecute = (GetTextContext() != null) ? GetTextContext().g() : false;
+                e.CanExecute = (GetTextContext() != null) ? GetTextContext().IsRangeSelected : false;
             }
             catch (Exception ex)
             {
@@ -1136,7 +1137,7 @@ namespace Activation.Dialogs
         {
             try
             {
-                RaiseEvent(new TextEventArgs(text, AutoOctaveEvent));
+                RaiseEvent(new TextRoutedEventArgs(text, AutoOctaveEvent));
             }
             catch (Exception ex)
             {
@@ -1267,7 +1268,7 @@ namespace Activation.Dialogs
                 // PageBreak cells keep their text and white foreground.
                 if (CellType != MusicCellType.PageBreak)
                 {
-                    SetDisplayText(string.Empty);
+                    SetTextSilently(string.Empty);
                     Foreground = (Brush)BrushFactory.a(RenneTo.MusicEditor.Core.MusicCell.DefaultFontColor);
                 }
                 FontWeight = FontWeights.Normal;

@@ -10,7 +10,7 @@ namespace Activation.Dialogs
     using System.Windows.Media.Imaging;
     using System.Windows.Shapes;
 
-    public sealed class ColorPickerControl : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public sealed partial class ColorPickerControl : System.Windows.Controls.UserControl
     {
         private byte[] pixel;
 
@@ -18,31 +18,20 @@ namespace Activation.Dialogs
 
         private System.EventHandler colorChanged;
 
-        internal System.Windows.Controls.Border outerBorder;
 
-        internal System.Windows.Controls.Grid contentGrid;
 
-        internal System.Windows.Controls.Primitives.Thumb dragThumb;
 
-        internal System.Windows.Controls.Border selectorBorder;
 
-        internal System.Windows.Shapes.Ellipse selectorEllipse;
 
-        internal System.Windows.Controls.Border gradientBorder;
 
-        internal System.Windows.Controls.Slider brightnessSlider;
 
-        internal System.Windows.Controls.Border previewBorder;
 
-        internal System.Windows.Controls.Button okButton;
 
-        internal System.Windows.Controls.Button cancelButton;
 
         private System.Windows.Controls.Primitives.DragDeltaEventHandler dragDelta;
 
         private readonly System.Windows.Media.TranslateTransform selectorTransform = new System.Windows.Media.TranslateTransform();
 
-        private bool contentLoaded;
 
         public ColorPickerControl()
         {
@@ -256,70 +245,6 @@ namespace Activation.Dialogs
             ColorDialogEventArgs args = new ColorDialogEventArgs();
             args.a(CustomWPFColorPicker.DialogResult.Cancel);
             this.RaiseColorChanged(args);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this.contentLoaded)
-            {
-                return;
-            }
-            this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.a(-2074892259), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.outerBorder = ((System.Windows.Controls.Border)(target));
-                    return;
-                case 2:
-                    this.contentGrid = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 3:
-                    this.dragThumb = ((System.Windows.Controls.Primitives.Thumb)(target));
-                    this.dragThumb.DragDelta += new System.Windows.Controls.Primitives.DragDeltaEventHandler(this.OnThumbDragDelta);
-                    return;
-                case 4:
-                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnCancelClick);
-                    return;
-                case 5:
-                    this.selectorBorder = ((System.Windows.Controls.Border)(target));
-                    return;
-                case 6:
-                    ((System.Windows.Controls.Image)(target)).MouseDown += new System.Windows.Input.MouseButtonEventHandler(this.OnImageMouseDown);
-                    ((System.Windows.Controls.Image)(target)).MouseMove += new System.Windows.Input.MouseEventHandler(this.OnImageMouseMove);
-                    return;
-                case 7:
-                    this.selectorEllipse = ((System.Windows.Shapes.Ellipse)(target));
-                    return;
-                case 8:
-                    this.gradientBorder = ((System.Windows.Controls.Border)(target));
-                    return;
-                case 9:
-                    this.brightnessSlider = ((System.Windows.Controls.Slider)(target));
-                    return;
-                case 10:
-                    this.previewBorder = ((System.Windows.Controls.Border)(target));
-                    return;
-                case 11:
-                    this.okButton = ((System.Windows.Controls.Button)(target));
-                    this.okButton.Click += new System.Windows.RoutedEventHandler(this.OnOkClick);
-                    return;
-                case 12:
-                    this.cancelButton = ((System.Windows.Controls.Button)(target));
-                    this.cancelButton.Click += new System.Windows.RoutedEventHandler(this.OnCancelClick);
-                    return;
-            }
-            this.contentLoaded = true;
         }
     }
 }

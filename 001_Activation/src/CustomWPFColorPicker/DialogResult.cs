@@ -1,0 +1,8 @@
+namespace CustomWPFColorPicker
+{
+    public enum DialogResult
+    {
+        Ok,
+        Cancel
+    }
+}
