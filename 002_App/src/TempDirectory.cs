@@ -3,6 +3,10 @@
 /// Dispose.
 /// </summary>
 internal sealed partial class TempDirectory : System.IDisposable {
+    /// <summary>Under the user's temp folder (FontCatalog's unpacked fonts).</summary>
+    public TempDirectory() : this(System.IO.Path.GetTempPath()) {
+    }
+
     public string GetRootPath() {
         return m_Path;
     }
