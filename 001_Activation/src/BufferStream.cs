@@ -204,7 +204,7 @@ internal sealed class BufferStream : ByteStreamBase, IDisposable
         }
     }
 
-    public override void SetLength(long value)
+    public override void SetPosition(long value)
     {
         if (!m_readable) throw new Exception();
         if (value < 0) throw new ArgumentOutOfRangeException();
@@ -284,7 +284,7 @@ internal sealed class BufferStream : ByteStreamBase, IDisposable
         return m_pos;
     }
 
-    public override void SetPosition(long value)
+    public override void SetLength(long value)
     {
         if (!m_writeable) throw new Exception();
         if (value > int.MaxValue) throw new ArgumentOutOfRangeException();

@@ -1,9 +1,16 @@
 using System;
 
 internal abstract partial class ByteStreamBase : IDisposable {
-    public abstract bool CanRead();
+    public abstract bool CanRead { get; }
+    public abstract bool CanSeek { get; }
+    public abstract bool CanWrite { get; }
+    public abstract long Length { get; }
+    public abstract long Position { get; }
+    public abstract void Flush();
+    public abstract int Read(byte[] buffer, int offset, int count);
+    public abstract void Write(byte[] buffer, int offset, int count);
     public abstract void SetLength(long length);
-    public abstract long Seek(long offset, int origin);
+    public abstract long Seek(long offset, System.IO.SeekOrigin origin);
     public abstract void SetPosition(long position);
 
     /// <summary>

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A float cell that can be filled from other cell kinds, selected by their kind code.
 /// </summary>
-internal sealed class FloatValue : ValueBase
+internal sealed partial class FloatValue : ValueBase
 {
     private float value;
 

@@ -43,6 +43,18 @@ internal static partial class PowerManager
 		});
 	}
 
+	/// <summary>
+	/// The Win32 ES_* flags of SetThreadExecutionState.
+	/// </summary>
+	[Flags]
+	private enum ExecutionState : uint
+	{
+		SystemRequired = 1u,
+		DisplayRequired = 2u,
+		AwayModeRequired = 0x40u,
+		Continuous = 0x80000000u
+	}
+
 	public sealed class SleepInhibitor : IDisposable
 	{
 		public SleepInhibitor()

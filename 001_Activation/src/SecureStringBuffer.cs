@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security;
 
-internal sealed class SecureStringBuffer : ByteSink, System.IDisposable
+internal sealed class SecureStringBuffer : IByteAccessor, System.IDisposable
 {
 	public SecureStringBuffer()
 	{
@@ -16,11 +16,11 @@ internal sealed class SecureStringBuffer : ByteSink, System.IDisposable
 			return this.storage.Length;
 		}
 	}
-	public ByteSink CreateNew()
+	public IByteAccessor CreateNew()
 	{
 		return new SecureStringBuffer();
 	}
-	public void GetByteAt(int index, out byte value)
+	public void TryReadByte(int index, out byte value)
 	{
 		if (index < 0 || index >= this.Length)
 		{
@@ -37,7 +37,7 @@ internal sealed class SecureStringBuffer : ByteSink, System.IDisposable
 		}
 		finally
 		{
-			na.a(ref character);
+			character = '\0';
 			if (pointer != IntPtr.Zero)
 			{
 				// The unmanaged plain copy is zeroed and freed after every read, even when the
@@ -46,7 +46,7 @@ internal sealed class SecureStringBuffer : ByteSink, System.IDisposable
 			}
 		}
 	}
-	public void SetByteAt(int index, ref byte value)
+	public void UpdateByte(int index, ref byte value)
 	{
 		int length = this.storage.Length;
 		while (true)

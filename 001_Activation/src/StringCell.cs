@@ -1,4 +1,4 @@
-internal sealed class StringCell : TypedCellBase {
+internal sealed class StringCell : ByteSource {
 	private string value;
 
 	public string ReadString() {
@@ -12,7 +12,7 @@ internal sealed class StringCell : TypedCellBase {
 	/// <summary>
 	/// Fixed kind code for string cells. Other cells dispatch on codes like this one.
 	/// </summary>
-	public override byte GetKind() {
+	public override byte ReadByte() {
 		return 4;
 	}
 }

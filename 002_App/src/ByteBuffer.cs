@@ -33,6 +33,19 @@ internal sealed partial class ByteBuffer : IByteAccessor, IDisposable
         buffer = null;
     }
 
+    /// <summary>
+    /// Stored shifted by one, as SecureStringBuffer stores them; byte 255 wraps to 0 and back.
+    /// </summary>
+    private static byte EncodeByte(byte value, int index)
+    {
+        return (byte)(value + 1);
+    }
+
+    private static byte DecodeByte(byte value, int index)
+    {
+        return (byte)(value - 1);
+    }
+
     public void TryReadByte(int index, out byte value)
     {
         value = DecodeByte(buffer[index], index);

@@ -3,25 +3,7 @@ using System;
 /// <summary>
 /// A single-precision floating point value node.
 /// </summary>
-internal sealed class FloatValue : INode {
-    private System.Single value = 0;
-
-    /// <summary>
-    /// Gets the value.
-    /// </summary>
-    /// <returns>The instance value.</returns>
-    public System.Single GetValue() {
-        return this.value;
-    }
-
-    /// <summary>
-    /// Sets the value.
-    /// </summary>
-    /// <param name="value">The new value.</param>
-    public void SetValue(System.Single value) {
-        this.value = value;
-    }
-
+internal sealed partial class FloatValue {
     /// <summary>
     /// Gets or sets the value as an object.
     /// </summary>
@@ -34,18 +16,6 @@ internal sealed class FloatValue : INode {
             // throws for values that are not IConvertible.
             this.SetValue(Convert.ToSingle(value));
         }
-    }
-
-    /// <summary>
-    /// Creates a copy of this node.
-    /// </summary>
-    /// <returns>The copy.</returns>
-    public override INode Clone() {
-        var copy = new FloatValue();
-        copy.SetValue(this.value);
-        // The copy keeps the name as well as the value.
-        copy.SetName(this.GetName());
-        return copy;
     }
 
     /// <summary>

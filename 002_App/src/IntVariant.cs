@@ -1,30 +1,6 @@
 using System;
 
-internal sealed partial class IntVariant : INode {
-	int value;
-
-	/// <summary>
-	/// The parameterless constructor runs before the value is stored.
-	/// </summary>
-	public IntVariant(int value) : this() {
-		this.value = value;
-	}
-
-	public int GetValue()
-	{
-		return this.value;
-	}
-	public void SetValue(int value)
-	{
-		this.value = value;
-	}
-
-	public override object GetBoxedValue()
-	{
-		object a = (object)this.GetValue();
-		return a;
-	}
-
+internal sealed partial class IntVariant {
 	/// <summary>
 	/// Casts drop high bits for long, uint and ulong, and truncate fractions for float and double.
 	/// Other types go through Convert.ToInt32, which throws on out-of-range values and returns 0
@@ -53,15 +29,6 @@ internal sealed partial class IntVariant : INode {
 		this.SetValue(Convert.ToInt32(a));
 	}
 }
-
-	public override INode Clone()
-	{
-		IntVariant clone = new IntVariant();
-		clone.SetValue(this.value);
-		// The clone copies state as well as value.
-		clone.SetState(this.GetState());
-		return clone;
-	}
 
 	public override INode CopyFrom(INode a)
 	{

@@ -9,6 +9,13 @@ internal abstract partial class StreamBase :
 {
 
 	public abstract bool CanRead();
+	public abstract bool CanSeek();
+	public abstract bool CanWrite();
+	public abstract long GetLength();
+	public abstract long GetStreamPosition();
+	public abstract void Flush();
+	public abstract int Read(byte[] buffer, int offset, int count);
+	public abstract void Write(byte[] buffer, int offset, int count);
 	public abstract void SetPosition(long position);
 	public abstract long Seek2(long offset, int origin);
 	public abstract void SetLength(long length);

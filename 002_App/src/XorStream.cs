@@ -17,12 +17,12 @@ internal sealed class XorStream : StreamBase {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override bool GetCanRead() {
+    public override bool CanRead() {
         return GetBaseStream().CanRead;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override bool CanRead() {
+    public override bool CanSeek() {
         return GetBaseStream().CanSeek;
     }
 
@@ -41,7 +41,7 @@ internal sealed class XorStream : StreamBase {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override long GetPosition() {
+    public override long GetStreamPosition() {
         return GetBaseStream().Position;
     }
 
@@ -62,7 +62,7 @@ internal sealed class XorStream : StreamBase {
     public override void Write(byte[] buffer, int offset, int count) {
         // The position is truncated to uint, and a copy is XORed so the caller's buffer is left
         // unchanged.
-        uint position = (uint)GetPosition();
+        uint position = (uint)GetStreamPosition();
         byte[] array = new byte[count];
         for (uint index = 0u; index < count; index++) {
             array[index] = XorByte(buffer[index + offset], position + index);
@@ -70,10 +70,10 @@ internal sealed class XorStream : StreamBase {
         GetBaseStream().Write(array, 0, count);
     }
 
-    public override int Read2(byte[] buffer, int offset, int count) {
+    public override int Read(byte[] buffer, int offset, int count) {
         // The position is captured before reading because each byte's mask depends on where it
         // came from. Bytes are decoded in place.
-        uint position = (uint)GetPosition();
+        uint position = (uint)GetStreamPosition();
         int bytesRead = GetBaseStream().Read(buffer, offset, count);
         for (int end = offset + bytesRead; offset < end; offset++) {
             buffer[offset] = XorByte(buffer[offset], position++);
