@@ -91,12 +91,13 @@ internal static class ConversionExtensions {
 
     /// <summary>
     /// Hours appear only when the hours component is non-zero. Days are never part of the output.
+    /// The fraction, when asked for, is tenths of a second: 01:05.3.
     /// </summary>
     public static string FormatDuration(this TimeSpan span, bool includeFraction) {
-        var suffix = includeFraction ? @"hh\:mm\:ss:f" : string.Empty;
-        if (span.Hours > 0) { return span.ToString(@"hh\:mm\:ss:" + suffix); }
-        if (span.Minutes > 0) { return span.ToString(@"mm\:ss:" + suffix); }
-        return span.ToString(@"ss:" + suffix);
+        var suffix = includeFraction ? @"\.f" : string.Empty;
+        if (span.Hours > 0) { return span.ToString(@"hh\:mm\:ss" + suffix); }
+        if (span.Minutes > 0) { return span.ToString(@"mm\:ss" + suffix); }
+        return span.ToString(@"ss" + suffix);
     }
 
     /// <summary>
