@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using MediaInfoDotNet;
 using Microsoft.Win32;
 using Syncfusion.Windows.Tools.Controls;
+using IPlaylistEntry = IMatchRule;
 
 namespace App.Player
 {
@@ -21,7 +22,7 @@ namespace App.Player
     {
         private AudioPlayer player;
 
-        private event EventHandler<MediaChangedEventArgs> mediaChanged;
+        public event EventHandler<MediaChangedEventArgs> FileChanged;
 
         /// <summary>
         /// Both values are in milliseconds, not slider steps. PositiveInfinity means the value is
@@ -66,12 +67,12 @@ namespace App.Player
 
         public void AddMediaChangedHandler(EventHandler<MediaChangedEventArgs> handler)
         {
-            mediaChanged += handler;
+            FileChanged += handler;
         }
 
         public void RemoveMediaChangedHandler(EventHandler<MediaChangedEventArgs> handler)
         {
-            mediaChanged -= handler;
+            FileChanged -= handler;
         }
 
         /// <summary>
@@ -113,7 +114,7 @@ namespace App.Player
             {
                 return mediaElement.Position;
             }
-            if (player.IsPlaying)
+            if (!isVideo)
             {
                 return TimeSpan.FromSeconds(player.ChannelPosition);
             }
@@ -306,15 +307,15 @@ namespace App.Player
             selectionStartText.Text = string.Empty;
             selectionEndText.Text = string.Empty;
             UpdateTimelineControls();
-            mediaChanged?.Invoke(this, args);
+            FileChanged?.Invoke(this, args);
         }
 
         private void TogglePlayPause_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !isPlaying
-                && (player.CanPlay
+            e.CanExecute = isPlaying
+                || (player.CanPlay
                 || (isVideo && mediaElement != null && mediaElement.Source != null))
-                && (otherEntries != null ? otherEntries.All(d => !d.IsPlaying()) : true);
+                && (otherEntries != null ? otherEntries.All(d => !d.IsMatch()) : true);
         }
 
         private void TogglePlayPause_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -480,7 +481,7 @@ namespace App.Player
             return repeatToggle.IsEnabled ? repeatToggle.IsChecked.Value : false;
         }
 
-        public bool IsPlaying()
+        public bool IsMatch()
         {
             return isPlaying;
         }
@@ -537,6 +538,7 @@ namespace App.Player
         }
         public void Dispose()
         {
+            timer.Stop();
             DisposePlayer(true);
             GC.SuppressFinalize(this);
         }
