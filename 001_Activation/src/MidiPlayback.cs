@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using EnumsNET;
 using RenneTo.MusicEditor.Core;
 using NAudio.Midi;
+using DetailedException = TrackedException;
 
 public static partial class MidiPlayback
 {
@@ -271,7 +272,7 @@ public static partial class MidiPlayback
         using (MidiOut midiOut = new MidiOut(deviceId))
         {
             // The patch change goes to channel 1, the same channel every note below is sent on.
-            midiOut.Send(MidiMessage.ChangePatch((int)musicPlayer + 1, 1).RawData);
+            midiOut.Send(MidiMessage.ChangePatch((int)musicPlayer, 1).RawData);
 
             for (currentMvali = bhagamFrom; currentMvali <= eventId; currentMvali++)
             {
@@ -626,6 +627,13 @@ public static partial class MidiPlayback
         CarnaticNotes first;
         CarnaticNotes second;
         CarnaticNotes third;
+
+        /// <summary>
+        /// No variant named yet: all three are Undefined.
+        /// </summary>
+        public NoteTriple()
+        {
+        }
 
         public NoteTriple(CarnaticNotes sa, CarnaticNotes ri, CarnaticNotes ga)
         {

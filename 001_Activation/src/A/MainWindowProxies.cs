@@ -11,11 +11,13 @@ namespace A
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
     using System.Windows.Media;
     using Activation.Dialogs;
     using Microsoft.Win32;
     using RenneTo.MusicEditor.Core;
     using RenneTo.MusicEditor.UI.Properties;
+    using Syncfusion.Windows.Tools.Controls;
 
     internal static class GJU { internal static string J(int offset) { return StringPool.Get(offset); } }
 
@@ -112,7 +114,13 @@ namespace A
 
     internal static class CGU { internal static MusicCell J(MusicSection section, int row, int column) { return section[row, column]; } }
 
+    internal static class AGU { internal static MusicSection J() { return CyteTro.Sections.EditSectionWindow.BlankLine; } }
+
     internal static class TZU { internal static void J(MusicSection section, MusicCell cell, int row, int column) { section.AddCell(cell, row, column); } }
+
+    internal static class PZU { internal static void J(MusicCell cell, bool value) { cell.AllowAutoTab = value; } }
+
+    internal static class XZU { internal static void J(MusicCell cell, bool value) { cell.TabToSameCellType = value; } }
 
     internal static class FXU { internal static Color J(MusicCell cell) { return cell.FontColor; } }
 
@@ -221,4 +229,26 @@ namespace A
     internal static class QZU { internal static void J(FrameworkElement element, double value) { element.Height = value; } }
 
     internal static class DZU { internal static double J(double a, double b) { return Math.Max(a, b); } }
+
+    internal static class KRU { internal static int J(FontCatalog fonts) { return fonts.Count; } }
+
+    internal static class PRU { internal static FontFamily J(FontCatalog fonts, string name) { return fonts[name]; } }
+
+    internal static class YFZ { internal static System.Collections.Generic.IEnumerable<string> J(FontCatalog fonts) { return fonts.Keys; } }
+
+    internal static class HYU { internal static DockState J(UIElement element) { return DockingManager.GetState(element); } }
+
+    internal static class XUZ { internal static void J(DockingManager manager, UIElement element, DockState state) { DockingManager.SetState(element, state); } }
+
+    internal static class TUZ { internal static void J(DockingManager manager, UIElement element) { manager.ActivateWindow(element); } }
+
+    internal static class VUZ { internal static void J(DockingManager manager, UIElement element) { manager.CloseWindow(element); } }
+
+    internal static class ZUZ { internal static void J(UIElement element, object header) { DockingManager.SetHeader(element, header); } }
+
+    internal static class UQU { internal static void J(DockingManager manager, TextWriter writer) { manager.SaveDockState(writer); } }
+
+    internal static class TQU { internal static void J(DockingManager manager, TextReader reader) { manager.LoadDockState(reader); } }
+
+    internal static class AUZ { internal static string J(App.Player.MediaChangedEventArgs e) { return e.NewPath; } }
 }

@@ -15,6 +15,7 @@ namespace A
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Documents;
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
@@ -24,6 +25,25 @@ namespace A
     using RenneTo.MusicEditor.UI;
     using Microsoft.Win32;
     using ObreliaSoftware.Utilities;
+    using Activation.Dialogs;
+    using ADF = TextJustificationChangedEventArgs;
+    using DFF = Activation.Dialogs.ActivationDialog;
+    using F = Activation.Dialogs.ColorChangedEventArgs;
+    using HK = App.Player.MediaChangedEventArgs;
+    using HQF = Activation.Dialogs.DocumentPreviewWindow;
+    using JMZ = MusicCellComparer;
+    using KDF = Activation.Dialogs.SplashPanel;
+    using LMZ = TextRoutedEventArgs;
+    using MMZ = RenneTo.MusicEditor.Core.AutoOctaveRoutedEventHandler;
+    using MQF = CyteTro.AboutWindow;
+    using NK = LicenseManager;
+    using OMZ = TextRoutedEventArgs;
+    using SFF = FontCatalog;
+    using SMZ = TransparentOverlay;
+    using VMZ = MusicDocumentPaginator;
+    using WFF = Cymevik.Core.Wpf.CymevikFreeEditions;
+    using WK = ActivationMode;
+    using ZDF = TextExpansionMenu;
 
     internal sealed partial class TJU : Window, IDisposable
     {
@@ -117,9 +137,10 @@ namespace A
             try
             {
                 InitializeComponent();
+                fontColorPicker.AddColorChangedHandler(FontColorPicker_ColorChanged);
 
                 RFF.J(GJU.J(18761) + KRU.J(_segoeUiIndices), false);
-                mgBase.FontFamily = PRU.J(_segoeUiIndices, GJU.J(18792));
+                TextElement.SetFontFamily(mgBase, PRU.J(_segoeUiIndices, GJU.J(18792)));
 
                 Loaded += CymevikMusicEditorMain_Loaded;
                 _showGridLines = TRU.J(UAU.J());
@@ -134,16 +155,16 @@ namespace A
 
                 // The application property must hold a bool before this window is created.
                 // Unboxing a missing entry throws, and the catch below logs and rethrows.
-                _viewerMode = (bool)Application.Current.Properties[GJU.J(8259)];
+                _viewerMode = (bool)Application.Current.Properties[StringTable.Get(-2074872200)];
                 menuItem_ProductName.Header = (_viewerMode ? GJU.J(11852) : GJU.J(11807)) + GJU.J(18823);
 
-                string startupArgument = Application.Current.Properties[GJU.J(8122)] as string;
+                string startupArgument = Application.Current.Properties[StringTable.Get(-2074872176)] as string;
                 if (startupArgument != null && string.Equals(startupArgument, GJU.J(18836), StringComparison.InvariantCultureIgnoreCase))
                 {
                     // The argument must be cleared: the Loaded handler treats any non-empty value
                     // as a file to open, and would otherwise report the GJU.J(18836) keyword as a
                     // missing file.
-                    Application.Current.Properties[GJU.J(8122)] = string.Empty;
+                    Application.Current.Properties[StringTable.Get(-2074872176)] = string.Empty;
                     resetUserSettings();
                 }
 
@@ -222,7 +243,7 @@ namespace A
         {
             string sectionDefinitionsFolder = GZU.J(WZU.J(QFU.J())) ?? string.Empty;
 
-            return new SFF(Path.Combine(sectionDefinitionsFolder, GJU.J(8574)));
+            return new SFF(new[] { Path.Combine(sectionDefinitionsFolder, GJU.J(8574)) });
         }
 
         /// <summary>
@@ -308,7 +329,7 @@ namespace A
 
             foreach (MusicCellTextBox cell in grid.Children.OfType<MusicCellTextBox>())
             {
-                cell.F(isSelected);
+                cell.UpdateBrushes(isSelected);
             }
 
             SMU.F(grid);
@@ -341,12 +362,12 @@ namespace A
                 foreach (MusicCellTextBox cell in grid.Children.OfType<MusicCellTextBox>())
                 {
                     AHU.J(cell, _autoOctave);
-                    cell.AddUndoRecord += musicCell_AddUndoRecord;
+                    cell.AddTextChangedUndoRecord += musicCell_AddUndoRecord;
 
-                    MusicCellType cellType = cell.Type;
+                    MusicCellType cellType = cell.CellType;
                     if (cellType == MusicCellType.NotationLyrics)
                     {
-                        cell.ShortcutTextExpansion += musicCell_ShortcutTextExpansion;
+                        cell.AddShortcutExpansionHandler(musicCell_ShortcutTextExpansion);
                     }
                     else if (cellType == MusicCellType.Note)
                     {
@@ -435,12 +456,12 @@ namespace A
             {
                 foreach (MusicCellTextBox musicCellTextBox in grid.Children.OfType<MusicCellTextBox>())
                 {
-                    if (musicCellTextBox.Type == MusicCellType.Note)
+                    if (musicCellTextBox.CellType == MusicCellType.Note)
                     {
                         _editableCells.Add(musicCellTextBox);
                         _editableCellIndices.Add(musicCellTextBox, editableCellIndex++);
                     }
-                    else if (musicCellTextBox.Type == MusicCellType.NotationLyrics)
+                    else if (musicCellTextBox.CellType == MusicCellType.NotationLyrics)
                     {
                         _simpleCells.Add(musicCellTextBox);
                         _simpleCellIndices.Add(musicCellTextBox, simpleCellIndex++);
@@ -493,7 +514,7 @@ namespace A
             }
 
             MusicDocument music = new MusicDocument(description, _grids.Select(element => element.Section).ToList(), _selectedFont);
-            GHU.J(music, mgBase.FontSize);
+            GHU.J(music, TextElement.GetFontSize(mgBase));
             HHU.J(music, _isLandscape);
             RHU.J(music, _docMargin);
 
@@ -538,13 +559,13 @@ namespace A
             {
                 // Without the GJU.J(8240) property the application shuts down with exit code
                 // WJU.J(2072).
-                if (!(bool)Application.Current.Properties[GJU.J(8240)])
+                if (!(bool)Application.Current.Properties[StringTable.Get(-2074872248)])
                 {
                     MessageBox.Show(GJU.J(8767), GJU.J(9083), MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown(WJU.J(2072));
                 }
 
-                FontFamily fontFamily = mgBase.FontFamily;
+                FontFamily fontFamily = TextElement.GetFontFamily(mgBase);
                 _selectedFont = fontFamily.Source;
 
                 if (_viewerMode)
@@ -577,7 +598,7 @@ namespace A
 
                 // This runs after the constructor, so a reset argument has already been blanked
                 // here and is not opened.
-                string startupFile = Application.Current.Properties[GJU.J(8122)] as string;
+                string startupFile = Application.Current.Properties[StringTable.Get(-2074872176)] as string;
                 if (!string.IsNullOrEmpty(startupFile))
                 {
                     if (!File.Exists(startupFile))
@@ -654,6 +675,42 @@ namespace A
             e.Handled = true;
         }
 
+        private void IsEditorSectionSelected(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !_viewerMode && CurrentFocusedGrid != null;
+            e.Handled = true;
+        }
+
+        private void IsNoteCellSelected(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !_viewerMode && canShiftNoteCell();
+            e.Handled = true;
+        }
+
+        private void IsEditorEditableCellOrRangeSelection(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !_viewerMode && IsEditableCellOrSelection;
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Paste needs cells that CopyToClipboard put on the clipboard and a range or a focused
+        /// cell to take them, as PasteFromClipboard does.
+        /// </summary>
+        private void IsValidClipboard(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !_viewerMode && (IsRangeSelected || _lastFocusedCell != null) && Clipboard.ContainsData(GJU.J(2181));
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Refreshes which commands can run, after focus or the sections change.
+        /// </summary>
+        private void L()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
         private void HasUndoInformation(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = _undoRecords.Count > 0;
@@ -681,7 +738,7 @@ namespace A
 
             MusicCellTextBox cell = _lastFocusedCell;
 
-            switch (cell.Type)
+            switch (cell.CellType)
             {
                 case MusicCellType.Comment:
                     return false;
@@ -721,9 +778,9 @@ namespace A
             {
                 if (!IsRangeSelected)
                 {
-                    if (_lastFocusedCell != null && _lastFocusedCell.Type != MusicCellType.Comment)
+                    if (_lastFocusedCell != null && _lastFocusedCell.CellType != MusicCellType.Comment)
                     {
-                        return _lastFocusedCell.Type != MusicCellType.Text;
+                        return _lastFocusedCell.CellType != MusicCellType.Text;
                     }
 
                     return false;
@@ -780,7 +837,7 @@ namespace A
                 return;
             }
 
-            lblCellType.Content = cell.Type.ToString();
+            lblCellType.Content = cell.CellType.ToString();
 
             MusicCell musicCell = cell.Cell;
             if (musicCell == null)
@@ -792,8 +849,8 @@ namespace A
             underlineButton.IsChecked = musicCell.Underline;
             doubleUnderlineButton.IsChecked = musicCell.DoubleUnderline;
 
-            fontColorPicker.F(MFF.J(FXU.J(musicCell)));
-            justificationPicker.F(musicCell.Alignment);
+            fontColorPicker.CurrentColor = (SolidColorBrush)MFF.J(FXU.J(musicCell));
+            justificationPicker.ApplyJustification(musicCell.Alignment);
 
             L();
         }
@@ -838,7 +895,7 @@ namespace A
                 {
                     MusicCellTextBox musicCellTextBox = createBlankGrid(NGU.J(lastGridElement.Section), true)
                         .Children.OfType<MusicCellTextBox>()
-                        .FirstOrDefault(cell => cell.Type == cellType);
+                        .FirstOrDefault(cell => cell.CellType == cellType);
 
                     buildEditableCellCollections();
 
@@ -872,7 +929,7 @@ namespace A
             // first cell of the same type. A cell missing from cellIndices moves nowhere.
             RK.J<MusicCellTextBox>(cell, GJU.J(9660));
 
-            MusicCellType musicCellType = cell.Type;
+            MusicCellType musicCellType = cell.CellType;
             MusicCellTextBox nextCell = null;
 
             int cellIndex;
@@ -905,7 +962,7 @@ namespace A
 
                 MusicCellTextBox cell = sender as MusicCellTextBox;
                 // Auto-tab applies only to Note cells, and only while AutoTab is on.
-                if (cell != null && AutoTab && cell.Type == MusicCellType.Note)
+                if (cell != null && AutoTab && cell.CellType == MusicCellType.Note)
                 {
                     moveToNextCell(this, cell, _editableCellIndices, _editableCells);
                 }
@@ -961,7 +1018,7 @@ namespace A
 
                 // With no marker anywhere octaveMarkerString stays null. String concatenation
                 // treats null as empty, so the result is JWU.J(e) alone.
-                cell.F(JWU.J(e) + octaveMarkerString, false);
+                cell.ReplaceSelection(JWU.J(e) + octaveMarkerString, false);
             }
             catch (Exception ex)
             {
@@ -1007,7 +1064,7 @@ namespace A
                             if (!string.IsNullOrEmpty(UAZ.J(expansionMenu)))
                             {
                                 sourceTextBox.Select(WJU.J(4492), WJU.J(4496));
-                                sourceTextBox.F(UAZ.J(expansionMenu), false);
+                                sourceTextBox.ReplaceSelection(UAZ.J(expansionMenu), false);
                             }
                         }));
                         expansionMenu.IsOpen = true;
@@ -1020,12 +1077,12 @@ namespace A
             }
         }
 
-        private void musicCell_AddUndoRecord(object sender, RDF.SDF e)
+        private void musicCell_AddUndoRecord(object sender, StringPairEventArgs e)
         {
             try
             {
                 e.Handled = false;
-                addUndoRecord(_undoRecords, e.OldText, sender as MusicCellTextBox);
+                addUndoRecord(_undoRecords, e.PrimaryText(), sender as MusicCellTextBox);
             }
             catch (Exception ex)
             {
@@ -1105,7 +1162,7 @@ namespace A
 
                 MusicDocument musicDocument = XMZ.J<MusicDocument>(filePath);
 
-                mgBase.FontSize = VIU.J(musicDocument);
+                TextElement.SetFontSize(mgBase, VIU.J(musicDocument));
                 _isLandscape = ZIU.J(musicDocument);
                 menuItem_PrintLandscape.IsChecked = _isLandscape;
                 menuItem_PrintPortrait.IsChecked = !_isLandscape;
@@ -1160,9 +1217,30 @@ namespace A
             }
         }
 
+        /// <summary>
+        /// Pushes the document as it stands, with the given cell's caret, onto records. A new edit
+        /// recorded for undo ends what could be redone.
+        /// </summary>
         private void addUndoRecord(FixedSizeStack<RDF> records, string oldText = null, MusicCellTextBox cell = null)
         {
+            records.Push(getUndoRecord(cell));
+            if (records == _undoRecords)
+            {
+                _redoRecords.Clear();
+            }
+
             updateTitleBar();
+        }
+
+        private RDF getUndoRecord(MusicCellTextBox cell)
+        {
+            int cellIndex;
+            if (cell == null || !_cellGridIndices.TryGetValue(cell, out cellIndex))
+            {
+                cellIndex = -1;
+            }
+
+            return new RDF(_grids.Select(element => element.Section).ToArray(), cell, cellIndex);
         }
 
         /// <summary>
@@ -1309,10 +1387,10 @@ namespace A
         {
             try
             {
-                VMZ printParameters = new VMZ(getMusicDocument(), mgBase.FontFamily, getPrintableSize(), _docMargin);
+                VMZ printParameters = new VMZ(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
                 string title = string.IsNullOrEmpty(_longTitle) ? string.Empty : _longTitle;
-                HQF previewWindow = new HQF(title, ActualWidth, ActualHeight, this);
-                previewWindow.F(printParameters);
+                HQF previewWindow = new HQF(title, ActualHeight, ActualWidth, this);
+                previewWindow.ShowPaginator(printParameters);
             }
             catch (Exception e)
             {
@@ -1590,7 +1668,7 @@ namespace A
                 {
                     // Old highlights are cleared before the range is rebuilt; otherwise shrinking
                     // the range would leave cells outside it highlighted.
-                    selectedCell.Z();
+                    selectedCell.DeactivateHighlight();
                 }
             }
             else
@@ -1602,9 +1680,9 @@ namespace A
             int count = Math.Abs(targetIndex - anchorIndex) + 1;
             _selectedCells = new List<MusicCellTextBox>(count);
 
-            foreach (MusicCellTextBox selectableCell in _textCells.Skip(firstIndex).Take(count).Where(item => item.Type == MusicCellType.Note || item.Type == MusicCellType.NotationLyrics))
+            foreach (MusicCellTextBox selectableCell in _textCells.Skip(firstIndex).Take(count).Where(item => item.CellType == MusicCellType.Note || item.CellType == MusicCellType.NotationLyrics))
             {
-                selectableCell.U();
+                selectableCell.ActivateHighlight();
                 _selectedCells.Add(selectableCell);
             }
 
@@ -1769,7 +1847,7 @@ namespace A
                 {
                     using (NK license = new NK((WK)WJU.J(2900), DLZ.U, null))
                     {
-                        if (license.F() && license.J(RFF.J()) && license.J == LogicNP.CryptoLicensing.LicenseStatus.Valid)
+                        if (license.LoadLicense() && license.CheckClockSkew(RFF.J()) && license.GetStatus() == LogicNP.CryptoLicensing.LicenseStatus.Valid)
                         {
                             return;
                         }
@@ -1802,21 +1880,21 @@ namespace A
             {
                 using (NK license = new NK((WK)WJU.J(2928), DLZ.U, null))
                 {
-                    bool isLoaded = license.F();
+                    bool isLoaded = license.LoadLicense();
                     bool isValid = false;
 
                     // HasAll needs every bit of the WJU.J(2936) mask to be present in the status.
                     // Only then is license.J(RFF.J()) consulted, and a failed load skips both
                     // tests.
-                    if (isLoaded && UnconstrainedMelody.Flags.HasAll(license.J, (LogicNP.CryptoLicensing.LicenseStatus)WJU.J(2936)))
+                    if (isLoaded && EnumsNET.FlagEnums.HasAllFlags(license.GetStatus(), (LogicNP.CryptoLicensing.LicenseStatus)WJU.J(2936)))
                     {
-                        isValid = license.J(RFF.J());
+                        isValid = license.CheckClockSkew(RFF.J());
                     }
 
                     if (!isValid)
                     {
                         RFF.F(new Exception(GJU.J(12906)));
-                        RFF.J(GJU.J(12979), isLoaded ? license.J.ToString() : GJU.J(13038), false);
+                        RFF.J(GJU.J(12979), isLoaded ? license.GetStatus().ToString() : GJU.J(13038), false);
                         RFF.J(GJU.J(13067) + isValid, false);
                         // Dispatcher.Invoke blocks this background thread until the UI handler
                         // returns, so no further check starts while the licence prompt is open.
@@ -1845,7 +1923,7 @@ namespace A
             List<MusicCellTextBox> musicCellGroup = null;
             int index = 0;
 
-            switch (_lastFocusedCell.Type)
+            switch (_lastFocusedCell.CellType)
             {
                 case MusicCellType.NotationLyrics:
                     musicCellGroup = _simpleCells;
@@ -1891,12 +1969,12 @@ namespace A
 
                 for (int cellIndex = index; cellIndex < cells.Count - 1; cellIndex++)
                 {
-                    cells[cellIndex].U(cells[cellIndex + 1].Text);
+                    cells[cellIndex].SetTextSilently(cells[cellIndex + 1].Text);
                 }
 
                 if (index < cells.Count)
                 {
-                    cells[cells.Count - 1].U(string.Empty);
+                    cells[cells.Count - 1].SetTextSilently(string.Empty);
                 }
             }
         }
@@ -1929,7 +2007,7 @@ namespace A
                     // empty.
                     string temporaryText = text;
                     text = cell.Text;
-                    cell.U(temporaryText);
+                    cell.SetTextSilently(temporaryText);
                 }
             }
         }
@@ -2053,8 +2131,8 @@ namespace A
         {
             try
             {
-                bool isControlDown = UnconstrainedMelody.Flags.HasAll(Keyboard.Modifiers, ModifierKeys.Control);
-                bool isShiftDown = UnconstrainedMelody.Flags.HasAll(Keyboard.Modifiers, ModifierKeys.Shift);
+                bool isControlDown = EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Control);
+                bool isShiftDown = EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Shift);
 
                 // The Ctrl+Shift test must come before the Ctrl-only one, which would also accept
                 // Ctrl+Shift with these keys.
@@ -2178,13 +2256,13 @@ namespace A
                 if (IsRangeSelected)
                 {
                     bool octaveUp = e.Key == Key.Up;
-                    bool isControlDown = UnconstrainedMelody.Flags.HasAll(Keyboard.Modifiers, ModifierKeys.Control);
+                    bool isControlDown = EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Control);
 
                     if (isControlDown && (octaveUp || e.Key == Key.Down))
                     {
-                        foreach (MusicCellTextBox cell in _selectedCells.Where(item => item.Type == MusicCellType.Note))
+                        foreach (MusicCellTextBox cell in _selectedCells.Where(item => item.CellType == MusicCellType.Note))
                         {
-                            cell.aro(octaveUp);
+                            cell.ApplyCaseShift(octaveUp);
                         }
                     }
                     else if (!_viewerMode && isControlDown && (e.Key == Key.C || e.Key == Key.V))
@@ -2208,7 +2286,7 @@ namespace A
                 // same kind, with that cell's caret at its end.
                 if (_lastFocusedCell != null && string.IsNullOrEmpty(_lastFocusedCell.Text))
                 {
-                    MusicCellType musicCellType = _lastFocusedCell.Type;
+                    MusicCellType musicCellType = _lastFocusedCell.CellType;
                     Key key = e.Key;
 
                     if (musicCellType == MusicCellType.NotationLyrics)
@@ -2237,7 +2315,7 @@ namespace A
                         }
                         else if ((int)key == WJU.J(3240) || (int)key == WJU.J(3244))
                         {
-                            forwardWithControl = UnconstrainedMelody.Flags.HasAll(Keyboard.Modifiers, ModifierKeys.Control);
+                            forwardWithControl = EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Control);
                         }
 
                         e.Handled = forwardWithControl || forwardKey;
@@ -2254,12 +2332,12 @@ namespace A
                                 previousCell.Select(previousCell.Text.Length, 0);
                                 if (forwardWithControl)
                                 {
-                                    previousCell.U(e);
+                                    previousCell.HandleCaseShiftKey(e);
                                 }
 
                                 if (forwardKey)
                                 {
-                                    previousCell.F(e);
+                                    previousCell.ApplyShiftedKey(e);
                                 }
                             }
                         }
@@ -2284,7 +2362,7 @@ namespace A
 
             // Ctrl+click extends a range from the focused cell; a plain click on a cell drops any
             // range.
-            if (UnconstrainedMelody.Flags.HasAll(Keyboard.Modifiers, ModifierKeys.Control))
+            if (EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Control))
             {
                 if (_lastFocusedCell == null)
                 {
@@ -2312,7 +2390,7 @@ namespace A
             {
                 if (_lastFocusedCell != null)
                 {
-                    _lastFocusedCell.F(e);
+                    _lastFocusedCell.ToggleSelectionCase(e);
                     if (e.Handled)
                     {
                         return;
@@ -2328,7 +2406,7 @@ namespace A
                 {
                     MusicCellTextBox previousCell = _simpleCells[cellIndex];
                     previousCell.Select(previousCell.Text.Length, 0);
-                    previousCell.F(e);
+                    previousCell.ToggleSelectionCase(e);
                 }
             }
         }
@@ -2572,12 +2650,12 @@ namespace A
         {
             try
             {
-                double fontSize = mgBase.FontSize;
+                double fontSize = TextElement.GetFontSize(mgBase);
                 // The size drops by 2 only while it is above 8. Example: 10 → 8, then it stops; 9
                 // → 7, then it stops.
                 if (fontSize > 8.0)
                 {
-                    mgBase.FontSize = fontSize - 2.0;
+                    TextElement.SetFontSize(mgBase, fontSize - 2.0);
                 }
             }
             catch (Exception ex)
@@ -2642,8 +2720,8 @@ namespace A
         {
             try
             {
-                double fontSize = mgBase.FontSize;
-                mgBase.FontSize = fontSize + 2.0;
+                double fontSize = TextElement.GetFontSize(mgBase);
+                TextElement.SetFontSize(mgBase, fontSize + 2.0);
             }
             catch (Exception ex)
             {
@@ -2808,6 +2886,19 @@ namespace A
             }
         }
 
+        /// <summary>
+        /// Prints the document, laid out as in the preview, on the printer the user picks.
+        /// </summary>
+        private void V()
+        {
+            PrintDialog printDialog = new PrintDialog();
+            if (printDialog.ShowDialog() == true)
+            {
+                VMZ printParameters = new VMZ(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
+                printDialog.PrintDocument(printParameters, _longTitle ?? string.Empty);
+            }
+        }
+
         private void PrintFileCommand(object sender, ExecutedRoutedEventArgs e)
         {
             try
@@ -2859,6 +2950,33 @@ namespace A
             catch (Exception ex)
             {
                 RFF.J(new CymevikException(GJU.J(15661), ex), false, this);
+            }
+
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// The section picker's choice goes in after the focused section and into the recent
+        /// sections.
+        /// </summary>
+        private void InsertNewSectionCommand(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                CyteTro.Sections.EditSectionWindow sectionWindow = new CyteTro.Sections.EditSectionWindow(this);
+                sectionWindow.Owner = this;
+                if (sectionWindow.ShowDialog() == true)
+                {
+                    KDF grid = createBlankGrid(sectionWindow.MusicSection, true);
+                    setLastFocusedCell(grid);
+
+                    buildEditableCellCollections();
+                    addRecentSection(sectionWindow.MusicSection);
+                }
+            }
+            catch (Exception ex)
+            {
+                RFF.J(new CymevikException("The section could not be inserted.", ex), false, this);
             }
 
             e.Handled = true;
@@ -2925,7 +3043,7 @@ namespace A
             if (texts.Length == 1)
             {
                 cell.Select(WJU.J(3784), WJU.J(3788));
-                cell.F(texts[0], false);
+                cell.ReplaceSelection(texts[0], false);
             }
             else
             {
@@ -2959,7 +3077,7 @@ namespace A
                 {
                     MusicCellTextBox targetCell = _simpleCells[index + simpleCellIndex];
                     targetCell.Select(0, targetCell.Text.Length);
-                    targetCell.F(texts[index], false);
+                    targetCell.ReplaceSelection(texts[index], false);
                 }
             }
 
@@ -3036,7 +3154,7 @@ namespace A
                         MusicCellTextBox targetCell = targetCells[index];
                         // Text and every format property are copied, so the targets take on the
                         // look of the source cells as well as their text.
-                        targetCell.U(musicCell.Text);
+                        targetCell.SetTextSilently(musicCell.Text);
                         AXU.F(targetCell, musicCell.Alignment);
                         JXU.F(targetCell, MFF.J(FXU.J(musicCell)));
                         targetCell.FontWeight = musicCell.Bold ? FontWeights.Bold : FontWeights.Normal;
@@ -3124,6 +3242,28 @@ namespace A
             clearSelectedCells();
         }
 
+        /// <summary>
+        /// Saves the log folder as a zip file where the user chooses.
+        /// </summary>
+        private void ZipApplicationLogsCommand(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.Filter = "Zip files (*.zip)|*.zip";
+                if (saveFileDialog.ShowDialog(this) == true)
+                {
+                    AppLogger.OpenLogFolder(saveFileDialog.FileName);
+                }
+            }
+            catch (Exception ex)
+            {
+                RFF.J(new CymevikException("The logs could not be saved.", ex), false, this);
+            }
+
+            e.Handled = true;
+        }
+
         private void SendApplicationLogsCommand(object sender, ExecutedRoutedEventArgs e)
         {
             // The licence object is disposed in finally even when RFF.J throws.
@@ -3158,27 +3298,27 @@ namespace A
         {
             if (IsRangeSelected)
             {
-                foreach (MusicCellTextBox cell in _selectedCells.Where(item => item.Type == MusicCellType.Note))
+                foreach (MusicCellTextBox cell in _selectedCells.Where(item => item.CellType == MusicCellType.Note))
                 {
-                    cell.aro(up);
+                    cell.ApplyCaseShift(up);
                 }
             }
             else
             {
-                if (_lastFocusedCell == null || _lastFocusedCell.Type != MusicCellType.Note)
+                if (_lastFocusedCell == null || _lastFocusedCell.CellType != MusicCellType.Note)
                 {
                     return;
                 }
 
                 int cellIndex;
-                if (!_lastFocusedCell.aro(up) && _editableCellIndices.TryGetValue(_lastFocusedCell, out cellIndex))
+                if (!_lastFocusedCell.ApplyCaseShift(up) && _editableCellIndices.TryGetValue(_lastFocusedCell, out cellIndex))
                 {
                     cellIndex -= 1;
                     if (cellIndex >= 0)
                     {
                         MusicCellTextBox previousCell = _editableCells[cellIndex];
                         previousCell.Select(previousCell.Text.Length, 0);
-                        previousCell.aro(up);
+                        previousCell.ApplyCaseShift(up);
                     }
                 }
             }
@@ -3420,7 +3560,7 @@ namespace A
 
                 selectedMenuItem.IsChecked = true;
 
-                mgBase.FontFamily = PRU.J(_segoeUiIndices, fontName);
+                TextElement.SetFontFamily(mgBase, PRU.J(_segoeUiIndices, fontName));
             }
             catch (Exception ex)
             {
@@ -3505,6 +3645,21 @@ namespace A
             catch (Exception ex)
             {
                 RFF.J(new CymevikException(GJU.J(17407), ex), false, this);
+            }
+        }
+
+        /// <summary>
+        /// Enter moves focus down a row, as Down does; with Ctrl held it moves up a row.
+        /// </summary>
+        private void F(bool up)
+        {
+            if (up)
+            {
+                moveFocusUp();
+            }
+            else
+            {
+                moveFocusDown();
             }
         }
 
@@ -3624,7 +3779,7 @@ namespace A
         {
             foreach (MusicCellTextBox item in _selectedCells)
             {
-                item.Z();
+                item.DeactivateHighlight();
             }
 
             _selectedCells = null;
@@ -3655,7 +3810,7 @@ namespace A
 
             foreach (MusicCellTextBox item in _selectedCells)
             {
-                item.V();
+                item.ResetFormatting();
             }
         }
 
@@ -3752,7 +3907,7 @@ namespace A
                 {
                     // A single lyric or comment cell ignores justification, but in a range every
                     // selected cell takes it, lyric cells included.
-                    if (_lastFocusedCell.Type == MusicCellType.NotationLyrics || _lastFocusedCell.Type == MusicCellType.Comment)
+                    if (_lastFocusedCell.CellType == MusicCellType.NotationLyrics || _lastFocusedCell.CellType == MusicCellType.Comment)
                     {
                         return;
                     }
@@ -3877,11 +4032,17 @@ namespace A
 
         private void HandleUndoCommand(object sender, ExecutedRoutedEventArgs e)
         {
+            RDF record = _undoRecords.Pop();
+            _redoRecords.Push(getUndoRecord(_lastFocusedCell));
+            restoreUndoRecord(record);
             e.Handled = true;
         }
 
         private void HandleRedoCommand(object sender, ExecutedRoutedEventArgs e)
         {
+            RDF record = _redoRecords.Pop();
+            _undoRecords.Push(getUndoRecord(_lastFocusedCell));
+            restoreUndoRecord(record);
             e.Handled = true;
         }
 

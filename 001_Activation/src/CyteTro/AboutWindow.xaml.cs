@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using System.Reflection;
+using A;
 #region FxCop suppression
 #pragma warning disable CA1053 // Static holder types should not have default constructors
 #pragma warning disable CA1031 // Do not catch general exception types
@@ -206,7 +207,7 @@ namespace CyteTro
                     s = this.GetXmlNodeValue(XPathVersion);
                 }
 
-                return s + HC.J(235) + Cymevik.VersionInfo.CommitDate.ToString(HC.J(240)) + HC.J(243);
+                return s + HC.J(235) + EpochClock.Epoch.ToString(HC.J(240)) + HC.J(243);
             }
         }
 

@@ -29,17 +29,17 @@ public sealed partial class AboutWindow : Window
     protected AboutWindow(string licensePath, Assembly assembly)
     {
         this.assembly = assembly;
-        using (EditionModel edition = new EditionModel(LicenseMode.ZIP_FILE, licensePath, null))
+        using (LicenseManager edition = new LicenseManager(ActivationMode.InMemoryProtection, licensePath, null))
         {
-            if (!edition.anq() || edition.anj() != LicenseStatus.Licensed)
+            if (!edition.LoadLicense() || edition.GetStatus() != LicenseStatus.Licensed)
             {
                 throw new TrackedException("The license file is invalid.", "Invalid license");
             }
             // DateTime.MaxValue marks a license that never expires, and both expiry properties
             // show "Never" for it.
-            expiryDate = edition.ann();
-            editionName = edition.ano().anw();
-            licenseeText = edition.d() + " is licensed to " + edition.e() + ".";
+            expiryDate = edition.GetExpiryDate();
+            editionName = edition.GetActiveFeature().GetName();
+            licenseeText = edition.GetLicenseFieldOne() + " is licensed to " + edition.GetLicenseFieldTwo() + ".";
             InitializeComponent();
         }
     }
@@ -108,20 +108,20 @@ public sealed partial class AboutWindow : Window
     /// "{Version}" in the product name is replaced by the edition name: "Editor {Version}" with
     /// edition "Pro" gives "Editor Pro".
     /// </summary>
-    public string Product => GetAttributeValue<AssemblyProductAttribute>("AssemblyProduct", "Name").Replace("{Version}", editionName);
+    public string Product => GetAttributeValue<AssemblyProductAttribute>("Product", "Name").Replace("{Version}", editionName);
 
     public string Copyright
     {
         get
         {
-            string text = GetAttributeValue<AssemblyCompanyAttribute>("AssemblyCompany", "Name");
-            return GetAttributeValue<AssemblyCopyrightAttribute>("CopyrightEnglishText", "AssemblyCopyright") + " by " + text;
+            string text = GetAttributeValue<AssemblyCompanyAttribute>("Company", "Name");
+            return GetAttributeValue<AssemblyCopyrightAttribute>("Copyright", "AssemblyCopyright") + " by " + text;
         }
     }
 
     public string GetCompany()
     {
-        return GetAttributeValue<AssemblyCompanyAttribute>("AssemblyCompany", "Name");
+        return GetAttributeValue<AssemblyCompanyAttribute>("Company", "Name");
     }
 
     public string LinkText => SelectXmlText("ContactLink");

@@ -214,9 +214,10 @@ namespace Activation.Dialogs
                     // This blocks the UI thread until the watcher signals.
                     instanceSignal.WaitOne();
                 }
-                // StartupUri is set only on the success path, so every earlier return or exception
-                // opens no window.
-                StartupUri = new Uri(StringTable.Get(-2074872201), UriKind.Relative);
+                // The main window opens only on the success path, so every earlier return or
+                // exception opens no window.
+                MainWindow = new A.TJU();
+                MainWindow.Show();
             }
             catch (Exception ex)
             {

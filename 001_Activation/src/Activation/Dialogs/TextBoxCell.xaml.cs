@@ -1051,7 +1051,7 @@ namespace Activation.Dialogs
             return true;
         }
 
-        private void SetTextSilently(string text)
+        internal void SetTextSilently(string text)
         {
             // Keeps OnTextChanged from reprocessing the text being written. OnPropertyChanged
             // still raises an undo record for it.

@@ -8,5 +8,7 @@ namespace Cymevik.Core
     {
         internal const string DefaultProductTitle = "CyteTro";
         internal const string DefaultProduct = "CyteTro {Version}";
+        internal const string SKUVersion = "1";
+        internal const string CryptoLicenseProductCode = "HMD-CYTETRO-365";
     }
 }

@@ -14,13 +14,14 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
+using A;
 using RenneTo.MusicEditor.Core;
 
 namespace CyteTro.Sections
 {
   #pragma warning disable 1591
 
-  internal sealed partial class EditSectionWindow : Window, IComponentConnector, IStyleConnector
+  internal sealed partial class EditSectionWindow : Window
   {
     private static readonly Dictionary<string, MusicSection> _generalSections;
     private static readonly Dictionary<string, MusicSection> _basicSections;
@@ -31,22 +32,7 @@ namespace CyteTro.Sections
     private TJU _viewModel;
     private EditSectionWindow.SectionTab _selectedTab;
     private MusicSection _musicSection;
-    private bool _contentLoaded;
 
-    internal TabControl GeneralBasicChapuAllTabControl;
-    internal ListView GeneralTabSectionsListView;
-    internal ComboBox FirstComboBox;
-    internal ComboBox SecondComboBox;
-    internal ComboBox ThirdComboBox;
-    internal CheckBox MantraCheckBox;
-    internal CheckBox MizhavuCheckBox;
-    internal ListView ChapuTabChapuListView;
-    internal TabItem AllTabTabItem;
-    internal TextBox AllNamesSearchTextBox;
-    internal ListView AllNamesListView;
-    internal ListView RecentNamesListView;
-    internal StackPanel Preview;
-    internal Button OkButton;
 
     public static MusicSection BlankLine
     {
@@ -80,7 +66,7 @@ namespace CyteTro.Sections
         procedure = string.Empty;
       string str1 = procedure + "\\Sections";
       bool flag = Directory.Exists(str1);
-      FileUtility.WriteToFile(string.Format(GJU.J(1456), (object) flag, (object) str1), false);
+      AppLogger.DebugMasked(string.Format(GJU.J(1456), (object) flag, (object) str1), false);
       if (flag)
       {
         EditSectionWindow.LoadSections(str1 + "\\General", EditSectionWindow._generalSections);
@@ -100,7 +86,7 @@ namespace CyteTro.Sections
         if (0 == EditSectionWindow.BadFiles.Length)
           EditSectionWindow.BadFiles = null;
         else
-          FileUtility.WriteToFile(GJU.J(1577) + EditSectionWindow.BadFiles.ToString(), false);
+          AppLogger.DebugMasked(GJU.J(1577) + EditSectionWindow.BadFiles.ToString(), false);
       }
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
@@ -134,7 +120,7 @@ namespace CyteTro.Sections
         catch (Exception ex)
         {
           EditSectionWindow.BadFiles.AppendLine(file);
-          FileUtility.WriteToFile(file, ex);
+          AppLogger.DebugException(file, ex);
         }
       }
     }
@@ -162,7 +148,7 @@ namespace CyteTro.Sections
         catch (Exception ex)
         {
           EditSectionWindow.BadFiles.AppendLine(file);
-          FileUtility.WriteToFile(file, ex);
+          AppLogger.DebugException(file, ex);
         }
       }
     }
@@ -192,7 +178,7 @@ namespace CyteTro.Sections
       IEnumerable<string> keys = (IEnumerable<string>) EditSectionWindow._allSections.Keys;
       IOrderedEnumerable<string> orderedEnumerable = keys.OrderBy(name => name);
       EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
-      EditSectionWindow.FillList(this.RecentNamesListView, this._viewModel.co.Select(section => section.Name), true);
+      EditSectionWindow.FillList(this.RecentNamesListView, this._viewModel.openFiles.Select(section => section.Name), true);
       this.GeneralBasicChapuAllTabControl.SelectedIndex = 0;
     }
 
@@ -250,7 +236,7 @@ namespace CyteTro.Sections
           if (this.RecentNamesListView.SelectedIndex < 0)
             return (MusicSection) null;
           string selectedName = this.RecentNamesListView.SelectedItem.ToString();
-          musicSection = this._viewModel.co.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
+          musicSection = this._viewModel.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
           break;
         case EditSectionWindow.SectionTab.All:
           if (this.AllNamesListView.SelectedIndex < 0)
@@ -352,123 +338,21 @@ namespace CyteTro.Sections
       EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
     }
 
+    /// <summary>
+    /// The basic tab's choice: its preview, and OK only when the chosen combination exists.
+    /// </summary>
+    private void arm()
+    {
+      MusicSection section = this.GetSelectedBasicSection();
+      this.OkButton.IsEnabled = section != null;
+      this.ShowPreview(section);
+    }
+
     private void HandleAllTabIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
       if (!this.AllTabTabItem.IsVisible)
         return;
       this.Dispatcher.BeginInvoke((Delegate) new Action(this.FocusSearchBox), DispatcherPriority.SystemIdle, new object[0]);
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent()
-    {
-      if (this._contentLoaded)
-        return;
-      this._contentLoaded = true;
-      Application.LoadComponent((object) this, new Uri("/CyteTro;component/sections/editsectionwindow.xaml", UriKind.Relative));
-    }
-
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-      switch (connectionId)
-      {
-        case 1:
-          ((Window) target).Loaded += new RoutedEventHandler(this.Window_Loaded);
-          break;
-        case 2:
-          this.GeneralBasicChapuAllTabControl = (TabControl) target;
-          break;
-        case 3:
-          ((UIElement) target).AddHandler(Selector.SelectedEvent, (Delegate) new RoutedEventHandler(this.HandleGeneralTabSelected));
-          break;
-        case 4:
-          this.GeneralTabSectionsListView = (ListView) target;
-          ((Control) target).MouseDoubleClick += new MouseButtonEventHandler(this.HandleListMouseDoubleClick);
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleListSelectionChanged);
-          break;
-        case 6:
-          ((UIElement) target).AddHandler(Selector.SelectedEvent, (Delegate) new RoutedEventHandler(this.HandleBasicThalamsTabSelected));
-          break;
-        case 7:
-          this.FirstComboBox = (ComboBox) target;
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleBasicComboBoxChanged);
-          break;
-        case 8:
-          this.SecondComboBox = (ComboBox) target;
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleBasicComboBoxChanged);
-          break;
-        case 9:
-          this.ThirdComboBox = (ComboBox) target;
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleBasicComboBoxChanged);
-          break;
-        case 10:
-          this.MantraCheckBox = (CheckBox) target;
-          ((ToggleButton) target).Checked += new RoutedEventHandler(this.HandleBasicCheckboxChecked);
-          ((ToggleButton) target).Unchecked += new RoutedEventHandler(this.HandleBasicCheckboxChecked);
-          break;
-        case 11:
-          this.MizhavuCheckBox = (CheckBox) target;
-          ((ToggleButton) target).Checked += new RoutedEventHandler(this.HandleBasicCheckboxChecked);
-          ((ToggleButton) target).Unchecked += new RoutedEventHandler(this.HandleBasicCheckboxChecked);
-          break;
-        case 12:
-          ((UIElement) target).AddHandler(Selector.SelectedEvent, (Delegate) new RoutedEventHandler(this.HandleChapuTabSelected));
-          break;
-        case 13:
-          this.ChapuTabChapuListView = (ListView) target;
-          ((Control) target).MouseDoubleClick += new MouseButtonEventHandler(this.HandleListMouseDoubleClick);
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleListSelectionChanged);
-          break;
-        case 15:
-          this.AllTabTabItem = (TabItem) target;
-          ((UIElement) target).AddHandler(Selector.SelectedEvent, (Delegate) new RoutedEventHandler(this.HandleAllTabSelected));
-          ((UIElement) target).IsVisibleChanged += new DependencyPropertyChangedEventHandler(this.HandleAllTabIsVisibleChanged);
-          break;
-        case 16:
-          this.AllNamesSearchTextBox = (TextBox) target;
-          ((TextBoxBase) target).TextChanged += new TextChangedEventHandler(this.HandleAllSearchBoxTextChanged);
-          break;
-        case 17:
-          this.AllNamesListView = (ListView) target;
-          ((Control) target).MouseDoubleClick += new MouseButtonEventHandler(this.HandleListMouseDoubleClick);
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleListSelectionChanged);
-          break;
-        case 19:
-          ((UIElement) target).AddHandler(Selector.SelectedEvent, (Delegate) new RoutedEventHandler(this.HandleRecentTabSelected));
-          break;
-        case 20:
-          this.RecentNamesListView = (ListView) target;
-          ((Control) target).MouseDoubleClick += new MouseButtonEventHandler(this.HandleListMouseDoubleClick);
-          ((Selector) target).SelectionChanged += new SelectionChangedEventHandler(this.HandleListSelectionChanged);
-          break;
-        case 22:
-          this.Preview = (StackPanel) target;
-          break;
-        case 23:
-          this.OkButton = (Button) target;
-          ((ButtonBase) target).Click += new RoutedEventHandler(this.HandleOkClick);
-          break;
-        default:
-          this._contentLoaded = true;
-          break;
-      }
-    }
-
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [DebuggerNonUserCode]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void IStyleConnector.Connect(int connectionId, object target)
-    {
-      if (connectionId != 5 && connectionId != 14 && connectionId != 18 && connectionId != 21)
-        return;
-      EventSetter eventSetter = new EventSetter();
-      eventSetter.Event = UIElement.PreviewMouseRightButtonDownEvent;
-      eventSetter.Handler = new MouseButtonEventHandler(this.OnListViewItemPreviewMouseRightButtonDown);
-      ((Style) target).Setters.Add(eventSetter);
     }
 
     private void FocusSearchBox()
@@ -521,61 +405,4 @@ namespace CyteTro.Sections
       All,
     }
   }
-
-  internal sealed class ResourceAssemblyLoader
-  {
-    private static readonly Assembly _resourceAssembly;
-
-    static ResourceAssemblyLoader()
-    {
-      AppDomain.CurrentDomain.ResourceResolve += new ResolveEventHandler(ResourceAssemblyLoader.ResolveResource);
-      AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(ResourceAssemblyLoader.ResolveAssembly);
-      Assembly executingAssembly = Assembly.GetExecutingAssembly();
-      string str = ResourceAssemblyLoader.GetResourceAssemblyName(executingAssembly);
-      ResourceAssemblyLoader._resourceAssembly = Assembly.Load(str);
-    }
-
-    public ResourceAssemblyLoader()
-    {
-    }
-
-    internal static void Initialize()
-    {
-    }
-
-    private static Assembly ResolveAssembly(object sender, ResolveEventArgs args)
-    {
-      Assembly executingAssembly = Assembly.GetExecutingAssembly();
-      string str1 = ResourceAssemblyLoader.GetResourceAssemblyName(executingAssembly);
-      if (string.Equals(args.Name, str1))
-      {
-        Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(str1);
-        byte[] numArray = HJU.J(97L, manifestResourceStream);
-        return Assembly.Load(numArray);
-      }
-      return (Assembly) null;
-    }
-
-    private static string GetResourceAssemblyName(Assembly assembly)
-    {
-      string name = assembly.FullName;
-      int length = name.IndexOf(',');
-      if (length >= 0)
-        name = name.Substring(0, length);
-      return name + '&';
-    }
-
-    private static Assembly ResolveResource(object sender, ResolveEventArgs args)
-    {
-      if (ResourceAssemblyLoader._resourceAssembly == null)
-        return ResourceAssemblyLoader._resourceAssembly;
-      foreach (string resourceName in ResourceAssemblyLoader._resourceAssembly.GetManifestResourceNames())
-      {
-        if (resourceName == args.Name)
-          return ResourceAssemblyLoader._resourceAssembly;
-      }
-      return (Assembly) null;
-    }
-  }
-#pragma warning restore 1591
 }

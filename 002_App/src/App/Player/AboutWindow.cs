@@ -39,7 +39,7 @@ namespace App.Player
                 // The values are copied into fields inside the using block. The manager is
                 // disposed afterwards, and the properties read only these fields.
                 window.expiryDate = nLicense.GetExpiryDate();
-                window.featureName = nLicense.GetActiveFeature().yu();
+                window.featureName = nLicense.GetActiveFeature().GetName();
                 window.licenseeName = nLicense.GetLicenseFieldOne() + StringResolver.GetString(1913266383) + nLicense.GetLicenseFieldTwo() + StringResolver.GetString(1913260930);
                 // InitializeComponent runs after the fields are set because the XAML binds to
                 // properties that read them.
@@ -106,7 +106,7 @@ namespace App.Player
 					// Without an assembly version, the resource document supplies the text.
 					text = this.SelectResourceValue(StringResolver.GetString(1913266346));
 				}
-				return text + StringResolver.GetString(1913266500) + BuildInfo.ix.ToString(StringResolver.GetString(1913260009)) + StringResolver.GetString(1913260930);
+				return text + StringResolver.GetString(1913266500) + EpochClock.Epoch.ToString(StringResolver.GetString(1913260009)) + StringResolver.GetString(1913260930);
 			}
 		}
 
