@@ -70,6 +70,10 @@ namespace A
         private readonly int _maxRecentDocuments;
         private readonly List<string> _recentDocuments;
         /// <summary>
+        /// Media files opened in the player this session, newest first; the player offers them.
+        /// </summary>
+        private readonly List<string> _recentMedia = new List<string>();
+        /// <summary>
         /// _editableCells holds Note cells, _simpleCells lyric cells and _textCells the cells
         /// passing PHU.J, all in document order. Each index dictionary maps a cell to its position
         /// in its list, and _cellGridIndices indexes _textCells.
@@ -138,6 +142,7 @@ namespace A
             {
                 InitializeComponent();
                 fontColorPicker.AddColorChangedHandler(FontColorPicker_ColorChanged);
+                mediaPlayer.SetPlaylistProvider(() => _recentMedia);
 
                 RFF.J(GJU.J(18761) + KRU.J(_segoeUiIndices), false);
                 TextElement.SetFontFamily(mgBase, PRU.J(_segoeUiIndices, GJU.J(18792)));
@@ -150,6 +155,11 @@ namespace A
                 // SectionShowGridLines_Checked finds no borders to change.
                 menuItem_ShowGridLines.IsChecked = _showGridLines;
                 menuItem_AutoTabOnNoteEntry.IsChecked = AutoTab;
+                if (!AutoTab)
+                {
+                    // No Checked event is raised for false, so the status label is set here.
+                    EditAutoTabItem_Checked(menuItem_AutoTabOnNoteEntry, new RoutedEventArgs());
+                }
                 menuItem_PrintPortrait.IsChecked = true;
                 menuItem_PrintNormalMargin.IsChecked = true;
 
@@ -1840,11 +1850,12 @@ namespace A
         {
             if (askForLicense)
             {
-                // The prompt repeats while the user answers Yes and the licence just loaded is
-                // still not valid. A valid licence returns and leaves the window open; any other
+                // The prompt repeats while the user answers Yes, opening the activation dialog,
+                // and the licence then loaded is still not valid. A valid licence returns and leaves the window open; any other
                 // answer falls through to the save prompt and closes the window.
                 while (OFF.J(this, GJU.J(12251), GJU.J(12653), GJU.J(12710), GJU.J(12721), MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
+                    new DFF(DLZ.U, WJU.J(4164) != 0, (WFF)WJU.J(4168)).ShowDialog();
                     using (NK license = new NK((WK)WJU.J(2900), DLZ.U, null))
                     {
                         if (license.LoadLicense() && license.CheckClockSkew(RFF.J()) && license.GetStatus() == LogicNP.CryptoLicensing.LicenseStatus.Valid)
@@ -2067,17 +2078,24 @@ namespace A
 
                     JJZ.J(UAU.J(), _showGridLines);
                     DDU.J(UAU.J(), AutoTab);
-                    // Stores the name of the combo entry at _selectedExpansionIndex. The
-                    // constructor matches that name case-insensitively to restore the selection.
-                    IDU.J(UAU.J(), ((ComboBoxItem)cb_ShortcutTextExpansions.Items.GetItemAt(_selectedExpansionIndex)).Content.ToString());
+                    // Stores the name of the combo entry at _selectedExpansionIndex, when there are
+                    // expansion sets. The constructor matches that name case-insensitively to
+                    // restore the selection.
+                    if (cb_ShortcutTextExpansions.Items.Count > 0)
+                    {
+                        IDU.J(UAU.J(), ((ComboBoxItem)cb_ShortcutTextExpansions.Items.GetItemAt(_selectedExpansionIndex)).Content.ToString());
+                    }
 
                     QAU.J(UAU.J());
 
-                    // The validation loop is released first. Then this blocks until
-                    // loadCurrentSection has signalled, so a section load still in progress
-                    // finishes before the window goes.
+                    // The validation loop is released first. Then, in the editor, this blocks
+                    // until loadCurrentSection has signalled, so a section load still in progress
+                    // finishes before the window goes; the viewer never starts one.
                     _validationThreadExitingEvent.Set();
-                    _currentSectionLoadedEvent.WaitOne();
+                    if (!_viewerMode)
+                    {
+                        _currentSectionLoadedEvent.WaitOne();
+                    }
                 }
             }
             catch (Exception ex)
@@ -2229,8 +2247,12 @@ namespace A
                             {
                                 MusicCellTextBox nextCell = findNextTextCell(e.Key == Key.Left ? FocusNavigationDirection.Left : FocusNavigationDirection.Right);
                                 clearAllSelectedCells();
-                                nextCell.Focus();
-                                nextCell.BringIntoView();
+                                if (nextCell != null)
+                                {
+                                    nextCell.Focus();
+                                    nextCell.BringIntoView();
+                                }
+
                                 e.Handled = true;
                             }
 
@@ -2697,6 +2719,7 @@ namespace A
                     // All rows are identical star-height rows, so removing the one at removedIndex
                     // leaves the remaining rows in line with the grids' new Grid.Row values.
                     mgBase.RowDefinitions.RemoveAt(removedIndex);
+                    buildEditableCellCollections();
 
                     if (_grids.Count > 0)
                     {
@@ -2782,6 +2805,8 @@ namespace A
                     // An empty path marks the document as never saved. The next Save then shows
                     // the dialog, and LoadDocument loads in place unless there are edits.
                     _lastDocumentPath = string.Empty;
+                    _longTitle = null;
+                    _lastDocument = null;
 
                     updateTitleBar();
 
@@ -2986,7 +3011,7 @@ namespace A
         {
             try
             {
-                KDF grid = createBlankGrid(_blankSection, true);
+                KDF grid = createBlankGrid(VVU.J(_blankSection, true), true);
                 setLastFocusedCell(grid);
 
                 buildEditableCellCollections();
@@ -3998,7 +4023,7 @@ namespace A
                     _validationThreadExitingEvent = null;
                 }
 
-                if (_validationTask != null)
+                if (_validationTask != null && _validationTask.IsCompleted)
                 {
                     _validationTask.Dispose();
                     _validationTask = null;
@@ -4021,6 +4046,8 @@ namespace A
                     _segoeUiIndices.Dispose();
                     _segoeUiIndices = null;
                 }
+
+                mediaPlayer.Dispose();
             }
         }
 
@@ -4051,6 +4078,8 @@ namespace A
             try
             {
                 ZUZ.J(mediaPlayer, RZU.J(GJU.J(18356), GJU.J(18375), WAU.J(AUZ.J(e))));
+                _recentMedia.Remove(AUZ.J(e));
+                _recentMedia.Insert(0, AUZ.J(e));
             }
             catch (Exception ex)
             {
