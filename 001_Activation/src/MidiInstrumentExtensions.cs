@@ -160,7 +160,7 @@ public static class MidiInstrumentExtensions {
 	{
 		if (!instrument.IsValid())
 		{
-			throw new ArgumentOutOfRangeException(StringTable.a(-2074874969));
+			throw new ArgumentOutOfRangeException(nameof(instrument), instrument, StringTable.a(-2074874969));
 		}
 	}
 

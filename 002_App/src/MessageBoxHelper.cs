@@ -90,7 +90,7 @@ public static class MessageBoxHelper
     public static MessageBoxResult ShowOwnedYesNoMessage(Window owner, string primaryText, string caption, string yesText, string noText, MessageBoxImage icon)
     {
         // The button set is fixed to YesNo, so only the Yes and No captions are replaced.
-        var msgBox = new MessageDialog(primaryText, caption, MessageBoxButton.YesNo, MessageBoxImage.None);
+        var msgBox = new MessageDialog(primaryText, caption, MessageBoxButton.YesNo, icon);
         // setting owner window, if specified.
         if (owner != null)
             msgBox.Owner = owner;
