@@ -1,5 +1,5 @@
 // Stand-in for the runner of the program's virtualised method bodies (ResourceProvider,
-// ResourceLocator, IRunner; see DESIGN.md and README.md). The bodies are not part of these
+// ResourceLocator, IRunner; see README.md). The bodies are not part of these
 // sources and are not rewritten: every call runs nothing and throws NotSupportedException naming
 // the token it was asked to run.
 using System;

@@ -15,6 +15,7 @@ internal static class AppData
     /// </summary>
     internal static readonly LicenseManager.FeatureDefinition[] Editions =
     {
+        new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Editor, nameof(MusicEditorEditions.Editor)),
         new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Base, nameof(MusicEditorEditions.Base)),
         new LicenseManager.FeatureDefinition((int)MusicEditorEditions.Unlicensed, nameof(MusicEditorEditions.Unlicensed))
     };

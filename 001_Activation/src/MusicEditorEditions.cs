@@ -4,5 +4,6 @@
 internal enum MusicEditorEditions
 {
     Unlicensed = 0,
-    Base = 1
+    Base = 1,
+    Editor = 2
 }

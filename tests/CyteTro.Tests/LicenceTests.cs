@@ -23,7 +23,7 @@ public class LicenceTests
     public void ATypedKeyIsRefusedAndNothingIsSaved()
     {
         string keyFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lic");
-        using (LicenseManager manager = new LicenseManager(ActivationMode.Default, null, null))
+        using (LicenseManager manager = new LicenseManager(ActivationMode.File, keyFile, null))
         {
             manager.SetLicenseCode("AAAA-BBBB-CCCC");
 
