@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
@@ -64,19 +65,41 @@ internal sealed class nc : FrameworkElement
                 {
                     drawingContext.DrawRectangle(null, new Pen(Brushes.LightGray, 1), new Rect(x, y, width, row.Height));
                 }
-                if (!string.IsNullOrWhiteSpace(cell.Text) && width > 6)
+                if (!string.IsNullOrWhiteSpace(cell.Text))
                 {
+                    // Measured as MusicDocumentPaginator measures: only multiline cells wrap, at
+                    // the cell's whole width; the others stay on one line.
                     FormattedText text = Format(cell.Text, cell.Bold, cell.FontColor, pixelsPerDip);
-                    text.MaxTextWidth = width - 6;
-                    text.TextAlignment = cell.Alignment == HorizontalAlignment.Center ? TextAlignment.Center
-                        : cell.Alignment == HorizontalAlignment.Right ? TextAlignment.Right
-                        : cell.Alignment == HorizontalAlignment.Stretch ? TextAlignment.Justify
-                        : TextAlignment.Left;
-                    if (cell.Underline || cell.DoubleUnderline)
+                    double left = x;
+                    if (cell.AllowMultiline)
+                    {
+                        text.MaxTextWidth = Math.Floor(width);
+                        text.TextAlignment = cell.Alignment == HorizontalAlignment.Center ? TextAlignment.Center
+                            : cell.Alignment == HorizontalAlignment.Right ? TextAlignment.Right
+                            : cell.Alignment == HorizontalAlignment.Stretch ? TextAlignment.Justify
+                            : TextAlignment.Left;
+                    }
+                    else if (cell.Alignment == HorizontalAlignment.Center)
+                    {
+                        left += (width - text.WidthIncludingTrailingWhitespace) / 2;
+                    }
+                    else if (cell.Alignment == HorizontalAlignment.Right)
+                    {
+                        left += width - text.WidthIncludingTrailingWhitespace;
+                    }
+                    if (cell.DoubleUnderline)
+                    {
+                        text.SetTextDecorations(new TextDecorationCollection
+                        {
+                            TextDecorations.Underline[0],
+                            new TextDecoration(TextDecorationLocation.Underline, null, 2, TextDecorationUnit.Pixel, TextDecorationUnit.FontRecommended)
+                        });
+                    }
+                    else if (cell.Underline)
                     {
                         text.SetTextDecorations(TextDecorations.Underline);
                     }
-                    drawingContext.DrawText(text, new Point(x + 3, y + 4));
+                    drawingContext.DrawText(text, new Point(left, y + 4));
                 }
                 x += width;
             }

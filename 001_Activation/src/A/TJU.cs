@@ -693,7 +693,7 @@ namespace A
 
         private void IsNoteCellSelected(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !_viewerMode && canShiftNoteCell();
+            e.CanExecute = !_viewerMode && (IsRangeSelected || (_lastFocusedCell != null && _lastFocusedCell.CellType == MusicCellType.Note));
             e.Handled = true;
         }
 
@@ -2917,6 +2917,7 @@ namespace A
         private void V()
         {
             PrintDialog printDialog = new PrintDialog();
+            printDialog.PrintTicket.PageOrientation = _isLandscape ? PageOrientation.Landscape : PageOrientation.Portrait;
             if (printDialog.ShowDialog() == true)
             {
                 VMZ printParameters = new VMZ(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
@@ -2996,7 +2997,7 @@ namespace A
                     setLastFocusedCell(grid);
 
                     buildEditableCellCollections();
-                    addRecentSection(sectionWindow.MusicSection);
+                    addRecentSection(VVU.J(sectionWindow.MusicSection, true));
                 }
             }
             catch (Exception ex)
