@@ -165,5 +165,5 @@ namespace A
 
     internal static class MBU { internal static void J(ContextMenu menu, bool isOpen) { menu.IsOpen = isOpen; } }
 
-    internal static class RPZ { internal static MenuItem J(object value) { return (MenuItem)value; } }
+    internal static class RPZ { internal static MenuItem J(object value) { return value as MenuItem; } }
 }

@@ -33,7 +33,7 @@ namespace A
         /// An expansion set is a folder of JSON files, each holding expansions. A shortcut that an
         /// earlier file (in name order) already has keeps that file's expansions.
         /// </summary>
-        internal static ShortcutTextExpansions F(string folder)
+        internal static T F<T>(string folder)
         {
             ShortcutTextExpansions expansions = new ShortcutTextExpansions();
             string[] files = Directory.GetFiles(folder);
@@ -42,7 +42,7 @@ namespace A
             {
                 expansions.Add(JsonHelper.Deserialize<ShortcutTextExpansions>(File.ReadAllText(file)).Pairs);
             }
-            return expansions;
+            return (T)(object)expansions;
         }
     }
 }

@@ -277,7 +277,7 @@ namespace A
                     try
                     {
                         string expansionName = Path.GetFileName(fileName);
-                        expansionsByName.Add(expansionName, QK.F(fileName));
+                        expansionsByName.Add(expansionName, QK.F<ShortcutTextExpansions>(fileName));
                     }
                     catch (Exception e)
                     {
@@ -323,7 +323,7 @@ namespace A
             lbl_LegendNote.Foreground = PDF.F(MusicCellType.Note);
             lbl_LegendComment.Foreground = PDF.F(MusicCellType.Comment);
             lbl_LegendLyrics.Foreground = PDF.F(MusicCellType.NotationLyrics);
-            lbl_LegendText.Foreground = PDF.F(MusicCellType.Text);
+            lbl_LegendText.Foreground = PDF.F(MusicCellType.Label);
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ namespace A
                 {
                     if (_lastFocusedCell != null && _lastFocusedCell.CellType != MusicCellType.Comment)
                     {
-                        return _lastFocusedCell.CellType != MusicCellType.Text;
+                        return _lastFocusedCell.CellType != MusicCellType.Label;
                     }
 
                     return false;
@@ -859,7 +859,7 @@ namespace A
             underlineButton.IsChecked = musicCell.Underline;
             doubleUnderlineButton.IsChecked = musicCell.DoubleUnderline;
 
-            fontColorPicker.CurrentColor = (SolidColorBrush)MFF.J(FXU.J(musicCell));
+            fontColorPicker.F(MFF.J(FXU.J(musicCell)));
             justificationPicker.ApplyJustification(musicCell.Alignment);
 
             L();
@@ -4060,17 +4060,44 @@ namespace A
 
         private void HandleUndoCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            RDF record = _undoRecords.Pop();
-            _redoRecords.Push(getUndoRecord(_lastFocusedCell));
-            restoreUndoRecord(record);
+            try
+            {
+                // The grids are rebuilt, so a selected range would hold removed cells.
+                if (_selectedCells != null)
+                {
+                    clearAllSelectedCells();
+                }
+
+                RDF record = _undoRecords.Pop();
+                _redoRecords.Push(getUndoRecord(_lastFocusedCell));
+                restoreUndoRecord(record);
+            }
+            catch (Exception ex)
+            {
+                RFF.J(new CymevikException("The last change could not be undone.", ex), false, this);
+            }
+
             e.Handled = true;
         }
 
         private void HandleRedoCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            RDF record = _redoRecords.Pop();
-            _undoRecords.Push(getUndoRecord(_lastFocusedCell));
-            restoreUndoRecord(record);
+            try
+            {
+                if (_selectedCells != null)
+                {
+                    clearAllSelectedCells();
+                }
+
+                RDF record = _redoRecords.Pop();
+                _undoRecords.Push(getUndoRecord(_lastFocusedCell));
+                restoreUndoRecord(record);
+            }
+            catch (Exception ex)
+            {
+                RFF.J(new CymevikException("The change could not be redone.", ex), false, this);
+            }
+
             e.Handled = true;
         }
 

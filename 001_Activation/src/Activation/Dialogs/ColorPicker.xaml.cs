@@ -27,6 +27,8 @@ namespace Activation.Dialogs
 
         private EventHandler<ColorChangedEventArgs> colorChanged;
 
+        private bool quiet;
+
         public SolidColorBrush CurrentColor
         {
             get
@@ -36,6 +38,22 @@ namespace Activation.Dialogs
             set
             {
                 base.SetValue(ColorPicker.CurrentColorProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Shows the colour of the focused cell without raising ColorChanged.
+        /// </summary>
+        public void F(Brush brush)
+        {
+            this.quiet = true;
+            try
+            {
+                this.CurrentColor = (SolidColorBrush)brush;
+            }
+            finally
+            {
+                this.quiet = false;
             }
         }
 
@@ -159,7 +177,7 @@ namespace Activation.Dialogs
             ColorPicker colorPicker = d as ColorPicker;
             SolidColorBrush solidColorBrush = e.NewValue as SolidColorBrush;
             // A null or non-brush value is stored quietly and raises no ColorChanged.
-            if (colorPicker != null && solidColorBrush != null)
+            if (colorPicker != null && solidColorBrush != null && !colorPicker.quiet)
             {
                 colorPicker.OnColorChanged(new ColorChangedEventArgs(solidColorBrush));
             }

@@ -1232,6 +1232,7 @@ namespace Activation.Dialogs
             if (box != null)
             {
                 box.CellUnderline = (bool)e.NewValue;
+                box.ShowUnderline();
             }
         }
 
@@ -1241,7 +1242,23 @@ namespace Activation.Dialogs
             if (box != null)
             {
                 box.CellDoubleUnderline = (bool)e.NewValue;
+                box.ShowUnderline();
             }
+        }
+
+        /// <summary>
+        /// Draws the underline, or a double underline as two lines, with the box's own text
+        /// decorations.
+        /// </summary>
+        private void ShowUnderline()
+        {
+            TextDecorations = DoubleUnderline
+                ? new TextDecorationCollection
+                {
+                    System.Windows.TextDecorations.Underline[0],
+                    new TextDecoration(TextDecorationLocation.Underline, null, 2, TextDecorationUnit.Pixel, TextDecorationUnit.FontRecommended)
+                }
+                : Underline ? System.Windows.TextDecorations.Underline : null;
         }
 
         internal void ActivateHighlight()
