@@ -89,11 +89,7 @@ internal sealed class nc : FrameworkElement
                     }
                     if (cell.DoubleUnderline)
                     {
-                        text.SetTextDecorations(new TextDecorationCollection
-                        {
-                            TextDecorations.Underline[0],
-                            new TextDecoration(TextDecorationLocation.Underline, null, 2, TextDecorationUnit.Pixel, TextDecorationUnit.FontRecommended)
-                        });
+                        text.SetTextDecorations(Activation.Dialogs.MusicCellTextBox.DoubleUnderlineDecorations);
                     }
                     else if (cell.Underline)
                     {

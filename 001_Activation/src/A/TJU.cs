@@ -1259,6 +1259,12 @@ namespace A
         /// </summary>
         private void restoreUndoRecord(RDF record)
         {
+            // The grids are rebuilt, so a selected range would hold removed cells.
+            if (_selectedCells != null)
+            {
+                clearAllSelectedCells();
+            }
+
             resetMusicDocument();
 
             MusicSection[] sections = record.Sections;
@@ -4062,12 +4068,6 @@ namespace A
         {
             try
             {
-                // The grids are rebuilt, so a selected range would hold removed cells.
-                if (_selectedCells != null)
-                {
-                    clearAllSelectedCells();
-                }
-
                 RDF record = _undoRecords.Pop();
                 _redoRecords.Push(getUndoRecord(_lastFocusedCell));
                 restoreUndoRecord(record);
@@ -4084,11 +4084,6 @@ namespace A
         {
             try
             {
-                if (_selectedCells != null)
-                {
-                    clearAllSelectedCells();
-                }
-
                 RDF record = _redoRecords.Pop();
                 _undoRecords.Push(getUndoRecord(_lastFocusedCell));
                 restoreUndoRecord(record);

@@ -34,12 +34,22 @@ namespace Activation.Dialogs
         public static readonly RoutedEvent TextChangedUndoRecordEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074878942), RoutingStrategy.Bubble, typeof(CellTextCommand.CellChangedHandler), typeof(MusicCellTextBox));
         public static readonly RoutedEvent AutoOctaveEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074878015), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.AutoOctaveRoutedEventHandler), typeof(MusicCellTextBox));
         public static readonly RoutedEvent ShortcutTextExpansionEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074877966), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.ShortcutTextExpansionRoutedEventHandler), typeof(MusicCellTextBox));
+        /// <summary>
+        /// A double underline: the font's underline and a second line 2 pixels below it. The
+        /// printed page (nc) draws it the same way.
+        /// </summary>
+        internal static readonly TextDecorationCollection DoubleUnderlineDecorations = new TextDecorationCollection
+        {
+            System.Windows.TextDecorations.Underline[0],
+            new TextDecoration(TextDecorationLocation.Underline, null, 2, TextDecorationUnit.Pixel, TextDecorationUnit.FontRecommended)
+        };
         private NoteAction navigationHandler;
         private TextContext textContext;
         private bool dragHighlight;
 
         static MusicCellTextBox()
         {
+            DoubleUnderlineDecorations.Freeze();
             // With this metadata, any change to Foreground or HorizontalContentAlignment, whether
             // from code or a style, is written back into Cell.
             Control.ForegroundProperty.OverrideMetadata(typeof(MusicCellTextBox), new FrameworkPropertyMetadata(new PropertyChangedCallback(OnForegroundChanged)));
@@ -1252,13 +1262,7 @@ namespace Activation.Dialogs
         /// </summary>
         private void ShowUnderline()
         {
-            TextDecorations = DoubleUnderline
-                ? new TextDecorationCollection
-                {
-                    System.Windows.TextDecorations.Underline[0],
-                    new TextDecoration(TextDecorationLocation.Underline, null, 2, TextDecorationUnit.Pixel, TextDecorationUnit.FontRecommended)
-                }
-                : Underline ? System.Windows.TextDecorations.Underline : null;
+            TextDecorations = DoubleUnderline ? DoubleUnderlineDecorations : Underline ? System.Windows.TextDecorations.Underline : null;
         }
 
         internal void ActivateHighlight()
