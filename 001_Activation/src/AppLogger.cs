@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -260,9 +261,13 @@ public static class AppLogger {
 				stringBuilder.AppendLine("Eligible versions: " + b.GetLicenseFieldThree());
 				stringBuilder.AppendLine("Expires: " + b.GetExpiryDate().ToLongDateString());
 			} else {
-				DetailsWindow inputDialog = new DetailsWindow(e, "Please provide your first and last name for our records.", false);
-				// The dialog is modal. Its fields are read afterwards whatever way it was closed.
-				inputDialog.ShowDialog();
+				DetailsWindow inputDialog = null;
+				// The dialog is modal and shown on the UI thread, since the report is built on a worker
+				// thread. Its fields are read afterwards whatever way it was closed.
+				System.Windows.Application.Current.Dispatcher.Invoke(() => {
+					inputDialog = new DetailsWindow(e, "Please provide your first and last name for our records.", false);
+					inputDialog.ShowDialog();
+				});
 				stringBuilder.AppendLine("User: '" + inputDialog.GetFullName() + " " + inputDialog.GetCompany() + "' from customer: '" + inputDialog.GetEmail());
 				stringBuilder.AppendLine("User holds no error reporting valid license for this output, we ask that you attach a valid license or demo request key to this report, an request a fix or accomodation. Thank you!");
 				stringBuilder.AppendLine("We monitor this email address closely. Thank you for the confidence in our tools.");
@@ -275,7 +280,7 @@ public static class AppLogger {
 				}, Body = stringBuilder.ToString(), IsBodyHtml = false
 			};
 			smtpClient = new SmtpClient("smtp.gmail.com", 587) {
-				EnableSsl = true, UseDefaultCredentials = false, Credentials = new NetworkCredential("error.reports@mailer.example", "<SMTP_PASSWORD>")
+				EnableSsl = true, UseDefaultCredentials = false, Credentials = new NetworkCredential(ConfigurationManager.AppSettings["ErrorReportUserName"], ConfigurationManager.AppSettings["ErrorReportPassword"])
 			};
 			smtpClient.Send(mailMessage);
 		} finally {

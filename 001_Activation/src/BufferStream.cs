@@ -281,7 +281,7 @@ internal sealed class BufferStream : ByteStreamBase, IDisposable
             default:
                 throw new ArgumentException();
         }
-        return m_pos;
+        return m_pos - m_origin;
     }
 
     public override void SetLength(long value)

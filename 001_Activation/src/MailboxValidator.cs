@@ -72,14 +72,14 @@ internal static class MailboxValidator
 		restRequest.AddParameter(StringTable.a(-2074889106), resource);
 		// A new client is made per call, and Execute waits for the answer or failure.
 		IRestResponse<MailboxLayerReturnData> iRestResponse = new RestClient(StringTable.a(-2074889076)).Execute<MailboxLayerReturnData>(restRequest);
-		// An empty Email means the body is not a result, so the raw content is read again as error
-		// data.
-		if (string.IsNullOrEmpty(iRestResponse.Data.Email))
+		// No data or an empty Email means the body is not a result, so the raw content is read
+		// again as error data.
+		if (iRestResponse.Data == null || string.IsNullOrEmpty(iRestResponse.Data.Email))
 		{
 			MailboxLayerErrorData mailboxLayerErrorData = JsonConvert.DeserializeObject<MailboxLayerErrorData>(iRestResponse.Content);
-			// Only codes 104 and 999 accept the address, and any other error code rejects it.
-			// Either way the raw response becomes the message.
-			if (mailboxLayerErrorData.Error.Code == 104 || mailboxLayerErrorData.Error.Code == 999)
+			// Only codes 104 and 999 accept the address; any other error code, or an error that
+			// cannot be read, rejects it. Either way the raw response becomes the message.
+			if (mailboxLayerErrorData?.Error != null && (mailboxLayerErrorData.Error.Code == 104 || mailboxLayerErrorData.Error.Code == 999))
 			{
 				return new ValidationResult(true, iRestResponse.Content);
 			}

@@ -235,15 +235,16 @@ public static partial class MidiPlayback
         // runs to the last event.
         if (bhagamFrom != 0)
         {
-            // Find first mvali of the start cell
+            // Find first mvali of the start cell, or of the next cell that has one; past the last
+            // event nothing plays
             for (currentMvali = 0; currentMvali < originalMvalis.Count; currentMvali++)
             {
-                if (originalMvalis[currentMvali].GetCellIndices().Contains(bhagamFrom))
+                if (originalMvalis[currentMvali].GetCellIndices().Any(index => index >= bhagamFrom))
                 {
-                    bhagamFrom = currentMvali;
                     break;
                 }
             }
+            bhagamFrom = currentMvali;
 
             // Find end karvai, searching from the end
             if (eventId != -1)
@@ -373,8 +374,10 @@ public static partial class MidiPlayback
                         {
                             mvalis.Add(new NoteEvent(-1, mvaliDuration, cellIndex));
                         }
-
-                        mvalis[mvalis.Count - 1].Extend(mvaliDuration, cellIndex);
+                        else
+                        {
+                            mvalis[mvalis.Count - 1].Extend(mvaliDuration, cellIndex);
+                        }
                     }
                     else
                     {

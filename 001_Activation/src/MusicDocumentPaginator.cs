@@ -127,7 +127,7 @@ public sealed class MusicDocumentPaginator : System.Windows.Documents.DocumentPa
 	{
 		this.bleedBox = new Rect(new Point(0.0, 0.0), this.pageSize);
 		this.contentBox = new Rect(this.pageSize);
-		this.contentBox.Inflate(-2.0 * this.GetMargin(), -2.0 * this.GetMargin());
+		this.contentBox.Inflate(-this.GetMargin(), -this.GetMargin());
 	}
 	private void MeasureRows()
 	{

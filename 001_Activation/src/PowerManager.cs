@@ -33,13 +33,14 @@ internal static partial class PowerManager
 	{
 		return Task.Run(delegate ()
 		{
-			// Renews at once, then every 120000 ms (two minutes) until stopSignal is set. A failed
-			// renewal faults the task.
+			// Renews at once, then every 120000 ms (two minutes) until stopSignal is set, and then
+			// clears the state on this same thread. A failed renewal faults the task.
 			do
 			{
 				PowerManager.PreventSleep(false);
 			}
 			while (!stopSignal.WaitOne(120000));
+			PowerManager.SetThreadExecutionState(PowerManager.ExecutionState.Continuous);
 		});
 	}
 

@@ -435,8 +435,8 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable {
 			throw new ArgumentOutOfRangeException();
 		}
 
-		// Origin values 0, 1 and 2 mean begin, current and end. The returned value is the internal
-		// array index, origin included, unlike GetStreamPosition.
+		// Origin values 0, 1 and 2 mean begin, current and end. The returned value is the new
+		// position relative to origin, as GetStreamPosition gives it.
 		switch (origin)
 		{
 		case 0:
@@ -474,7 +474,7 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable {
 			// Unknown seek origin
 			throw new ArgumentException();
 		}
-		return this.position;
+		return this.position - this.origin;
 	}
 
 	/// <summary>

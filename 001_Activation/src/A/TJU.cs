@@ -1512,9 +1512,11 @@ namespace A
             try
             {
                 MusicDocument music = getMusicDocument();
-                _lastDocument = XMZ.J<MusicDocument>(music);
+                byte[] savedDocument = XMZ.J<MusicDocument>(music);
 
                 XMZ.J<MusicDocument>(music, filePath);
+                // Taken as saved only once the file is written.
+                _lastDocument = savedDocument;
             }
             catch (Exception ex)
             {
@@ -2708,8 +2710,14 @@ namespace A
                     int removedIndex = gridIndex;
 
                     // Cleared before removal so the next focus change does not try to deselect the
-                    // removed grid.
+                    // removed grid, and no range or focused cell keeps a removed cell.
+                    if (_selectedCells != null)
+                    {
+                        clearAllSelectedCells();
+                    }
+
                     CurrentFocusedGrid = null;
+                    _lastFocusedCell = null;
                     lblIndex.Content = string.Empty;
 
                     // Rows after the removed grid move up by one. Example: deleting row 1 of four

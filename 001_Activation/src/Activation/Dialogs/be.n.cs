@@ -96,8 +96,8 @@ namespace Activation.Dialogs
         private void OnEmailTextChanged(object sender, System.Windows.RoutedEventArgs e)
         {
             e.Handled = true;
-            UpdateEmailBackground();
             ReadFields();
+            UpdateEmailBackground();
             UpdateOkButton();
         }
 

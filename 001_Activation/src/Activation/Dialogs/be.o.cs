@@ -196,6 +196,7 @@ namespace Activation.Dialogs
             }
             this.SelectedColor = System.Windows.Media.Color.FromScRgb(1, p, q, r);
             this.previewBorder.Background = new System.Windows.Media.SolidColorBrush(this.SelectedColor);
+            this.SelectedBrush = new System.Windows.Media.SolidColorBrush(this.SelectedColor);
         }
 
         private void UpdateGradient()

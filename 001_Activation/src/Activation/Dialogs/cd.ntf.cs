@@ -67,7 +67,7 @@ namespace Activation.Dialogs
                         {
                             DialogResult = true;
                         });
-                }, System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+                }, System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
         }
 
         private void OnInputTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)

@@ -72,17 +72,20 @@ namespace CyteTro.Sections
         EditSectionWindow.LoadSections(str1 + "\\General", EditSectionWindow._generalSections);
         EditSectionWindow.LoadSections(str1 + GJU.J(1532), EditSectionWindow._chapuSections);
         EditSectionWindow.LoadBasicSections(str1);
-        if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
-        {
-          MusicSection blankLineSection = new MusicSection("blankline", 1, new[] { 1d });
-          MusicCell blankLineCell = new MusicCell();
-          blankLineCell.CellType = MusicCellType.Note;
-          blankLineCell.Alignment = HorizontalAlignment.Center;
-          PZU.J(blankLineCell, true);
-          XZU.J(blankLineCell, true);
-          TZU.J(blankLineSection, blankLineCell, WJU.J(428), WJU.J(432));
-          EditSectionWindow._generalSections.Add(blankLineSection.Name, blankLineSection);
-        }
+      }
+      if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
+      {
+        MusicSection blankLineSection = new MusicSection("blankline", 1, new[] { 1d });
+        MusicCell blankLineCell = new MusicCell();
+        blankLineCell.CellType = MusicCellType.Note;
+        blankLineCell.Alignment = HorizontalAlignment.Center;
+        PZU.J(blankLineCell, true);
+        XZU.J(blankLineCell, true);
+        TZU.J(blankLineSection, blankLineCell, WJU.J(428), WJU.J(432));
+        EditSectionWindow._generalSections.Add(blankLineSection.Name, blankLineSection);
+      }
+      if (flag)
+      {
         if (0 == EditSectionWindow.BadFiles.Length)
           EditSectionWindow.BadFiles = null;
         else

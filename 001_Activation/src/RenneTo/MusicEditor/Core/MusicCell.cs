@@ -91,7 +91,7 @@ namespace RenneTo.MusicEditor.Core {
     }
 
     [JsonProperty("TabToSameCellType")]
-    [ProtoMember(11)]
+    [ProtoMember(11, IsRequired = true)]
     public bool TabToSameCellType {
       // The getter masks too, so a stored true reads as false while the type is neither Text nor
       // Note.
