@@ -206,9 +206,8 @@ public static class AppLogger {
 					return;
 				}
 			}
-			// Without a window, b is ignored, so this path never shuts the application down.
-			AppLogger.ReportException((Exception)a);
-			AppLogger.ShowErrorDialog((Exception)a, (System.Windows.Window)null);
+			// Without a window the dialog has no owner; b still shuts the application down.
+			AppLogger.HandleException((Exception)a, b, (System.Windows.Window)null);
 		}
 	}
 

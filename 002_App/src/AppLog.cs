@@ -231,7 +231,7 @@ public static class AppLog
         if (!IsEnabled()) { return; }
 
         // Climbs logical parents to the first Window. A null element, or one outside any window
-        // tree, ends with an ownerless dialog.
+        // tree, ends with an ownerless dialog; exit still shuts the application down.
         for (FrameworkElement element = frameworkElement; element != null; element = element.Parent as FrameworkElement)
         {
             Window window = element as Window;
@@ -242,8 +242,7 @@ public static class AppLog
             }
         }
 
-        ReportException(ex);
-        ShowErrorDialog(ex, null);
+        HandleException(ex, exit, null);
     }
 
     public static void ShowAbout(Window owner, LicenseManager licenseManager)
@@ -328,7 +327,7 @@ public static class AppLog
             client = new SmtpClient("smtp.gmail.com", 587);
             client.EnableSsl = true;
             client.UseDefaultCredentials = false;
-            client.Credentials = new System.Net.NetworkCredential("errorreports@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
+            client.Credentials = new System.Net.NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["ErrorLogUserName"], System.Configuration.ConfigurationManager.AppSettings["ErrorLogPassword"]);
 
             client.Send(mail);
         }

@@ -78,6 +78,7 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         private System.Security.Cryptography.ICryptoTransform[] transforms;
         private readonly bool isEncrypting;
         private readonly int blockSize;
+        private byte[] chain;
         public CascadeTransform(System.Security.Cryptography.SymmetricAlgorithm[] algorithms, byte[] keyBytes, byte[] ivBytes, bool isEncrypting) {
             this.key = keyBytes;
             this.iv = ivBytes;
@@ -139,14 +140,21 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
             }
         }
         /// <summary>
-        /// Without padding, the output has the same length as the input.
+        /// Without padding, the output has the same length as the input. The chain then starts
+        /// again from the IV.
         /// </summary>
         public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount) {
             byte[] array = new byte[inputCount];
             this.TransformBlock(inputBuffer, inputOffset, inputCount, array, 0);
+            this.chain = null;
             return array;
         }
         public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+            // Without padding a part block cannot be encrypted, so it is refused rather than left as
+            // plaintext.
+            if (this.isEncrypting && inputCount % this.blockSize != 0) {
+                throw new System.Security.Cryptography.CryptographicException("The data to encrypt is not a whole number of blocks.");
+            }
             // Works in place on the output, so input and output may be the same buffer.
             System.Buffer.BlockCopy(inputBuffer, inputOffset, outputBuffer, outputOffset, inputCount);
             this.EnsureTransforms();
@@ -158,16 +166,14 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
             return inputCount;
         }
         private void EncryptBuffer(byte[] buffer, int offset, int count) {
-            // The chain restarts from the IV on every call, so no state carries across separate
-            // calls.
-            byte[] chain = new byte[this.iv.Length];
-            System.Buffer.BlockCopy(this.iv, 0, chain, 0, chain.Length);
+            // The chain carries on from the previous call, starting from the IV.
+            byte[] chain = this.chain ?? (this.chain = (byte[])this.iv.Clone());
             int num2 = 0;
             foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
                 int num = transform.InputBlockSize;
                 // Bytes covered by whole blocks of this cipher, rounded down; this needs a
-                // power-of-two block size. With 16- and 8-byte blocks and 45 bytes, the first
-                // cipher takes 0..31, the second 32..39, and bytes 40..44 stay as plaintext.
+                // power-of-two block size. With 16- and 8-byte blocks and 40 bytes, the first
+                // cipher takes 0..31 and the second 32..39.
                 int num3 = count - num2 & ~(num - 1);
                 int num4 = num2 + num3;
                 for (int num5 = num2; num5 < num4; num5 += num) {
@@ -185,8 +191,7 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
             }
         }
         private void DecryptBuffer(byte[] buffer, int offset, int count) {
-            byte[] chain = new byte[this.iv.Length];
-            System.Buffer.BlockCopy(this.iv, 0, chain, 0, chain.Length);
+            byte[] chain = this.chain ?? (this.chain = (byte[])this.iv.Clone());
             byte[] saved = new byte[chain.Length];
             int num3 = 0;
             foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {

@@ -16,7 +16,7 @@ internal sealed class CloneState : UnsupportedValueBase
 
     public override INode CopyFrom(INode node)
     {
-        SetOwner(node.yv());
+        a(node.yv());
         int kind = node.a();
         if (kind == 25)
         {
@@ -33,7 +33,7 @@ internal sealed class CloneState : UnsupportedValueBase
     {
         CloneState copy = new CloneState();
         copy.SetOwner(GetOwner());
-        copy.SetOwner(yv());
+        copy.a(yv());
         return copy;
     }
 }

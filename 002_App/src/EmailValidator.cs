@@ -101,9 +101,9 @@ internal static class EmailValidator
         // service.
         if (_trustedDomains.Contains(domain)) return new ValidationResult(true, StringResolver.GetString(1913264723));
 
-        // Each part is URL-encoded on its own, and the joining string between them is inserted
-        // unencoded.
-        var mailEncoded = HttpUtility.UrlEncode(name) + StringResolver.GetString(1913264748) + HttpUtility.UrlEncode(domain);
+        // The parts are joined as typed; the client URL-encodes the value once when it adds the
+        // parameter.
+        var mailEncoded = name + StringResolver.GetString(1913264748) + domain;
         // A new client is created for each call. Every address outside the trusted list costs one
         // blocking HTTP GET.
         var client = new RestClient(StringResolver.GetString(1913264756));

@@ -48,7 +48,11 @@ internal sealed class FallbackKeyDerivation : DeriveBytes
         }
         if (result == null)
         {
-            inner = new ManagedKeyDerivation(password, salt, iterations);
+            // The managed derivation is made once, so later calls go on with its stream.
+            if (!(inner is ManagedKeyDerivation))
+            {
+                inner = new ManagedKeyDerivation(password, salt, iterations);
+            }
             result = inner.GetBytes(count);
         }
         return result;

@@ -49,8 +49,8 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
     private void LoadFonts(System.Collections.Generic.IEnumerable<string> directoryPaths) {
         AppLogger.DebugMasked(StringResolver.GetString(1913266964), false);
         try {
-            // An exception from enumerating a folder propagates out of the constructor; the
-            // finally block only logs.
+            // An exception from enumerating a folder propagates out of the constructor, after the
+            // fonts unpacked so far are deleted; the finally block only logs.
             this.fonts = new System.Collections.Generic.Dictionary<string, System.Windows.Media.FontFamily>();
             foreach (string text in directoryPaths) {
                 // The trailing separator makes GetFontFamilies treat the path as a folder. An
@@ -86,6 +86,9 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
                 }
                 AppLogger.DebugMasked(stringBuilder.ToString(), false);
             }
+        } catch {
+            this.Dispose(true);
+            throw;
         } finally {
             AppLogger.DebugMasked(StringResolver.GetString(1913267166), false);
         }

@@ -99,7 +99,7 @@ public sealed class LicenseManager : IDisposable
 	    {
 		    return TransactionId.GetHashCode() ^ ItemCode.GetHashCode() ^
 			    FirstName.GetHashCode() ^ LastName.GetHashCode() ^
-			    EmailAddress.GetHashCode() ^ Timestamp.GetHashCode() ^ Comment.GetHashCode();
+			    EmailAddress.GetHashCode() ^ Comment.GetHashCode();
 	    }
 
 	    public override bool Equals(object obj)

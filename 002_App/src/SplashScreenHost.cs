@@ -50,7 +50,8 @@ public sealed class SplashScreenHost : SplashScreen
 					return timer.Elapsed;
 				}).ContinueWith(delegate(Task<TimeSpan> task)
 				{
-					CloseAfter(task.Result, minimumDuration);
+					// A failed action is already logged; the screen still closes.
+					CloseAfter(task.IsFaulted ? timer.Elapsed : task.Result, minimumDuration);
 				});
 			}
 		}

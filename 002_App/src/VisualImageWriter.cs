@@ -59,7 +59,8 @@ public static class VisualImageWriter
 			return;
 		}
 		string directoryName = Path.GetDirectoryName(path);
-		if (!Directory.Exists(directoryName))
+		// A bare file name has no directory to create.
+		if (!string.IsNullOrEmpty(directoryName) && !Directory.Exists(directoryName))
 		{
 			Directory.CreateDirectory(directoryName);
 		}

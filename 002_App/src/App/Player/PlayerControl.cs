@@ -521,6 +521,8 @@ namespace App.Player
 
             clearStartButton.Visibility = selectionStart == double.PositiveInfinity ? Visibility.Collapsed : Visibility.Visible;
             clearEndButton.Visibility = selectionEnd == double.PositiveInfinity ? Visibility.Collapsed : Visibility.Visible;
+            // A changed section, or a toggle that can no longer be on, reaches the player's loop.
+            RepeatToggle_Changed(repeatToggle, null);
         }
 
         private void DisposePlayer(bool disposing)
@@ -579,7 +581,7 @@ namespace App.Player
             {
                 return;
             }
-            if (repeatToggle.IsChecked.HasValue && repeatToggle.IsChecked.Value)
+            if (IsRepeatActive())
             {
                 player.SelectionBegin = TimeSpan.FromMilliseconds(selectionStart);
                 player.SelectionEnd = TimeSpan.FromMilliseconds(selectionEnd);

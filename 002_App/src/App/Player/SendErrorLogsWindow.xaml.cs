@@ -134,7 +134,7 @@ namespace App.Player {
         private WorkResult RunWork(Object action) {
             // Null is rejected before the window locks or a worker starts, so no dialog appears.
             if (action == null) {
-                throw new ArgumentNullException("The specified action can not be NULL.");
+                throw new ArgumentNullException(nameof(action), "The specified action can not be NULL.");
             }
             WorkResult outcome = null;
             // Locking before the worker starts means OnWindowClosing refuses any user close, such

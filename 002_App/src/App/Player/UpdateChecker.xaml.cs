@@ -33,8 +33,8 @@ namespace App.Player
         }
 
         /// <summary>
-        /// The task is scheduled on the UI synchronization context, so its body runs on the UI
-        /// thread after this handler returns, not on a worker thread.
+        /// The report is archived and sent on a worker thread, so the window and its progress
+        /// indicator stay live; dialogs go through the dispatcher.
         /// </summary>
         void M_Check(object sender, RoutedEventArgs e)
         {
@@ -63,7 +63,7 @@ namespace App.Player
             },
             CancellationToken.None,
             TaskCreationOptions.None,
-            TaskScheduler.FromCurrentSynchronizationContext());
+            TaskScheduler.Default);
         }
         void M_BypassValidationButNotWaiting(object sender, TextChangedEventArgs e)
         {
