@@ -65,8 +65,9 @@ internal static class MailboxValidator
 		{
 			return new ValidationResult(true, StringTable.a(-2074888971));
 		}
-		// Each part is URL-encoded on its own before being joined with the separator.
-		string resource = HttpUtility.UrlEncode(text) + StringTable.a(-2074889068) + HttpUtility.UrlEncode(text2);
+		// The parts are joined as typed; the client URL-encodes the value once when it adds the
+		// parameter.
+		string resource = text + StringTable.a(-2074889068) + text2;
 		RestRequest restRequest = new RestRequest(StringTable.a(-2074889046), Method.GET);
 		restRequest.AddParameter(StringTable.a(-2074889050), StringTable.a(-2074889129));
 		restRequest.AddParameter(StringTable.a(-2074889106), resource);

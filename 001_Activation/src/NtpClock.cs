@@ -66,13 +66,15 @@ sealed partial class NtpClock : IClock
         // header.
         ntpData[0] = 0x23;
         var addresses = GetAddresses();
-        var socket = new Socket(addresses.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
-        socket.Connect(addresses);
-        // Receive throws SocketException if no reply arrives within 3 seconds.
-        socket.ReceiveTimeout = 3000;
-        socket.Send(ntpData);
-        socket.Receive(ntpData);
-        socket.Close();
+        // The socket is closed however the exchange ends.
+        using (var socket = new Socket(addresses.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
+        {
+            socket.Connect(addresses);
+            // Receive throws SocketException if no reply arrives within 3 seconds.
+            socket.ReceiveTimeout = 3000;
+            socket.Send(ntpData);
+            socket.Receive(ntpData);
+        }
         // Bytes 40-47 are the transmit timestamp: seconds and fraction since 1900, big-endian.
         // They are swapped to host order assuming a little-endian machine.
         ulong intPart = BitConverter.ToUInt32(ntpData, 40);

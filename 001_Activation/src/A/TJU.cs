@@ -1166,11 +1166,12 @@ namespace A
 
                 busyIndicator = new SMZ();
 
-                // The current grids are cleared before the file is read. Errors from here on are
-                // logged in the catch below and are not passed on to LoadDocument.
-                resetMusicDocument();
-
+                // The file is read before the current grids are cleared, so a file that cannot be
+                // read leaves the current document as it was. Errors from here on are shown by
+                // the catch below and are not passed on to LoadDocument.
                 MusicDocument musicDocument = XMZ.J<MusicDocument>(filePath);
+
+                resetMusicDocument();
 
                 TextElement.SetFontSize(mgBase, VIU.J(musicDocument));
                 _isLandscape = ZIU.J(musicDocument);

@@ -57,7 +57,7 @@ namespace RenneTo.MusicEditor.Core
                 }
                 else
                 {
-                    throw new System.ArgumentOutOfRangeException(
+                    throw new System.ArgumentOutOfRangeException(nameof(value),
                         "KeyPress property must be a single digit or a letter in [a-z], value is ignored if key pressed with Shift or Ctrl."
                     );
                 }
