@@ -97,7 +97,7 @@ public sealed class LicenseManager : IDisposable
 
 	    public override int GetHashCode()
 	    {
-		    return TransactionId.GetHashCode() ^ ItemCode.GetHashCode() ^
+		    return TransactionId.GetHashCode() ^ ItemCode.ToString().GetHashCode() ^
 			    FirstName.GetHashCode() ^ LastName.GetHashCode() ^
 			    EmailAddress.GetHashCode() ^ Comment.GetHashCode();
 	    }
