@@ -5,7 +5,6 @@ using RestSharp.Deserializers;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using System.Web;
 
 /// <summary>
 /// Decides whether an entered address is acceptable: blank check, then shape check, then the

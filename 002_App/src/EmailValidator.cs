@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Web;
 using Newtonsoft.Json;
 using RestSharp;
 using RestSharp.Deserializers;
