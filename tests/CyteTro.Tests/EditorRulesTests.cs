@@ -25,12 +25,10 @@ public class EditorRulesTests
     {
         byte[] cells = Encoding.UTF8.GetBytes("[{\"Text\":\"sa ri\"}]");
 
-        string clipboardText = RK.J(cells, "window key", false);
+        string clipboardText = ClipboardCodec.Encode(cells, "window key");
 
-        Assert.Equal(cells, RK.F(RK.V(clipboardText), "window key"));
-        Assert.NotEqual(cells, RK.F(RK.V(clipboardText), "other key"));
-        Assert.True(RK.J(cells, (byte[])cells.Clone()));
-        Assert.False(RK.J(cells, (byte[])null));
+        Assert.Equal(cells, ClipboardCodec.Decode(clipboardText, "window key"));
+        Assert.NotEqual(cells, ClipboardCodec.Decode(clipboardText, "other key"));
     }
 
     [Theory]

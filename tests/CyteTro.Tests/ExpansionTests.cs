@@ -19,7 +19,7 @@ public class ExpansionTests
         File.WriteAllText(Path.Combine(folder, "1.json"), JsonHelper.Serialize(new ShortcutTextExpansions(new[] { Expansion("sa", "sa-ri"), Expansion("pa", "pa-da") }), false));
         File.WriteAllText(Path.Combine(folder, "2.json"), JsonHelper.Serialize(new ShortcutTextExpansions(new[] { Expansion("SA", "other"), Expansion("ni", "ni-sa") }), false));
 
-        ShortcutTextExpansions set = A.QK.F<ShortcutTextExpansions>(folder);
+        ShortcutTextExpansions set = ShortcutTextExpansions.LoadFolder(folder);
         Directory.Delete(folder, true);
 
         var byShortcut = set.ToPairDictionary();

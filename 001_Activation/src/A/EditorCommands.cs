@@ -12,44 +12,44 @@ namespace A
         /// Static initializers run in the order written, so an exception in one field stops
         /// initialization of all later fields.
         /// </summary>
-        public static readonly RoutedCommand ClearSelectedCells = A.OMU.J(A.StringPool.Get(4944), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ClearSelectedCells = new RoutedCommand(A.StringPool.Get(4944), typeof(EditorCommands));
 
-        public static readonly RoutedCommand DecreaseFont = A.OMU.J(A.StringPool.Get(4995), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand DecreaseFont = new RoutedCommand(A.StringPool.Get(4995), typeof(EditorCommands));
 
-        public static readonly RoutedCommand IncreaseFont = A.OMU.J(A.StringPool.Get(5032), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand IncreaseFont = new RoutedCommand(A.StringPool.Get(5032), typeof(EditorCommands));
 
-        public static readonly RoutedCommand InsertPageBreak = A.OMU.J(A.StringPool.Get(5069), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand InsertPageBreak = new RoutedCommand(A.StringPool.Get(5069), typeof(EditorCommands));
 
-        public static readonly RoutedCommand JustifyCenter = A.OMU.J(A.StringPool.Get(5114), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand JustifyCenter = new RoutedCommand(A.StringPool.Get(5114), typeof(EditorCommands));
 
-        public static readonly RoutedCommand JustifyLeft = A.OMU.J(A.StringPool.Get(5153), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand JustifyLeft = new RoutedCommand(A.StringPool.Get(5153), typeof(EditorCommands));
 
-        public static readonly RoutedCommand JustifyRight = A.OMU.J(A.StringPool.Get(5188), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand JustifyRight = new RoutedCommand(A.StringPool.Get(5188), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShowAbout = A.OMU.J(A.StringPool.Get(5225), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShowAbout = new RoutedCommand(A.StringPool.Get(5225), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShiftCellsLeft = A.OMU.J(A.StringPool.Get(5256), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShiftCellsLeft = new RoutedCommand(A.StringPool.Get(5256), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShiftCellsRight = A.OMU.J(A.StringPool.Get(5299), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShiftCellsRight = new RoutedCommand(A.StringPool.Get(5299), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShiftDefaultOctave = A.OMU.J(A.StringPool.Get(5344), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShiftDefaultOctave = new RoutedCommand(A.StringPool.Get(5344), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShiftOctaveDown = A.OMU.J(A.StringPool.Get(5395), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShiftOctaveDown = new RoutedCommand(A.StringPool.Get(5395), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ShiftOctaveUp = A.OMU.J(A.StringPool.Get(5440), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ShiftOctaveUp = new RoutedCommand(A.StringPool.Get(5440), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleCellBoldState = A.OMU.J(A.StringPool.Get(5481), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleCellBoldState = new RoutedCommand(A.StringPool.Get(5481), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleCellDoubleUnderlineState = A.OMU.J(A.StringPool.Get(5536), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleCellDoubleUnderlineState = new RoutedCommand(A.StringPool.Get(5536), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleCellUnderlineState = A.OMU.J(A.StringPool.Get(5615), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleCellUnderlineState = new RoutedCommand(A.StringPool.Get(5615), typeof(EditorCommands));
 
-        public static readonly RoutedCommand TextCharacterVariationShift = A.OMU.J(A.StringPool.Get(5680), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand TextCharacterVariationShift = new RoutedCommand(A.StringPool.Get(5680), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleTabBehavior = A.OMU.J(A.StringPool.Get(5751), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleTabBehavior = new RoutedCommand(A.StringPool.Get(5751), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleAutoTab = A.OMU.J(A.StringPool.Get(5800), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleAutoTab = new RoutedCommand(A.StringPool.Get(5800), typeof(EditorCommands));
 
-        public static readonly RoutedCommand ToggleTextExpansion = A.OMU.J(A.StringPool.Get(5841), A.HUU.J(A.EPZ.J()));
+        public static readonly RoutedCommand ToggleTextExpansion = new RoutedCommand(A.StringPool.Get(5841), typeof(EditorCommands));
     }
 }

@@ -3,22 +3,22 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
-using RQF = Activation.Dialogs.MusicCellTextBox;
+using Activation.Dialogs;
 
 namespace A
 {
     internal sealed class HighlightAdorner : Adorner
     {
-        private RQF target;
+        private MusicCellTextBox target;
 
         /// <summary>
         /// The pen width comes from ConstantPool and is read once per adorner instance.
         /// </summary>
-        private Pen borderPen = new System.Windows.Media.Pen((System.Windows.Media.Brush)A.EMU.J(), A.ConstantPool.ReadDouble(1368));
+        private Pen borderPen = new System.Windows.Media.Pen(SystemColors.HighlightBrush, A.ConstantPool.ReadDouble(1368));
 
         public HighlightAdorner(System.Windows.UIElement adornedElement) : base(adornedElement)
         {
-            this.target = A.YPZ.J(adornedElement);
+            this.target = adornedElement as MusicCellTextBox;
             // Construction fails here instead of rendering later without a target.
             if (this.target == null)
             {
@@ -29,7 +29,7 @@ namespace A
         protected override System.Windows.Size MeasureOverride(System.Windows.Size constraint)
         {
             System.Windows.Size result = base.MeasureOverride(constraint);
-            A.SMU.J(this);
+            this.InvalidateVisual();
             return result;
         }
 
@@ -38,10 +38,10 @@ namespace A
             base.OnRender(drawingContext);
             // The rectangle is built, then adjusted by two pool constants, before it is drawn.
             System.Windows.Rect r = default(System.Windows.Rect);
-            A.GMU.J(ref r, A.WMU.J(A.IMU.J(this)));
-            A.HMU.J(ref r, A.ConstantPool.ReadDouble(1352), A.ConstantPool.ReadDouble(1360));
+            r = new Rect(this.AdornedElement.RenderSize);
+            r.Inflate(A.ConstantPool.ReadDouble(1352), A.ConstantPool.ReadDouble(1360));
             // The null brush draws only the outline, so the adorned cell stays visible.
-            A.RMU.J(drawingContext, null, borderPen, r);
+            drawingContext.DrawRectangle(null, borderPen, r);
         }
     }
 }

@@ -9,16 +9,16 @@ namespace A
     /// </summary>
     internal static class ListCommands
     {
-        public static readonly RoutedCommand MoveUp = A.OMU.J(A.StringPool.Get(4726), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand MoveUp = new RoutedCommand(A.StringPool.Get(4726), typeof(ListCommands));
 
-        public static readonly RoutedCommand MoveDown = A.OMU.J(A.StringPool.Get(4757), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand MoveDown = new RoutedCommand(A.StringPool.Get(4757), typeof(ListCommands));
 
-        public static readonly RoutedCommand Delete = A.OMU.J(A.StringPool.Get(4792), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand Delete = new RoutedCommand(A.StringPool.Get(4792), typeof(ListCommands));
 
-        public static readonly RoutedCommand InsertNew = A.OMU.J(A.StringPool.Get(4821), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand InsertNew = new RoutedCommand(A.StringPool.Get(4821), typeof(ListCommands));
 
-        public static readonly RoutedCommand Duplicate = A.OMU.J(A.StringPool.Get(4858), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand Duplicate = new RoutedCommand(A.StringPool.Get(4858), typeof(ListCommands));
 
-        public static readonly RoutedCommand InsertBlankLine = A.OMU.J(A.StringPool.Get(4893), A.HUU.J(A.OPZ.J()));
+        public static readonly RoutedCommand InsertBlankLine = new RoutedCommand(A.StringPool.Get(4893), typeof(ListCommands));
     }
 }

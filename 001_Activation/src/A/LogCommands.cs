@@ -7,8 +7,8 @@ namespace A
     /// </summary>
     internal static class LogCommands
     {
-        public static readonly RoutedCommand SendApplicationLogs = A.OMU.J(A.StringPool.Get(5894), A.HUU.J(A.SPZ.J()));
+        public static readonly RoutedCommand SendApplicationLogs = new RoutedCommand(A.StringPool.Get(5894), typeof(LogCommands));
 
-        public static readonly RoutedCommand ZipApplicationLogs = A.OMU.J(A.StringPool.Get(5923), A.HUU.J(A.SPZ.J()));
+        public static readonly RoutedCommand ZipApplicationLogs = new RoutedCommand(A.StringPool.Get(5923), typeof(LogCommands));
     }
 }

@@ -9,6 +9,7 @@ namespace A
     using System.IO;
     using System.Linq;
     using System.Printing;
+    using System.Reflection;
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
@@ -23,27 +24,12 @@ namespace A
     using Cymevik.Core;
     using RenneTo.MusicEditor.Core;
     using RenneTo.MusicEditor.UI;
+    using RenneTo.MusicEditor.UI.Properties;
     using Microsoft.Win32;
     using ObreliaSoftware.Utilities;
+    using Syncfusion.Windows.Tools.Controls;
+    using LicenseManager = global::LicenseManager;
     using Activation.Dialogs;
-    using ADF = TextJustificationChangedEventArgs;
-    using DFF = Activation.Dialogs.ActivationDialog;
-    using F = Activation.Dialogs.ColorChangedEventArgs;
-    using HK = App.Player.MediaChangedEventArgs;
-    using HQF = Activation.Dialogs.DocumentPreviewWindow;
-    using JMZ = MusicCellComparer;
-    using KDF = Activation.Dialogs.SplashPanel;
-    using LMZ = TextRoutedEventArgs;
-    using MMZ = RenneTo.MusicEditor.Core.AutoOctaveRoutedEventHandler;
-    using MQF = CyteTro.AboutWindow;
-    using NK = LicenseManager;
-    using OMZ = TextRoutedEventArgs;
-    using SFF = FontCatalog;
-    using SMZ = TransparentOverlay;
-    using VMZ = MusicDocumentPaginator;
-    using WFF = Cymevik.Core.Wpf.CymevikFreeEditions;
-    using WK = ActivationMode;
-    using ZDF = TextExpansionMenu;
 
     internal sealed partial class TJU : Window, IDisposable
     {
@@ -75,7 +61,7 @@ namespace A
         private readonly List<string> _recentMedia = new List<string>();
         /// <summary>
         /// _editableCells holds Note cells, _simpleCells lyric cells and _textCells the cells
-        /// passing PHU.J, all in document order. Each index dictionary maps a cell to its position
+        /// that are tab stops, all in document order. Each index dictionary maps a cell to its position
         /// in its list, and _cellGridIndices indexes _textCells.
         /// </summary>
         private List<MusicCellTextBox> _editableCells = new List<MusicCellTextBox>();
@@ -105,7 +91,7 @@ namespace A
         /// CopyToClipboard and PasteFromClipboard both use this value, so a paste reads what this
         /// window encoded.
         /// </summary>
-        private readonly string _clipboardKey = LRU.J();
+        private readonly string _clipboardKey = Guid.NewGuid().ToString();
         private MusicCellTextBox _lastFocusedCell;
         private Grid _currentFocusedGrid;
         private bool _showGridLines;
@@ -127,14 +113,14 @@ namespace A
         private AutoResetEvent _statusMessageEvent = new AutoResetEvent(false);
         private Task _validationTask;
         private bool _autoOctave;
-        private double _docMargin = WJU.ars(4360);
-        private SFF _segoeUiIndices = loadSegoeUiIndices();
+        private double _docMargin = ConstantPool.ReadDouble(4360);
+        private FontCatalog _segoeUiIndices = loadSegoeUiIndices();
         private string _selectedFont;
         private ReadOnlyDictionary<string, ExpansionPair[]> _selectedExpansions;
         private int _selectedExpansionIndex;
         private int _savedUndoCount;
-        private FixedSizeStack<RDF> _undoRecords = new FixedSizeStack<RDF>(WJU.J(4368), null);
-        private FixedSizeStack<RDF> _redoRecords = new FixedSizeStack<RDF>(WJU.J(4372), null);
+        private FixedSizeStack<RDF> _undoRecords = new FixedSizeStack<RDF>(ConstantPool.ReadInt32(4368), null);
+        private FixedSizeStack<RDF> _redoRecords = new FixedSizeStack<RDF>(ConstantPool.ReadInt32(4372), null);
 
         public TJU()
         {
@@ -144,12 +130,12 @@ namespace A
                 fontColorPicker.AddColorChangedHandler(FontColorPicker_ColorChanged);
                 mediaPlayer.SetPlaylistProvider(() => _recentMedia);
 
-                RFF.J(GJU.J(18761) + KRU.J(_segoeUiIndices), false);
-                TextElement.SetFontFamily(mgBase, PRU.J(_segoeUiIndices, GJU.J(18792)));
+                AppLogger.DebugMasked(StringPool.Get(18761) + _segoeUiIndices.Count, false);
+                TextElement.SetFontFamily(mgBase, _segoeUiIndices[StringPool.Get(18792)]);
 
                 Loaded += CymevikMusicEditorMain_Loaded;
-                _showGridLines = TRU.J(UAU.J());
-                AutoTab = VRU.J(UAU.J());
+                _showGridLines = Settings.Default.ShowGridLines;
+                AutoTab = Settings.Default.AutoTab;
 
                 // Assigning IsChecked raises the Checked handlers here, before any grid exists, so
                 // SectionShowGridLines_Checked finds no borders to change.
@@ -166,27 +152,27 @@ namespace A
                 // The application property must hold a bool before this window is created.
                 // Unboxing a missing entry throws, and the catch below logs and rethrows.
                 _viewerMode = (bool)Application.Current.Properties[StringTable.Get(-2074872200)];
-                menuItem_ProductName.Header = (_viewerMode ? GJU.J(11852) : GJU.J(11807)) + GJU.J(18823);
+                menuItem_ProductName.Header = (_viewerMode ? StringPool.Get(11852) : StringPool.Get(11807)) + StringPool.Get(18823);
 
                 string startupArgument = Application.Current.Properties[StringTable.Get(-2074872176)] as string;
-                if (startupArgument != null && string.Equals(startupArgument, GJU.J(18836), StringComparison.InvariantCultureIgnoreCase))
+                if (startupArgument != null && string.Equals(startupArgument, StringPool.Get(18836), StringComparison.InvariantCultureIgnoreCase))
                 {
                     // The argument must be cleared: the Loaded handler treats any non-empty value
-                    // as a file to open, and would otherwise report the GJU.J(18836) keyword as a
+                    // as a file to open, and would otherwise report the StringPool.Get(18836) keyword as a
                     // missing file.
                     Application.Current.Properties[StringTable.Get(-2074872176)] = string.Empty;
                     resetUserSettings();
                 }
 
-                _maxRecentDocuments = JRU.J(UAU.J());
-                StringCollection recentFileNames = DYU.J(UAU.J()) ?? new StringCollection();
+                _maxRecentDocuments = Settings.Default.MaxRecentDocuments;
+                StringCollection recentFileNames = Settings.Default.RecentDocuments ?? new StringCollection();
                 // Stored names beyond _maxRecentDocuments are dropped on load, and a null setting
                 // counts as empty.
                 _recentDocuments = new List<string>(recentFileNames.Cast<string>().Take(_maxRecentDocuments));
-                MaxOpenFiles = QYU.J(UAU.J());
-                if (!string.IsNullOrEmpty(NYU.J(UAU.J())))
+                MaxOpenFiles = Settings.Default.MaxRecentSections;
+                if (!string.IsNullOrEmpty(Settings.Default.RecentSections))
                 {
-                    List<MusicSection> sections = QK.U<List<MusicSection>>(NYU.J(UAU.J()), false);
+                    List<MusicSection> sections = JsonHelper.Deserialize<List<MusicSection>>(Settings.Default.RecentSections);
                     // Saved sections beyond MaxOpenFiles are dropped.
                     openFiles.AddRange(sections.Take(MaxOpenFiles));
                 }
@@ -199,7 +185,7 @@ namespace A
 
                 loadWindowLayout();
 
-                menuItem_ShowMediaPlayer.IsChecked = (int)HYU.J(mediaPlayer) != WJU.J(4416);
+                menuItem_ShowMediaPlayer.IsChecked = (int)DockingManager.GetState(mediaPlayer) != ConstantPool.ReadInt32(4416);
                 // Raises Checked, which flips _autoOctave from false to true and sets
                 // lblOctaveOnOff; assigning true again later would raise nothing.
                 menuItem_AutoOctave.IsChecked = true;
@@ -207,13 +193,13 @@ namespace A
                 if (_shortcutExpansions.Count > 0)
                 {
                     ItemCollection items = cb_ShortcutTextExpansions.Items;
-                    // Sorted by name. The remembered name from EYU.J is matched case-insensitively
+                    // Sorted by name. The remembered SelectedExpansionSet is matched case-insensitively
                     // to find the index to restore.
                     foreach (string expansionName in _shortcutExpansions.Keys.OrderBy(name => name))
                     {
                         items.Add(new ComboBoxItem { Content = expansionName });
 
-                        if (string.Equals(expansionName, EYU.J(UAU.J()), StringComparison.InvariantCultureIgnoreCase))
+                        if (string.Equals(expansionName, Settings.Default.SelectedExpansionSet, StringComparison.InvariantCultureIgnoreCase))
                         {
                             _selectedExpansionIndex = items.Count - 1;
                         }
@@ -233,7 +219,7 @@ namespace A
             }
             catch (Exception e)
             {
-                RFF.F(new CymevikException(GJU.J(18853), e));
+                AppLogger.ReportException(new CymevikException(StringPool.Get(18853), e));
                 throw;
             }
         }
@@ -249,40 +235,40 @@ namespace A
 
         internal bool AutoTab { get { return _autoTab; } set { _autoTab = value; } }
 
-        private static SFF loadSegoeUiIndices()
+        private static FontCatalog loadSegoeUiIndices()
         {
-            string sectionDefinitionsFolder = GZU.J(WZU.J(QFU.J())) ?? string.Empty;
+            string sectionDefinitionsFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? string.Empty;
 
-            return new SFF(new[] { Path.Combine(sectionDefinitionsFolder, GJU.J(8574)) });
+            return new FontCatalog(new[] { Path.Combine(sectionDefinitionsFolder, StringPool.Get(8574)) });
         }
 
         /// <summary>
-        /// Each subfolder directly under the GJU.J(8632) folder that matches GJU.J(8663) is one
+        /// Each subfolder directly under the StringPool.Get(8632) folder that matches StringPool.Get(8663) is one
         /// expansion set, keyed by the folder name. A missing folder gives an empty dictionary.
         /// </summary>
         private static Dictionary<string, ShortcutTextExpansions> createShortcutExpansions()
         {
-            RFF.J(GJU.J(8585), false);
+            AppLogger.DebugMasked(StringPool.Get(8585), false);
 
             Dictionary<string, ShortcutTextExpansions> expansionsByName = new Dictionary<string, ShortcutTextExpansions>();
 
-            string shortcutFolder = GZU.J(WZU.J(QFU.J())) ?? string.Empty;
-            shortcutFolder = Path.Combine(shortcutFolder, GJU.J(8632));
+            string shortcutFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? string.Empty;
+            shortcutFolder = Path.Combine(shortcutFolder, StringPool.Get(8632));
             if (Directory.Exists(shortcutFolder))
             {
                 StringBuilder errorBuilder = new StringBuilder();
 
-                foreach (string fileName in Directory.EnumerateDirectories(shortcutFolder, GJU.J(8663), SearchOption.TopDirectoryOnly))
+                foreach (string fileName in Directory.EnumerateDirectories(shortcutFolder, StringPool.Get(8663), SearchOption.TopDirectoryOnly))
                 {
                     try
                     {
                         string expansionName = Path.GetFileName(fileName);
-                        expansionsByName.Add(expansionName, QK.F<ShortcutTextExpansions>(fileName));
+                        expansionsByName.Add(expansionName, ShortcutTextExpansions.LoadFolder(fileName));
                     }
                     catch (Exception e)
                     {
                         errorBuilder.AppendLine(fileName);
-                        RFF.J(fileName, e);
+                        AppLogger.DebugException(fileName, e);
                     }
                 }
 
@@ -292,7 +278,7 @@ namespace A
                 }
             }
 
-            RFF.J(GJU.J(8672), false);
+            AppLogger.DebugMasked(StringPool.Get(8672), false);
 
             return expansionsByName;
         }
@@ -302,12 +288,12 @@ namespace A
         /// </summary>
         private static MusicSection createBlankSection()
         {
-            MusicSection section = new MusicSection(GJU.J(8717), 1, new[] { 1d });
+            MusicSection section = new MusicSection(StringPool.Get(8717), 1, new[] { 1d });
 
             MusicCell blankCell = new MusicCell
             {
                 CellType = MusicCellType.Comment,
-                Text = GJU.J(8717),
+                Text = StringPool.Get(8717),
                 Alignment = HorizontalAlignment.Left,
                 Bold = false,
                 Underline = false
@@ -320,10 +306,10 @@ namespace A
 
         private void setCellTypeLegendColors()
         {
-            lbl_LegendNote.Foreground = PDF.F(MusicCellType.Note);
-            lbl_LegendComment.Foreground = PDF.F(MusicCellType.Comment);
-            lbl_LegendLyrics.Foreground = PDF.F(MusicCellType.NotationLyrics);
-            lbl_LegendText.Foreground = PDF.F(MusicCellType.Label);
+            lbl_LegendNote.Foreground = SectionGridBuilder.GetFocusedBrush(MusicCellType.Note);
+            lbl_LegendComment.Foreground = SectionGridBuilder.GetFocusedBrush(MusicCellType.Comment);
+            lbl_LegendLyrics.Foreground = SectionGridBuilder.GetFocusedBrush(MusicCellType.NotationLyrics);
+            lbl_LegendText.Foreground = SectionGridBuilder.GetFocusedBrush(MusicCellType.Label);
         }
 
         /// <summary>
@@ -342,7 +328,7 @@ namespace A
                 cell.UpdateBrushes(isSelected);
             }
 
-            SMU.F(grid);
+            grid.InvalidateVisual();
         }
 
         /// <summary>
@@ -352,26 +338,26 @@ namespace A
         /// restoreUndoRecord add many grids and index them once. Pass addUndoRecord as false when
         /// rebuilding from a file or an undo record.
         /// </summary>
-        private KDF createBlankGrid(MusicSection section, bool addUndoRecord = true)
+        private SplashPanel createBlankGrid(MusicSection section, bool addUndoRecord = true)
         {
-            RK.J<MusicSection>(section, GJU.J(6657));
+            ArgumentGuard.NotNull(section, StringPool.Get(6657));
 
             if (addUndoRecord)
             {
                 this.addUndoRecord(_undoRecords);
             }
 
-            KDF grid = null;
+            SplashPanel grid = null;
 
             // In viewer mode no handlers from this window are attached to the grid or its cells.
             if (!_viewerMode)
             {
-                grid = PDF.J(section, musicCell_GotFocus, musicCell_LostFocus, musicCell_AutoTab);
+                grid = section.BuildGridWithOptions(new SectionGridBuilder.GridBuildOptions(false, false, musicCell_GotFocus, musicCell_LostFocus, musicCell_AutoTab));
                 grid.IsKeyboardFocusWithinChanged += grid_IsKeyboardFocusWithinChanged;
 
                 foreach (MusicCellTextBox cell in grid.Children.OfType<MusicCellTextBox>())
                 {
-                    AHU.J(cell, _autoOctave);
+                    cell.SetOverwriting(_autoOctave);
                     cell.AddTextChangedUndoRecord += musicCell_AddUndoRecord;
 
                     MusicCellType cellType = cell.CellType;
@@ -383,13 +369,13 @@ namespace A
                     {
                         // Only Note cells get auto-octave handling and only lyric cells get
                         // shortcut expansion; comment and text cells get neither.
-                        UHU.J(cell, new MMZ(musicCell_AutoOctave));
+                        cell.AddAutoOctaveHandler(new AutoOctaveRoutedEventHandler(musicCell_AutoOctave));
                     }
                 }
             }
             else
             {
-                grid = PDF.J(section);
+                grid = section.BuildGrid(false);
             }
 
             if (_showGridLines)
@@ -408,7 +394,7 @@ namespace A
             // and the focus handlers all look up _grids by Grid.GetRow and depend on this.
             mgBase.RowDefinitions.Add(row);
 
-            OEU.J(grid, WJU.J(1996));
+            Grid.SetColumn(grid, ConstantPool.ReadInt32(1996));
 
             if (!_viewerMode && CurrentFocusedGrid != null)
             {
@@ -462,7 +448,7 @@ namespace A
             int simpleCellIndex = 0;
             int textCellIndex = 0;
 
-            foreach (KDF grid in _grids.Select(element => element.Grid))
+            foreach (SplashPanel grid in _grids.Select(element => element.Grid))
             {
                 foreach (MusicCellTextBox musicCellTextBox in grid.Children.OfType<MusicCellTextBox>())
                 {
@@ -477,9 +463,9 @@ namespace A
                         _simpleCellIndices.Add(musicCellTextBox, simpleCellIndex++);
                     }
 
-                    // This is not an else branch: a Note or lyric cell that also passes PHU.J
+                    // This is not an else branch: a Note or lyric cell that is also a tab stop
                     // appears both in its own list and in _textCells.
-                    if (PHU.J(musicCellTextBox))
+                    if (musicCellTextBox.IsTabStop)
                     {
                         _textCells.Add(musicCellTextBox);
                         _cellGridIndices.Add(musicCellTextBox, textCellIndex++);
@@ -512,7 +498,7 @@ namespace A
         }
 
         /// <summary>
-        /// The description falls back from the long title to the file name, then to GJU.J(8738).
+        /// The description falls back from the long title to the file name, then to StringPool.Get(8738).
         /// Font size, orientation and margin come from the current view settings.
         /// </summary>
         private MusicDocument getMusicDocument()
@@ -520,13 +506,13 @@ namespace A
             string description = _longTitle;
             if (string.IsNullOrEmpty(description))
             {
-                description = !string.IsNullOrEmpty(_lastDocumentPath) ? Path.GetFileName(_lastDocumentPath) : GJU.J(8738);
+                description = !string.IsNullOrEmpty(_lastDocumentPath) ? Path.GetFileName(_lastDocumentPath) : StringPool.Get(8738);
             }
 
             MusicDocument music = new MusicDocument(description, _grids.Select(element => element.Section).ToList(), _selectedFont);
-            GHU.J(music, TextElement.GetFontSize(mgBase));
-            HHU.J(music, _isLandscape);
-            RHU.J(music, _docMargin);
+            music.FontSize = TextElement.GetFontSize(mgBase);
+            music.PrintLandscape = _isLandscape;
+            music.PageMargin = _docMargin;
 
             return music;
         }
@@ -558,7 +544,7 @@ namespace A
                 if (index >= 0 && index < _grids.Count)
                 {
                     MusicSection section = _grids[index].Section;
-                    lblIndex.Content = VZU.J(section);
+                    lblIndex.Content = section.Name;
                 }
             }
         }
@@ -567,12 +553,12 @@ namespace A
         {
             try
             {
-                // Without the GJU.J(8240) property the application shuts down with exit code
-                // WJU.J(2072).
+                // Without the StringPool.Get(8240) property the application shuts down with exit code
+                // ConstantPool.ReadInt32(2072).
                 if (!(bool)Application.Current.Properties[StringTable.Get(-2074872248)])
                 {
-                    MessageBox.Show(GJU.J(8767), GJU.J(9083), MessageBoxButton.OK, MessageBoxImage.Error);
-                    Application.Current.Shutdown(WJU.J(2072));
+                    MessageBox.Show(StringPool.Get(8767), StringPool.Get(9083), MessageBoxButton.OK, MessageBoxImage.Error);
+                    Application.Current.Shutdown(ConstantPool.ReadInt32(2072));
                 }
 
                 FontFamily fontFamily = TextElement.GetFontFamily(mgBase);
@@ -585,22 +571,22 @@ namespace A
                     menu_Edit.IsEnabled = false;
                     menu_Edit.Visibility = Visibility.Collapsed;
 
-                    VUF.J<MenuItem>(menu_File.Items, new[] { menuItem_NewFile, menuItem_SaveFile, menuItem_SaveAsFile });
-                    VUF.J<MenuItem>(menu_Section.Items, new[] { menuItem_InsertSection, menuItem_InsertBlankLine, menuItem_DuplicateSection, menuItem_MoveSectionUp, menuItem_MoveSectionDown, menuItem_DeleteSection });
-                    VUF.J<Label>(statusBar.Items, new[] { lblAutoTabOnOff, lblOctaveOnOff });
+                    menu_File.Items.RemoveItemsAndRedundantSeparators(new[] { menuItem_NewFile, menuItem_SaveFile, menuItem_SaveAsFile });
+                    menu_Section.Items.RemoveItemsAndRedundantSeparators(new[] { menuItem_InsertSection, menuItem_InsertBlankLine, menuItem_DuplicateSection, menuItem_MoveSectionUp, menuItem_MoveSectionDown, menuItem_DeleteSection });
+                    statusBar.Items.RemoveItemsAndRedundantSeparators(new[] { lblAutoTabOnOff, lblOctaveOnOff });
                 }
                 else
                 {
                     // Only the editor fetches the current section; InsertBlankLineCommand waits
                     // for it.
-                    FGU.J(new Action(beginLoadCurrentSection));
+                    Task.Run(new Action(beginLoadCurrentSection));
 
                     stk_ViewerTools.IsEnabled = false;
                     stk_ViewerTools.Visibility = Visibility.Collapsed;
 
                     if (!string.IsNullOrEmpty(_badShortcutFiles))
                     {
-                        MessageBox.Show(this, GJU.J(9142) + _badShortcutFiles, GJU.J(9263), MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(this, StringPool.Get(9142) + _badShortcutFiles, StringPool.Get(9263), MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                 }
 
@@ -613,7 +599,7 @@ namespace A
                 {
                     if (!File.Exists(startupFile))
                     {
-                        MessageBox.Show(GJU.J(9328) + DHU.J() + GJU.J(9375) + startupFile, GJU.J(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(StringPool.Get(9328) + Environment.NewLine + StringPool.Get(9375) + startupFile, StringPool.Get(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     else
                     {
@@ -627,7 +613,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(9441), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(9441), ex), false, this);
             }
         }
 
@@ -638,23 +624,23 @@ namespace A
                 // Reset first so that a wait starting while this runs blocks until the new section
                 // is in place.
                 window._currentSectionLoadedEvent.Reset();
-                window._currentSection = AGU.J();
+                window._currentSection = CyteTro.Sections.EditSectionWindow.BlankLine;
             }
             catch (Exception e)
             {
-                RFF.J(new CymevikException(GJU.J(9514), e), false);
+                AppLogger.HandleException(new CymevikException(StringPool.Get(9514), e), false);
             }
             finally
             {
                 // Set in finally so that waiters in InsertBlankLineCommand and OnClosing are
-                // released even when AGU.J throws; _currentSection then keeps its previous value.
+                // released even when EditSectionWindow.BlankLine throws; _currentSection then keeps its previous value.
                 window._currentSectionLoadedEvent.Set();
             }
         }
 
         /// <summary>
         /// With no grids, or in viewer mode, nothing counts as unsaved. Each call builds the whole
-        /// document and runs it through XMZ.J. updateTitleBar calls this, so every title update
+        /// document and hashes it. updateTitleBar calls this, so every title update
         /// costs work in proportion to document size.
         /// </summary>
         private bool hasUnsavedChanges()
@@ -664,7 +650,7 @@ namespace A
                 return false;
             }
 
-            return !RK.J(XMZ.J<MusicDocument>(getMusicDocument()), _lastDocument);
+            return _lastDocument == null || !getMusicDocument().ComputeHash().SequenceEqual(_lastDocument);
         }
 
         private void IsEditor(object sender, CanExecuteRoutedEventArgs e)
@@ -709,7 +695,7 @@ namespace A
         /// </summary>
         private void IsValidClipboard(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !_viewerMode && (IsRangeSelected || _lastFocusedCell != null) && Clipboard.ContainsData(GJU.J(2181));
+            e.CanExecute = !_viewerMode && (IsRangeSelected || _lastFocusedCell != null) && Clipboard.ContainsData(StringPool.Get(2181));
             e.Handled = true;
         }
 
@@ -763,7 +749,7 @@ namespace A
                     int columnIndex = Grid.GetColumn(cell);
 
                     // the lyric belongs to the note cell in the row above it
-                    return CGU.J(_grids[gridIndex].Section, rowIndex - 1, columnIndex).CellType == MusicCellType.Note;
+                    return _grids[gridIndex].Section[rowIndex - 1, columnIndex].CellType == MusicCellType.Note;
             }
 
             return true;
@@ -859,7 +845,7 @@ namespace A
             underlineButton.IsChecked = musicCell.Underline;
             doubleUnderlineButton.IsChecked = musicCell.DoubleUnderline;
 
-            fontColorPicker.F(MFF.J(FXU.J(musicCell)));
+            fontColorPicker.F(BrushFactory.a(musicCell.FontColor));
             justificationPicker.ApplyJustification(musicCell.Alignment);
 
             L();
@@ -895,15 +881,15 @@ namespace A
 
         private MusicCellTextBox findCellInNewSection(MusicCellType cellType)
         {
-            // A section from NGU.J is added only when DGU.J and QGU.J both accept the last
-            // section. The cell lists are rebuilt before returning so the new cells can be
+            // A copy of the last section is added only when it repeats automatically and holds a
+            // cell of the type. The cell lists are rebuilt before returning so the new cells can be
             // navigated. Returns null when nothing is added. _grids must not be empty.
             GridElement lastGridElement = _grids[_grids.Count - 1];
-            if (DGU.J(lastGridElement.Section))
+            if (lastGridElement.Section.AutoRepeat)
             {
-                if (QGU.J(lastGridElement.Section, cellType))
+                if (lastGridElement.Section.ContainsMusicCellOfType(cellType))
                 {
-                    MusicCellTextBox musicCellTextBox = createBlankGrid(NGU.J(lastGridElement.Section), true)
+                    MusicCellTextBox musicCellTextBox = createBlankGrid(new MusicSection(lastGridElement.Section), true)
                         .Children.OfType<MusicCellTextBox>()
                         .FirstOrDefault(cell => cell.CellType == cellType);
 
@@ -919,9 +905,9 @@ namespace A
         private MusicCellTextBox getFirstSelectableCell()
         {
             GridElement lastGridElement = _grids[_grids.Count - 1];
-            if (DGU.J(lastGridElement.Section))
+            if (lastGridElement.Section.AutoRepeat)
             {
-                MusicCellTextBox musicCellTextBox = createBlankGrid(NGU.J(lastGridElement.Section), true)
+                MusicCellTextBox musicCellTextBox = createBlankGrid(new MusicSection(lastGridElement.Section), true)
                     .Children.OfType<MusicCellTextBox>()
                     .FirstOrDefault();
 
@@ -937,7 +923,7 @@ namespace A
         {
             // From the last cell in the list, findCellInNewSection may add a section and focus its
             // first cell of the same type. A cell missing from cellIndices moves nowhere.
-            RK.J<MusicCellTextBox>(cell, GJU.J(9660));
+            ArgumentGuard.NotNull(cell, StringPool.Get(9660));
 
             MusicCellType musicCellType = cell.CellType;
             MusicCellTextBox nextCell = null;
@@ -959,7 +945,7 @@ namespace A
             if (nextCell != null)
             {
                 nextCell.Focus();
-                (BCZ.J(RGU.J(nextCell)) ?? nextCell).BringIntoView();
+                ((nextCell.Parent as FrameworkElement) ?? nextCell).BringIntoView();
             }
         }
 
@@ -979,11 +965,11 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(9683), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(9683), ex), false, this);
             }
         }
 
-        private void musicCell_AutoOctave(object sender, LMZ e)
+        private void musicCell_AutoOctave(object sender, TextRoutedEventArgs e)
         {
             try
             {
@@ -994,14 +980,14 @@ namespace A
                     return;
                 }
 
-                char[] octaveMarkers = GJU.J(9756).ToCharArray();
+                char[] octaveMarkers = StringPool.Get(9756).ToCharArray();
                 string octaveMarkerString = null;
 
-                // The search for an octave marker stops at the caret when ZWU.J(cell) is true, and
+                // The search for an octave marker stops at the caret when the cell has keyboard focus, and
                 // otherwise covers the whole text; the last marker found wins. If there is none,
                 // earlier Note cells are searched backwards and the nearest one holding a marker
                 // supplies it.
-                string textBeforeCaret = ZWU.J(cell) ? cell.Text.Substring(0, cell.SelectionStart) : cell.Text;
+                string textBeforeCaret = cell.IsKeyboardFocused ? cell.Text.Substring(0, cell.SelectionStart) : cell.Text;
                 int currentOctaveMarkerPosition = textBeforeCaret.LastIndexOfAny(octaveMarkers);
                 if (currentOctaveMarkerPosition != -1)
                 {
@@ -1027,16 +1013,16 @@ namespace A
                 }
 
                 // With no marker anywhere octaveMarkerString stays null. String concatenation
-                // treats null as empty, so the result is JWU.J(e) alone.
-                cell.ReplaceSelection(JWU.J(e) + octaveMarkerString, false);
+                // treats null as empty, so the result is the typed text alone.
+                cell.ReplaceSelection(e.GetText() + octaveMarkerString, false);
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(9883), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(9883), ex), false, this);
             }
         }
 
-        private void musicCell_ShortcutTextExpansion(object sender, OMZ e)
+        private void musicCell_ShortcutTextExpansion(object sender, TextRoutedEventArgs e)
         {
             try
             {
@@ -1049,41 +1035,41 @@ namespace A
                 }
 
                 ExpansionPair[] expansions;
-                if (_selectedExpansions != null && _selectedExpansions.TryGetValue(KWU.J(e), out expansions))
+                if (_selectedExpansions != null && _selectedExpansions.TryGetValue(e.GetText(), out expansions))
                 {
                     if (expansions.Length == 1)
                     {
                         // A single expansion is applied at once: its value is split on the
-                        // WJU.J(2488) character and each part fills one lyric cell. With several
-                        // choices a menu opens, and the handler passed to VWU.J applies the pick.
-                        UpdateSimpleCells(sourceTextBox, expansions[0].ExpansionText.Split((char)WJU.J(2488)));
+                        // ConstantPool.ReadInt32(2488) character and each part fills one lyric cell. With several
+                        // choices a menu opens, and the menu's Closed handler applies the pick.
+                        UpdateSimpleCells(sourceTextBox, expansions[0].ExpansionText.Split((char)ConstantPool.ReadInt32(2488)));
                     }
                     else
                     {
-                        ZDF expansionMenu = new ZDF(expansions);
+                        TextExpansionMenu expansionMenu = new TextExpansionMenu(expansions);
                         expansionMenu.PlacementTarget = sender as UIElement;
                         expansionMenu.Placement = PlacementMode.Bottom;
-                        VWU.J(expansionMenu, new RoutedEventHandler((menuSender, args) =>
+                        expansionMenu.Closed += new RoutedEventHandler((menuSender, args) =>
                         {
-                            if (ZAZ.J(expansionMenu) != null)
+                            if (expansionMenu.Expansion != null)
                             {
-                                UpdateSimpleCells(sourceTextBox, ZAZ.J(expansionMenu));
+                                UpdateSimpleCells(sourceTextBox, expansionMenu.Expansion);
                                 return;
                             }
 
-                            if (!string.IsNullOrEmpty(UAZ.J(expansionMenu)))
+                            if (!string.IsNullOrEmpty(expansionMenu.KeyText))
                             {
-                                sourceTextBox.Select(WJU.J(4492), WJU.J(4496));
-                                sourceTextBox.ReplaceSelection(UAZ.J(expansionMenu), false);
+                                sourceTextBox.Select(ConstantPool.ReadInt32(4492), ConstantPool.ReadInt32(4496));
+                                sourceTextBox.ReplaceSelection(expansionMenu.KeyText, false);
                             }
-                        }));
+                        });
                         expansionMenu.IsOpen = true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(9956), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(9956), ex), false, this);
             }
         }
 
@@ -1096,7 +1082,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(10029), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(10029), ex), false, this);
             }
         }
 
@@ -1107,7 +1093,7 @@ namespace A
                 if (string.IsNullOrEmpty(requestedLoadPath))
                 {
                     OpenFileDialog documentToLoad = new OpenFileDialog();
-                    documentToLoad.Filter = GJU.J(10102);
+                    documentToLoad.Filter = StringPool.Get(10102);
                     documentToLoad.CheckFileExists = true;
                     documentToLoad.Multiselect = false;
                     // ShowDialog returns false or null when cancelled, and GetValueOrDefault
@@ -1129,12 +1115,12 @@ namespace A
                 {
                     if (!File.Exists(requestedLoadPath))
                     {
-                        MessageBox.Show(GJU.J(10213) + requestedLoadPath, GJU.J(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(StringPool.Get(10213) + requestedLoadPath, StringPool.Get(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
 
                     // another document is open, so the file is opened in a new instance
-                    Process.Start(MWU.J(Process.GetCurrentProcess().MainModule.FileName), GJU.J(10294) + requestedLoadPath);
+                    Process.Start(Path.GetFullPath(Process.GetCurrentProcess().MainModule.FileName), StringPool.Get(10294) + requestedLoadPath);
                 }
                 else
                 {
@@ -1143,53 +1129,53 @@ namespace A
             }
             catch (Exception e)
             {
-                throw new CymevikException(GJU.J(10305), e);
+                throw new CymevikException(StringPool.Get(10305), e);
             }
         }
 
         // loads the specified file path as the current document.
         private void loadMusicDocument(string filePath)
         {
-            SMZ busyIndicator = null;
+            TransparentOverlay busyIndicator = null;
 
             try
             {
                 if (filePath == null)
                 {
-                    throw new ArgumentNullException(GJU.J(10378));
+                    throw new ArgumentNullException(StringPool.Get(10378));
                 }
 
                 if (!File.Exists(filePath))
                 {
-                    throw TIU.J(filePath);
+                    throw new FileNotFoundException(filePath);
                 }
 
-                busyIndicator = new SMZ();
+                busyIndicator = new TransparentOverlay();
 
                 // The file is read before the current grids are cleared, so a file that cannot be
                 // read leaves the current document as it was. Errors from here on are shown by
                 // the catch below and are not passed on to LoadDocument.
-                MusicDocument musicDocument = XMZ.J<MusicDocument>(filePath);
+                MusicDocument musicDocument = HashedFileStore.LoadFromFile<MusicDocument>(filePath);
 
                 resetMusicDocument();
 
-                TextElement.SetFontSize(mgBase, VIU.J(musicDocument));
-                _isLandscape = ZIU.J(musicDocument);
+                TextElement.SetFontSize(mgBase, musicDocument.FontSize);
+                _isLandscape = musicDocument.PrintLandscape;
                 menuItem_PrintLandscape.IsChecked = _isLandscape;
                 menuItem_PrintPortrait.IsChecked = !_isLandscape;
 
-                // A document carrying the WJU.ars(2532) margin has it replaced by WJU.ars(2540)
+                // A document carrying the ConstantPool.ReadDouble(2532) margin has it replaced by ConstantPool.ReadDouble(2540)
                 // before snapping.
-                if (UIU.J(musicDocument) == WJU.ars(2532))
+                if (musicDocument.PageMargin == ConstantPool.ReadDouble(2532))
                 {
-                    RHU.J(musicDocument, WJU.ars(2540));
+                    musicDocument.PageMargin = ConstantPool.ReadDouble(2540);
                 }
 
                 // The stored margin is snapped to whichever of the two reference margins it is
                 // nearer to, and the menu check marks follow. A value exactly halfway counts as
                 // normal, because the comparison is strict.
-                bool isSmallMargin = Math.Abs(UIU.J(musicDocument) - WJU.ars(2548)) < Math.Abs(UIU.J(musicDocument) - WJU.ars(2556));
-                _docMargin = isSmallMargin ? WJU.ars(2572) : WJU.ars(2564);
+                bool isSmallMargin = Math.Abs(musicDocument.PageMargin - ConstantPool.ReadDouble(2548)) < Math.Abs(musicDocument.PageMargin - ConstantPool.ReadDouble(2556));
+                _docMargin = isSmallMargin ? ConstantPool.ReadDouble(2572) : ConstantPool.ReadDouble(2564);
                 menuItem_PrintSmallMargin.IsChecked = isSmallMargin;
                 menuItem_PrintNormalMargin.IsChecked = !isSmallMargin;
 
@@ -1201,7 +1187,7 @@ namespace A
                 buildEditableCellCollections();
 
                 // Taken from the document as read, including the margin replacement above.
-                _lastDocument = XMZ.J<MusicDocument>(musicDocument);
+                _lastDocument = musicDocument.ComputeHash();
                 _lastDocumentPath = filePath;
                 _longTitle = musicDocument.Title;
 
@@ -1217,7 +1203,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(ex, false);
+                AppLogger.HandleException(ex, false);
             }
             finally
             {
@@ -1315,7 +1301,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(10468), ex);
+                throw new CymevikException(StringPool.Get(10468), ex);
             }
         }
 
@@ -1333,7 +1319,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(10541), ex);
+                throw new CymevikException(StringPool.Get(10541), ex);
             }
         }
 
@@ -1347,28 +1333,28 @@ namespace A
             {
                 StringCollection recentFileNames = new StringCollection();
                 recentFileNames.AddRange(_recentDocuments.ToArray());
-                RIU.J(UAU.J(), recentFileNames);
+                Settings.Default.RecentDocuments = recentFileNames;
 
                 if (saveSettings)
                 {
-                    QAU.J(UAU.J());
+                    Settings.Default.Save();
                 }
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(10614), ex);
+                throw new CymevikException(StringPool.Get(10614), ex);
             }
         }
 
         /// <summary>
         /// Same move-to-front and trim as addRecentDocument, with sections matched
-        /// case-insensitively on VZU.J and capped at MaxOpenFiles.
+        /// case-insensitively on the name and capped at MaxOpenFiles.
         /// </summary>
         private void addRecentSection(MusicSection section)
         {
             try
             {
-                int index = openFiles.FindIndex(item => string.Equals(VZU.J(item), VZU.J(section), StringComparison.InvariantCultureIgnoreCase));
+                int index = openFiles.FindIndex(item => string.Equals(item.Name, section.Name, StringComparison.InvariantCultureIgnoreCase));
                 if (index != -1)
                 {
                     openFiles.RemoveAt(index);
@@ -1385,18 +1371,18 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(10687), ex);
+                throw new CymevikException(StringPool.Get(10687), ex);
             }
         }
 
         internal void saveRecentSections(bool saveSettings = true)
         {
-            List<MusicSection> sections = openFiles.Take(QYU.J(UAU.J())).ToList();
-            FNU.J(UAU.J(), QK.F<List<MusicSection>>(sections, false));
+            List<MusicSection> sections = openFiles.Take(Settings.Default.MaxRecentSections).ToList();
+            Settings.Default.RecentSections = JsonHelper.Serialize(sections, false);
 
             if (saveSettings)
             {
-                QAU.J(UAU.J());
+                Settings.Default.Save();
             }
         }
 
@@ -1404,14 +1390,14 @@ namespace A
         {
             try
             {
-                VMZ printParameters = new VMZ(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
+                MusicDocumentPaginator printParameters = new MusicDocumentPaginator(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
                 string title = string.IsNullOrEmpty(_longTitle) ? string.Empty : _longTitle;
-                HQF previewWindow = new HQF(title, ActualHeight, ActualWidth, this);
+                DocumentPreviewWindow previewWindow = new DocumentPreviewWindow(title, ActualHeight, ActualWidth, this);
                 previewWindow.ShowPaginator(printParameters);
             }
             catch (Exception e)
             {
-                throw new CymevikException(GJU.J(10876), e);
+                throw new CymevikException(StringPool.Get(10876), e);
             }
         }
 
@@ -1425,7 +1411,7 @@ namespace A
             try
             {
                 MessageBoxButton messageBoxButton = allowCancel ? MessageBoxButton.YesNoCancel : MessageBoxButton.YesNo;
-                MessageBoxResult messageBoxResult = MessageBox.Show(this, GJU.J(10949), GJU.J(11056), messageBoxButton, MessageBoxImage.Warning, MessageBoxResult.Yes);
+                MessageBoxResult messageBoxResult = MessageBox.Show(this, StringPool.Get(10949), StringPool.Get(11056), messageBoxButton, MessageBoxImage.Warning, MessageBoxResult.Yes);
                 if (messageBoxResult == MessageBoxResult.Yes)
                 {
                     return SaveDocument(showDialog);
@@ -1435,7 +1421,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11087), ex);
+                throw new CymevikException(StringPool.Get(11087), ex);
             }
         }
 
@@ -1443,11 +1429,11 @@ namespace A
         {
             try
             {
-                return MessageBox.Show(this, GJU.J(11160), GJU.J(11265), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes;
+                return MessageBox.Show(this, StringPool.Get(11160), StringPool.Get(11265), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes;
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11296), ex);
+                throw new CymevikException(StringPool.Get(11296), ex);
             }
         }
 
@@ -1455,11 +1441,11 @@ namespace A
         {
             try
             {
-                return MessageBox.Show(this, GJU.J(11369), GJU.J(11490), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes;
+                return MessageBox.Show(this, StringPool.Get(11369), StringPool.Get(11490), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes;
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11515), ex);
+                throw new CymevikException(StringPool.Get(11515), ex);
             }
         }
 
@@ -1473,11 +1459,11 @@ namespace A
                 if (showDialog || string.IsNullOrWhiteSpace(_lastDocumentPath))
                 {
                     SaveFileDialog saveFileDialog = new SaveFileDialog();
-                    WNU.J(saveFileDialog, true);
-                    saveFileDialog.Filter = GJU.J(10102);
+                    saveFileDialog.AddExtension = true;
+                    saveFileDialog.Filter = StringPool.Get(10102);
                     saveFileDialog.FilterIndex = 1;
-                    HNU.J(saveFileDialog, true);
-                    RNU.J(saveFileDialog, true);
+                    saveFileDialog.OverwritePrompt = true;
+                    saveFileDialog.CheckPathExists = true;
                     saveFileDialog.FileName = _lastDocumentPath ?? string.Empty;
 
                     bool? status = saveFileDialog.ShowDialog(this);
@@ -1500,7 +1486,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11588), ex);
+                throw new CymevikException(StringPool.Get(11588), ex);
             }
         }
 
@@ -1513,15 +1499,15 @@ namespace A
             try
             {
                 MusicDocument music = getMusicDocument();
-                byte[] savedDocument = XMZ.J<MusicDocument>(music);
+                byte[] savedDocument = music.ComputeHash();
 
-                XMZ.J<MusicDocument>(music, filePath);
+                music.SaveToFile(filePath);
                 // Taken as saved only once the file is written.
                 _lastDocument = savedDocument;
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11661), ex);
+                throw new CymevikException(StringPool.Get(11661), ex);
             }
             finally
             {
@@ -1535,7 +1521,7 @@ namespace A
             {
                 Visibility visibility = show ? Visibility.Visible : Visibility.Collapsed;
 
-                foreach (KDF grid in _grids.Select(element => element.Grid))
+                foreach (SplashPanel grid in _grids.Select(element => element.Grid))
                 {
                     foreach (Border border in grid.Children.OfType<Border>())
                     {
@@ -1545,27 +1531,27 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11734), ex);
+                throw new CymevikException(StringPool.Get(11734), ex);
             }
         }
 
         /// <summary>
-        /// The title is the mode's product name, then GJU.J(673) and the file name when a path is
-        /// known, then GJU.J(11897) while there are unsaved changes.
+        /// The title is the mode's product name, then StringPool.Get(673) and the file name when a path is
+        /// known, then StringPool.Get(11897) while there are unsaved changes.
         /// </summary>
         private void updateTitleBar()
         {
-            string applicationTitle = _viewerMode ? GJU.J(11852) : GJU.J(11807);
+            string applicationTitle = _viewerMode ? StringPool.Get(11852) : StringPool.Get(11807);
 
             if (!string.IsNullOrWhiteSpace(_lastDocumentPath))
             {
                 string fileName = Path.GetFileName(_lastDocumentPath);
-                applicationTitle = applicationTitle + GJU.J(673) + fileName;
+                applicationTitle = applicationTitle + StringPool.Get(673) + fileName;
             }
 
             if (hasUnsavedChanges())
             {
-                applicationTitle += GJU.J(11897);
+                applicationTitle += StringPool.Get(11897);
             }
 
             Title = applicationTitle;
@@ -1573,26 +1559,26 @@ namespace A
 
         private static void resetUserSettings()
         {
-            DNU.J(UAU.J());
+            Settings.Default.Reset();
         }
 
         private void saveWindowLayout()
         {
             try
             {
-                WindowPositionSettings windowPosition = VQU.J(this);
-                AQU.J(UAU.J(), QK.J<WindowPositionSettings>(windowPosition, false));
+                WindowPositionSettings windowPosition = new WindowPositionSettings(this.Top, this.Left, this.Height, this.Width, this.WindowState);
+                Settings.Default.WindowPosition = JsonHelper.Serialize(windowPosition, false);
 
                 using (StringWriter writer = new StringWriter())
                 {
-                    UQU.J(dockingManager, writer);
+                    dockingManager.SaveDockState(writer);
                     writer.Flush();
-                    JQU.J(UAU.J(), writer.ToString());
+                    Settings.Default.DockingLayout = writer.ToString();
                 }
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11902), ex);
+                throw new CymevikException(StringPool.Get(11902), ex);
             }
         }
 
@@ -1603,22 +1589,21 @@ namespace A
                 // With no stored position string, the window position is built from the five
                 // separate settings; otherwise the stored string is used. The docking layout is
                 // restored only when one was saved.
-                KQU.J(string.IsNullOrWhiteSpace(SQU.J(UAU.J()))
-                          ? CQU.J(EQU.J(UAU.J()), OQU.J(UAU.J()), BQU.J(UAU.J()), MQU.J(UAU.J()), LQU.J(UAU.J()))
-                          : QK.J<WindowPositionSettings>(SQU.J(UAU.J())),
-                      this);
+                (string.IsNullOrWhiteSpace(Settings.Default.WindowPosition)
+                          ? new WindowPositionSettings(Settings.Default.Top, Settings.Default.Left, Settings.Default.Height, Settings.Default.Width, Settings.Default.WindowState)
+                          : JsonHelper.Deserialize<WindowPositionSettings>(Settings.Default.WindowPosition)).RestoreWindowSettings(this);
 
-                if (!string.IsNullOrEmpty(PQU.J(UAU.J())))
+                if (!string.IsNullOrEmpty(Settings.Default.DockingLayout))
                 {
-                    using (StringReader reader = new StringReader(PQU.J(UAU.J())))
+                    using (StringReader reader = new StringReader(Settings.Default.DockingLayout))
                     {
-                        TQU.J(dockingManager, reader);
+                        dockingManager.LoadDockState(reader);
                     }
                 }
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(11975), ex);
+                throw new CymevikException(StringPool.Get(11975), ex);
             }
         }
 
@@ -1631,7 +1616,7 @@ namespace A
         /// MoveFocus returns false when the grid has nothing focusable first, and the first cell is
         /// then focused directly.
         /// </summary>
-        private void setLastFocusedCell(KDF grid)
+        private void setLastFocusedCell(SplashPanel grid)
         {
             if (!grid.MoveFocus(new TraversalRequest(FocusNavigationDirection.First)))
             {
@@ -1671,7 +1656,7 @@ namespace A
             if (_selectionEnd != -1 && _selectionEnd != targetIndex)
             {
                 // The end marker is removed from the previous end cell before the end moves.
-                PMU.F(_textCells[_selectionEnd], false);
+                _textCells[_selectionEnd].SelectedEnd = false;
             }
 
             _selectionEnd = targetIndex;
@@ -1705,7 +1690,7 @@ namespace A
                 _selectedCells.Add(selectableCell);
             }
 
-            PMU.F(cell, true);
+            cell.SelectedEnd = true;
 
             // Queued at Background priority so it runs after the current input event. While a
             // range is selected, keyboard focus then sits on lbl_FocusTarget, not inside a cell.
@@ -1743,11 +1728,11 @@ namespace A
                             int step = direction == FocusNavigationDirection.Left ? -1 : 1;
                             cellIndex += step;
                             // Left and Right walk _textCells in document order and skip cells for
-                            // which IQU.J is false; null is returned past either end.
+                            // which are read-only; null is returned past either end.
                             while (cellIndex >= 0 && cellIndex < _textCells.Count)
                             {
                                 MusicCellTextBox candidate = _textCells[cellIndex];
-                                if (IQU.J(candidate))
+                                if (!candidate.IsReadOnly)
                                 {
                                     nextCell = candidate;
                                     break;
@@ -1768,7 +1753,7 @@ namespace A
         {
             try
             {
-                RFF.J(GJU.J(12048), false);
+                AppLogger.DebugMasked(StringPool.Get(12048), false);
 
                 XmlDocument versionDocument = new XmlDocument();
                 // A null XmlResolver stops LoadXml from fetching external DTDs or entities that
@@ -1776,26 +1761,26 @@ namespace A
                 versionDocument.XmlResolver = null;
 
                 // The data is two halves. Each byte of the second half is XORed with the byte at
-                // the same position in the first half, and the result is decoded with QEU.J().
+                // the same position in the first half, and the result is decoded as UTF-8.
                 // Example: 8 bytes give 4 bytes of text: byte 4 with byte 0, through byte 7 with
                 // byte 3.
-                byte[] data = DEU.J(FDU.J(UAU.J()));
+                byte[] data = Convert.FromBase64String(Settings.Default.AvailableVersion);
 
                 // the second half of the data is masked with the first half
-                string versionXml = QEU.J().GetString(data.Skip(data.Length / 2).Select((value, index) => (byte)(value ^ data[index])).ToArray());
+                string versionXml = Encoding.UTF8.GetString(data.Skip(data.Length / 2).Select((value, index) => (byte)(value ^ data[index])).ToArray());
                 versionDocument.LoadXml(versionXml);
 
-                return new Version(versionDocument.SelectSingleNode(GJU.J(12099)).InnerText);
+                return new Version(versionDocument.SelectSingleNode(StringPool.Get(12099)).InnerText);
             }
             catch (Exception ex)
             {
-                CymevikException wrapped = new CymevikException(GJU.J(12128), ex);
-                RFF.J(GJU.J(12201), wrapped);
+                CymevikException wrapped = new CymevikException(StringPool.Get(12128), ex);
+                AppLogger.DebugException(StringPool.Get(12201), wrapped);
             }
 
-            // Any failure is logged and QQU.J() is returned instead, so checkForUpdates always has
+            // Any failure is logged and an empty Version is returned instead, so checkForUpdates always has
             // a Version to compare.
-            return QQU.J();
+            return new Version();
         }
 
         /// <summary>
@@ -1815,7 +1800,7 @@ namespace A
         }
 
         /// <summary>
-        /// Accepts a drop of exactly one file whose extension matches GJU.J(12242)
+        /// Accepts a drop of exactly one file whose extension matches StringPool.Get(12242)
         /// case-insensitively. Several files, or other data, give null.
         /// </summary>
         internal static string droppedFilePath(DragEventArgs e)
@@ -1825,7 +1810,7 @@ namespace A
                 string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
                 if (files != null && files.Length == 1)
                 {
-                    if (string.Equals(Path.GetExtension(files[0]), GJU.J(12242), StringComparison.InvariantCultureIgnoreCase))
+                    if (string.Equals(Path.GetExtension(files[0]), StringPool.Get(12242), StringComparison.InvariantCultureIgnoreCase))
                     {
                         return files[0];
                     }
@@ -1844,8 +1829,8 @@ namespace A
         {
             PrintQueue defaultPrintQueue = LocalPrintServer.GetDefaultPrintQueue();
             PageImageableArea imageableArea = defaultPrintQueue.GetPrintCapabilities(defaultPrintQueue.DefaultPrintTicket).PageImageableArea;
-            double height = imageableArea != null ? XDU.J(imageableArea.ExtentHeight) : WJU.ars(2884);
-            double width = imageableArea != null ? XDU.J(imageableArea.ExtentWidth) : WJU.ars(2892);
+            double height = imageableArea != null ? Math.Round(imageableArea.ExtentHeight) : ConstantPool.ReadDouble(2884);
+            double width = imageableArea != null ? Math.Round(imageableArea.ExtentWidth) : ConstantPool.ReadDouble(2892);
 
             if (!_isLandscape)
             {
@@ -1862,12 +1847,12 @@ namespace A
                 // The prompt repeats while the user answers Yes, opening the activation dialog,
                 // and the licence then loaded is still not valid. A valid licence returns and leaves the window open; any other
                 // answer falls through to the save prompt and closes the window.
-                while (OFF.J(this, GJU.J(12251), GJU.J(12653), GJU.J(12710), GJU.J(12721), MessageBoxImage.Warning) == MessageBoxResult.Yes)
+                while (MessageBoxHelper.ShowOwnedYesNoMessage(this, StringPool.Get(12251), StringPool.Get(12653), StringPool.Get(12710), StringPool.Get(12721), MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
-                    new DFF(DLZ.U, WJU.J(4164) != 0, (WFF)WJU.J(4168)).ShowDialog();
-                    using (NK license = new NK((WK)WJU.J(2900), DLZ.U, null))
+                    new ActivationDialog(AppData.DataFilePath, ConstantPool.ReadInt32(4164) != 0, (Cymevik.Core.Wpf.CymevikFreeEditions)ConstantPool.ReadInt32(4168)).ShowDialog();
+                    using (LicenseManager license = new LicenseManager((ActivationMode)ConstantPool.ReadInt32(2900), AppData.DataFilePath, null))
                     {
-                        if (license.LoadLicense() && license.CheckClockSkew(RFF.J()) && license.GetStatus() == LogicNP.CryptoLicensing.LicenseStatus.Valid)
+                        if (license.LoadLicense() && license.CheckClockSkew(AppLogger.GetLogger()) && license.GetStatus() == LogicNP.CryptoLicensing.LicenseStatus.Valid)
                         {
                             return;
                         }
@@ -1876,7 +1861,7 @@ namespace A
             }
             else
             {
-                MessageBox.Show(this, GJU.J(12734), GJU.J(12653), MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(this, StringPool.Get(12734), StringPool.Get(12653), MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             if (hasUnsavedChanges())
@@ -1898,24 +1883,24 @@ namespace A
         {
             try
             {
-                using (NK license = new NK((WK)WJU.J(2928), DLZ.U, null))
+                using (LicenseManager license = new LicenseManager((ActivationMode)ConstantPool.ReadInt32(2928), AppData.DataFilePath, null))
                 {
                     bool isLoaded = license.LoadLicense();
                     bool isValid = false;
 
-                    // HasAll needs every bit of the WJU.J(2936) mask to be present in the status.
-                    // Only then is license.J(RFF.J()) consulted, and a failed load skips both
+                    // HasAll needs every bit of the ConstantPool.ReadInt32(2936) mask to be present in the status.
+                    // Only then is CheckClockSkew consulted, and a failed load skips both
                     // tests.
-                    if (isLoaded && EnumsNET.FlagEnums.HasAllFlags(license.GetStatus(), (LogicNP.CryptoLicensing.LicenseStatus)WJU.J(2936)))
+                    if (isLoaded && EnumsNET.FlagEnums.HasAllFlags(license.GetStatus(), (LogicNP.CryptoLicensing.LicenseStatus)ConstantPool.ReadInt32(2936)))
                     {
-                        isValid = license.CheckClockSkew(RFF.J());
+                        isValid = license.CheckClockSkew(AppLogger.GetLogger());
                     }
 
                     if (!isValid)
                     {
-                        RFF.F(new Exception(GJU.J(12906)));
-                        RFF.J(GJU.J(12979), isLoaded ? license.GetStatus().ToString() : GJU.J(13038), false);
-                        RFF.J(GJU.J(13067) + isValid, false);
+                        AppLogger.ReportException(new Exception(StringPool.Get(12906)));
+                        AppLogger.DebugLabeled(StringPool.Get(12979), isLoaded ? license.GetStatus().ToString() : StringPool.Get(13038), false);
+                        AppLogger.DebugMasked(StringPool.Get(13067) + isValid, false);
                         // Dispatcher.Invoke blocks this background thread until the UI handler
                         // returns, so no further check starts while the licence prompt is open.
                         // isValid is always false here, so the handler is always asked to prompt.
@@ -1927,8 +1912,8 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.F(GJU.J(13116), false);
-                RFF.F(ex);
+                AppLogger.ErrorMasked(StringPool.Get(13116), false);
+                AppLogger.ReportException(ex);
                 return false;
             }
         }
@@ -2043,7 +2028,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13169), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13169), ex), false, this);
             }
 
             base.OnClosed(e);
@@ -2061,7 +2046,7 @@ namespace A
                 // cancelled save dialog keeps the window open. Cancel always keeps it open.
                 if (hasUnsavedChanges())
                 {
-                    MessageBoxResult messageBoxResult = MessageBox.Show(GJU.J(13242), GJU.J(11056), MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Yes);
+                    MessageBoxResult messageBoxResult = MessageBox.Show(StringPool.Get(13242), StringPool.Get(11056), MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Yes);
 
                     if (messageBoxResult == MessageBoxResult.No)
                     {
@@ -2080,22 +2065,22 @@ namespace A
                 if (!e.Cancel)
                 {
                     saveWindowLayout();
-                    // The false arguments skip the per-list settings save; the QAU.J call below
+                    // The false arguments skip the per-list settings save; the Save call below
                     // persists everything in one go.
                     saveRecentDocuments(false);
                     saveRecentSections(false);
 
-                    JJZ.J(UAU.J(), _showGridLines);
-                    DDU.J(UAU.J(), AutoTab);
+                    Settings.Default.ShowGridLines = _showGridLines;
+                    Settings.Default.AutoTab = AutoTab;
                     // Stores the name of the combo entry at _selectedExpansionIndex, when there are
                     // expansion sets. The constructor matches that name case-insensitively to
                     // restore the selection.
                     if (cb_ShortcutTextExpansions.Items.Count > 0)
                     {
-                        IDU.J(UAU.J(), ((ComboBoxItem)cb_ShortcutTextExpansions.Items.GetItemAt(_selectedExpansionIndex)).Content.ToString());
+                        Settings.Default.SelectedExpansionSet = ((ComboBoxItem)cb_ShortcutTextExpansions.Items.GetItemAt(_selectedExpansionIndex)).Content.ToString();
                     }
 
-                    QAU.J(UAU.J());
+                    Settings.Default.Save();
 
                     // The validation loop is released first. Then, in the editor, this blocks
                     // until loadCurrentSection has signalled, so a section load still in progress
@@ -2109,7 +2094,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13372), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13372), ex), false, this);
             }
 
             base.OnClosing(e);
@@ -2271,7 +2256,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13445), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13445), ex), false, this);
             }
 
             base.OnPreviewKeyDown(e);
@@ -2322,7 +2307,7 @@ namespace A
 
                     if (musicCellType == MusicCellType.NotationLyrics)
                     {
-                        if ((int)key == WJU.J(3272))
+                        if ((int)key == ConstantPool.ReadInt32(3272))
                         {
                             shiftTextCharacterVariation(e, false);
                         }
@@ -2332,19 +2317,19 @@ namespace A
                         bool forwardWithControl = false;
                         bool forwardKey = false;
 
-                        // The key code must be 0 to 3 above either WJU.J(3232) or WJU.J(3236). For
+                        // The key code must be 0 to 3 above either ConstantPool.ReadInt32(3232) or ConstantPool.ReadInt32(3236). For
                         // example, base plus 2 counts and base plus 4 does not. The outer test
-                        // caps the code at WJU.J(3228).
-                        if ((int)key <= WJU.J(3228))
+                        // caps the code at ConstantPool.ReadInt32(3228).
+                        if ((int)key <= ConstantPool.ReadInt32(3228))
                         {
-                            int firstRangeOffset = (int)key - WJU.J(3232);
-                            int secondRangeOffset = (int)key - WJU.J(3236);
+                            int firstRangeOffset = (int)key - ConstantPool.ReadInt32(3232);
+                            int secondRangeOffset = (int)key - ConstantPool.ReadInt32(3236);
                             if ((firstRangeOffset >= 0 && firstRangeOffset <= 3) || (secondRangeOffset >= 0 && secondRangeOffset <= 3))
                             {
                                 forwardKey = true;
                             }
                         }
-                        else if ((int)key == WJU.J(3240) || (int)key == WJU.J(3244))
+                        else if ((int)key == ConstantPool.ReadInt32(3240) || (int)key == ConstantPool.ReadInt32(3244))
                         {
                             forwardWithControl = EnumsNET.FlagEnums.HasAllFlags(Keyboard.Modifiers, ModifierKeys.Control);
                         }
@@ -2377,7 +2362,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13518), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13518), ex), false, this);
             }
         }
 
@@ -2385,7 +2370,7 @@ namespace A
         {
             base.OnPreviewMouseLeftButtonDown(e);
 
-            MusicCellTextBox musicCellTextBox = VUF.J<MusicCellTextBox>(Mouse.DirectlyOver as DependencyObject);
+            MusicCellTextBox musicCellTextBox = VisualTreeUtils.FindAncestor<MusicCellTextBox>(Mouse.DirectlyOver as DependencyObject);
             if (musicCellTextBox == null)
             {
                 return;
@@ -2450,7 +2435,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13591), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13591), ex), false, this);
             }
 
             e.Handled = true;
@@ -2471,7 +2456,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13664), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13664), ex), false, this);
             }
 
             e.Handled = true;
@@ -2484,11 +2469,11 @@ namespace A
                 if (_grids.Count > 0)
                 {
                     GridElement gridElement = _grids.Last();
-                    // Tabbing past the end adds a section from NGU.J when DGU.J accepts the last
-                    // one; otherwise focus goes back to the last cell.
-                    if (DGU.J(gridElement.Section))
+                    // Tabbing past the end adds a section from a copy of the last section when it repeats
+                    // automatically; otherwise focus goes back to the last cell.
+                    if (gridElement.Section.AutoRepeat)
                     {
-                        KDF grid = createBlankGrid(NGU.J(gridElement.Section), true);
+                        SplashPanel grid = createBlankGrid(new MusicSection(gridElement.Section), true);
                         setLastFocusedCell(grid);
                         buildEditableCellCollections();
                     }
@@ -2500,7 +2485,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13737), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13737), ex), false, this);
             }
 
             e.Handled = true;
@@ -2515,7 +2500,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13810), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13810), ex), false, this);
             }
 
             e.Handled = true;
@@ -2526,12 +2511,12 @@ namespace A
             try
             {
                 AutoTab = menuItem_AutoTabOnNoteEntry.IsChecked;
-                lblAutoTabOnOff.Content = GJU.J(13883) + (AutoTab ? GJU.J(13917) : GJU.J(13910));
-                lblAutoTabOnOff.Foreground = AutoTab ? PDF.M : PDF.O;
+                lblAutoTabOnOff.Content = StringPool.Get(13883) + (AutoTab ? StringPool.Get(13917) : StringPool.Get(13910));
+                lblAutoTabOnOff.Foreground = AutoTab ? SectionGridBuilder.SpringGreenBrush : SectionGridBuilder.IvoryBrush;
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(13922), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(13922), ex), false, this);
             }
 
             e.Handled = true;
@@ -2544,17 +2529,17 @@ namespace A
                 // _autoOctave is flipped rather than read from IsChecked. It mirrors the menu only
                 // because both start false and each Checked or Unchecked event arrives once.
                 _autoOctave = !_autoOctave;
-                lblOctaveOnOff.Content = GJU.J(13995) + (_autoOctave ? GJU.J(13917) : GJU.J(13910));
-                lblOctaveOnOff.Foreground = _autoOctave ? PDF.M : PDF.O;
+                lblOctaveOnOff.Content = StringPool.Get(13995) + (_autoOctave ? StringPool.Get(13917) : StringPool.Get(13910));
+                lblOctaveOnOff.Foreground = _autoOctave ? SectionGridBuilder.SpringGreenBrush : SectionGridBuilder.IvoryBrush;
 
                 foreach (MusicCellTextBox musicCellTextBox in _grids.Select(element => element.Grid).SelectMany(grid => grid.Children.OfType<MusicCellTextBox>()))
                 {
-                    AHU.J(musicCellTextBox, _autoOctave);
+                    musicCellTextBox.SetOverwriting(_autoOctave);
                 }
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14028), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14028), ex), false, this);
             }
         }
 
@@ -2568,7 +2553,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14101), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14101), ex), false, this);
             }
 
             e.Handled = true;
@@ -2584,7 +2569,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14174), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14174), ex), false, this);
             }
 
             e.Handled = true;
@@ -2594,13 +2579,13 @@ namespace A
         {
             try
             {
-                _docMargin = WJU.ars(3412);
+                _docMargin = ConstantPool.ReadDouble(3412);
                 menuItem_PrintNormalMargin.IsChecked = false;
                 menuItem_PrintSmallMargin.IsChecked = true;
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14247), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14247), ex), false, this);
             }
 
             e.Handled = true;
@@ -2610,13 +2595,13 @@ namespace A
         {
             try
             {
-                _docMargin = WJU.ars(3436);
+                _docMargin = ConstantPool.ReadDouble(3436);
                 menuItem_PrintNormalMargin.IsChecked = true;
                 menuItem_PrintSmallMargin.IsChecked = false;
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14320), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14320), ex), false, this);
             }
         }
 
@@ -2628,14 +2613,14 @@ namespace A
                 // Loaded handler, has finished.
                 _currentSectionLoadedEvent.WaitOne();
 
-                KDF grid = createBlankGrid(VVU.J(_currentSection, true), true);
+                SplashPanel grid = createBlankGrid(_currentSection.Clone(true), true);
                 setLastFocusedCell(grid);
 
                 buildEditableCellCollections();
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14566), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14566), ex), false, this);
             }
 
             e.Handled = true;
@@ -2651,7 +2636,7 @@ namespace A
 
                     // The new grid is placed right after the focused one, because createBlankGrid
                     // inserts after CurrentFocusedGrid.
-                    KDF grid = createBlankGrid(VVU.J(_grids[gridIndex].Section, true), true);
+                    SplashPanel grid = createBlankGrid(_grids[gridIndex].Section.Clone(true), true);
                     setLastFocusedCell(grid);
 
                     buildEditableCellCollections();
@@ -2659,7 +2644,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14639), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14639), ex), false, this);
             }
 
             e.Handled = true;
@@ -2691,7 +2676,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14712), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14712), ex), false, this);
             }
 
             e.Handled = true;
@@ -2748,7 +2733,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14785), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14785), ex), false, this);
             }
 
             e.Handled = true;
@@ -2763,7 +2748,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14858), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14858), ex), false, this);
             }
 
             e.Handled = true;
@@ -2780,7 +2765,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(14931), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(14931), ex), false, this);
             }
 
             e.Handled = true;
@@ -2797,7 +2782,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15004), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15004), ex), false, this);
             }
 
             e.Handled = true;
@@ -2829,7 +2814,7 @@ namespace A
                     menuItem_PrintLandscape.IsChecked = false;
                     _isLandscape = false;
 
-                    _docMargin = WJU.ars(3664);
+                    _docMargin = ConstantPool.ReadDouble(3664);
                     menuItem_PrintNormalMargin.IsChecked = true;
                     menuItem_PrintSmallMargin.IsChecked = false;
 
@@ -2838,7 +2823,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15077), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15077), ex), false, this);
             }
 
             e.Handled = true;
@@ -2859,7 +2844,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15150), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15150), ex), false, this);
             }
 
             e.Handled = true;
@@ -2881,7 +2866,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15223), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15223), ex), false, this);
             }
         }
 
@@ -2896,7 +2881,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15296), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15296), ex), false, this);
             }
         }
 
@@ -2922,7 +2907,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15369), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15369), ex), false, this);
             }
         }
 
@@ -2935,7 +2920,7 @@ namespace A
             printDialog.PrintTicket.PageOrientation = _isLandscape ? PageOrientation.Landscape : PageOrientation.Portrait;
             if (printDialog.ShowDialog() == true)
             {
-                VMZ printParameters = new VMZ(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
+                MusicDocumentPaginator printParameters = new MusicDocumentPaginator(getMusicDocument(), TextElement.GetFontFamily(mgBase), getPrintableSize(), _docMargin);
                 printDialog.PrintDocument(printParameters, _longTitle ?? string.Empty);
             }
         }
@@ -2948,7 +2933,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15442), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15442), ex), false, this);
             }
 
             e.Handled = true;
@@ -2962,7 +2947,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15515), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15515), ex), false, this);
             }
 
             e.Handled = true;
@@ -2976,7 +2961,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15588), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15588), ex), false, this);
             }
 
             e.Handled = true;
@@ -2990,7 +2975,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15661), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15661), ex), false, this);
             }
 
             e.Handled = true;
@@ -3008,16 +2993,16 @@ namespace A
                 sectionWindow.Owner = this;
                 if (sectionWindow.ShowDialog() == true)
                 {
-                    KDF grid = createBlankGrid(sectionWindow.MusicSection, true);
+                    SplashPanel grid = createBlankGrid(sectionWindow.MusicSection, true);
                     setLastFocusedCell(grid);
 
                     buildEditableCellCollections();
-                    addRecentSection(VVU.J(sectionWindow.MusicSection, true));
+                    addRecentSection(sectionWindow.MusicSection.Clone(true));
                 }
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException("The section could not be inserted.", ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException("The section could not be inserted.", ex), false, this);
             }
 
             e.Handled = true;
@@ -3027,14 +3012,14 @@ namespace A
         {
             try
             {
-                KDF grid = createBlankGrid(VVU.J(_blankSection, true), true);
+                SplashPanel grid = createBlankGrid(_blankSection.Clone(true), true);
                 setLastFocusedCell(grid);
 
                 buildEditableCellCollections();
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15734), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15734), ex), false, this);
             }
         }
 
@@ -3042,11 +3027,11 @@ namespace A
         {
             try
             {
-                new MQF(this).ShowDialog();
+                new CyteTro.AboutWindow(this).ShowDialog();
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15807), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15807), ex), false, this);
             }
 
             e.Handled = true;
@@ -3060,11 +3045,11 @@ namespace A
             {
                 // Process.Start can return null, and Dispose in finally releases only the handle,
                 // not the started program.
-                documentationProcess = Process.Start(new ProcessStartInfo(GJU.J(15880)));
+                documentationProcess = Process.Start(new ProcessStartInfo(StringPool.Get(15880)));
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(15949), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(15949), ex), false, this);
             }
             finally
             {
@@ -3083,7 +3068,7 @@ namespace A
             MusicCellTextBox lastCell = cell;
             if (texts.Length == 1)
             {
-                cell.Select(WJU.J(3784), WJU.J(3788));
+                cell.Select(ConstantPool.ReadInt32(3784), ConstantPool.ReadInt32(3788));
                 cell.ReplaceSelection(texts[0], false);
             }
             else
@@ -3099,15 +3084,15 @@ namespace A
                 // texts fill 7, 8 and 9 and a fourth text is refused.
                 if (texts.Length > _simpleCells.Count - simpleCellIndex)
                 {
-                    MessageBox.Show(this, GJU.J(16022), GJU.J(16158), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(this, StringPool.Get(16022), StringPool.Get(16158), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
                 // Asks before overwriting when any cell in the run already holds text; answering
                 // No leaves every cell unchanged.
-                if (_simpleCells.Skip(simpleCellIndex + WJU.J(3812)).Take(texts.Length).Any(item => !string.IsNullOrEmpty(item.Text)))
+                if (_simpleCells.Skip(simpleCellIndex + ConstantPool.ReadInt32(3812)).Take(texts.Length).Any(item => !string.IsNullOrEmpty(item.Text)))
                 {
-                    if (MessageBox.Show(this, GJU.J(16207), GJU.J(16316), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.No)
+                    if (MessageBox.Show(this, StringPool.Get(16207), StringPool.Get(16316), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.No)
                     {
                         return;
                     }
@@ -3133,13 +3118,13 @@ namespace A
         /// <summary>
         /// Pastes cells copied by CopyToClipboard. The targets are the selected range, or the run
         /// of text cells from the focused cell, cut short at the end of the document. Nothing is
-        /// pasted unless JMZ judges every incoming cell equal to its target in turn; a count
+        /// pasted unless MusicCellComparer judges every incoming cell equal to its target in turn; a count
         /// mismatch and any other mismatch show different status messages. Example: 4 copied cells
         /// pasted at position 8 of 10 text cells give only 2 targets, so the count message shows.
         /// </summary>
         internal void PasteFromClipboard()
         {
-            if (!Clipboard.ContainsData(GJU.J(2181)))
+            if (!Clipboard.ContainsData(StringPool.Get(2181)))
             {
                 return;
             }
@@ -3149,8 +3134,8 @@ namespace A
                 return;
             }
 
-            byte[] clipboardData = RK.F(RK.V(Clipboard.GetData(GJU.J(2181)) as string), _clipboardKey);
-            List<MusicCell> incomingCells = QK.J<List<MusicCell>>(QEU.J().GetString(clipboardData));
+            byte[] clipboardData = ClipboardCodec.Decode(Clipboard.GetData(StringPool.Get(2181)) as string, _clipboardKey);
+            List<MusicCell> incomingCells = JsonHelper.Deserialize<List<MusicCell>>(Encoding.UTF8.GetString(clipboardData));
             List<MusicCellTextBox> targetCells;
 
             if (IsRangeSelected)
@@ -3168,15 +3153,15 @@ namespace A
                 targetCells = _textCells.Skip(lastFocusedIndex).Take(Math.Min(incomingCells.Count, _textCells.Count - lastFocusedIndex)).ToList();
             }
 
-            if (!incomingCells.SequenceEqual(targetCells.Select(item => item.Cell), new JMZ()))
+            if (!incomingCells.SequenceEqual(targetCells.Select(item => item.Cell), new MusicCellComparer()))
             {
                 if (targetCells.Count != incomingCells.Count)
                 {
-                    showStatusMessage(GJU.J(16349));
+                    showStatusMessage(StringPool.Get(16349));
                     return;
                 }
 
-                showStatusMessage(GJU.J(16404));
+                showStatusMessage(StringPool.Get(16404));
                 return;
             }
 
@@ -3185,7 +3170,7 @@ namespace A
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (targetCells.All(item => string.IsNullOrEmpty(item.Text))
-                    || MessageBox.Show(this, GJU.J(21054), GJU.J(16316), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
+                    || MessageBox.Show(this, StringPool.Get(21054), StringPool.Get(16316), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
                 {
                     addUndoRecord(_undoRecords);
 
@@ -3196,11 +3181,11 @@ namespace A
                         // Text and every format property are copied, so the targets take on the
                         // look of the source cells as well as their text.
                         targetCell.SetTextSilently(musicCell.Text);
-                        AXU.F(targetCell, musicCell.Alignment);
-                        JXU.F(targetCell, MFF.J(FXU.J(musicCell)));
+                        targetCell.HorizontalContentAlignment = musicCell.Alignment;
+                        targetCell.Foreground = BrushFactory.a(musicCell.FontColor);
                         targetCell.FontWeight = musicCell.Bold ? FontWeights.Bold : FontWeights.Normal;
-                        TKU.F(targetCell, musicCell.Underline);
-                        VKU.F(targetCell, musicCell.DoubleUnderline);
+                        targetCell.Underline = musicCell.Underline;
+                        targetCell.DoubleUnderline = musicCell.DoubleUnderline;
                     }
                 }
             }), DispatcherPriority.Background);
@@ -3210,7 +3195,7 @@ namespace A
         {
             // Setting the event first releases an earlier message task still waiting on it; its
             // WaitOne returns true and it skips its clear. The new task shows its text, resets the
-            // event, and clears the label only if no newer message arrives within WJU.J(4560).
+            // event, and clears the label only if no newer message arrives within ConstantPool.ReadInt32(4560).
             _statusMessageEvent.Set();
 
             Task.Factory.StartNew(() =>
@@ -3220,7 +3205,7 @@ namespace A
                 Dispatcher.Invoke(new Action(() => lbl_Status.Content = message));
                 _statusMessageEvent.Reset();
 
-                if (!_statusMessageEvent.WaitOne(WJU.J(4560)))
+                if (!_statusMessageEvent.WaitOne(ConstantPool.ReadInt32(4560)))
                 {
                     Dispatcher.Invoke(new Func<object>(clearStatusMessage));
                 }
@@ -3228,10 +3213,10 @@ namespace A
         }
 
         /// <summary>
-        /// Puts two formats on the clipboard. The cell list goes under GJU.J(2181), encoded with
-        /// _clipboardKey. The cell texts also go in as plain text, joined by GJU.J(16519). Example:
+        /// Puts two formats on the clipboard. The cell list goes under StringPool.Get(2181), encoded with
+        /// _clipboardKey. The cell texts also go in as plain text, joined by StringPool.Get(16519). Example:
         /// cells "a", "b", "c" give "a" + separator + "b" + separator + "c". PasteFromClipboard
-        /// reads only the GJU.J(2181) format.
+        /// reads only the StringPool.Get(2181) format.
         /// </summary>
         internal void CopyToClipboard()
         {
@@ -3243,9 +3228,9 @@ namespace A
                 }
 
                 List<MusicCell> cells = new List<MusicCell>(_selectedCells.Count);
-                // The capacity estimates WJU.J(3860) characters per cell; the builder grows past
+                // The capacity estimates ConstantPool.ReadInt32(3860) characters per cell; the builder grows past
                 // it when needed.
-                StringBuilder text = new StringBuilder(_selectedCells.Count * WJU.J(3860));
+                StringBuilder text = new StringBuilder(_selectedCells.Count * ConstantPool.ReadInt32(3860));
                 bool isFirstCell = true;
 
                 foreach (MusicCell musicCell in _selectedCells.Select(item => item.Cell))
@@ -3253,7 +3238,7 @@ namespace A
                     cells.Add(musicCell);
                     if (!isFirstCell)
                     {
-                        text.Append(GJU.J(16519) + musicCell.Text);
+                        text.Append(StringPool.Get(16519) + musicCell.Text);
                     }
                     else
                     {
@@ -3263,14 +3248,14 @@ namespace A
                 }
 
                 DataObject dataObject = new DataObject();
-                string encodedCells = RK.J(QEU.J().GetBytes(QK.J<List<MusicCell>>(cells, false)), _clipboardKey, false);
-                dataObject.SetData(GJU.J(2181), encodedCells);
+                string encodedCells = ClipboardCodec.Encode(Encoding.UTF8.GetBytes(JsonHelper.Serialize(cells, false)), _clipboardKey);
+                dataObject.SetData(StringPool.Get(2181), encodedCells);
                 dataObject.SetText(text.ToString());
                 Clipboard.SetDataObject(dataObject);
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(16522), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(16522), ex), false, this);
             }
         }
 
@@ -3299,7 +3284,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException("The logs could not be saved.", ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException("The logs could not be saved.", ex), false, this);
             }
 
             e.Handled = true;
@@ -3307,17 +3292,17 @@ namespace A
 
         private void SendApplicationLogsCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            // The licence object is disposed in finally even when RFF.J throws.
-            NK license = null;
+            // The licence object is disposed in finally even when ShowVersionDialog throws.
+            LicenseManager license = null;
 
             try
             {
-                license = new NK((WK)WJU.J(3884), DLZ.U, null);
-                RFF.J(this, license);
+                license = new LicenseManager((ActivationMode)ConstantPool.ReadInt32(3884), AppData.DataFilePath, null);
+                AppLogger.ShowVersionDialog(this, license);
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(16595), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(16595), ex), false, this);
             }
             finally
             {
@@ -3373,7 +3358,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(16786), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(16786), ex), false, this);
             }
 
             e.Handled = true;
@@ -3387,7 +3372,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(16859), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(16859), ex), false, this);
             }
 
             e.Handled = true;
@@ -3447,7 +3432,7 @@ namespace A
             underlineButton.IsChecked = isUnderlined;
 
             // Turning single underline on clears the double-underline button, and the
-            // double-underline toggle does the reverse; TKU.F and VKU.F set the cells themselves.
+            // double-underline toggle does the reverse; the Underline and DoubleUnderline setters set the cells themselves.
             if (isUnderlined)
             {
                 doubleUnderlineButton.IsChecked = false;
@@ -3457,12 +3442,12 @@ namespace A
             {
                 foreach (MusicCellTextBox cell in _selectedCells)
                 {
-                    TKU.F(cell, isUnderlined);
+                    cell.Underline = isUnderlined;
                 }
             }
             else
             {
-                TKU.F(_lastFocusedCell, isUnderlined);
+                _lastFocusedCell.Underline = isUnderlined;
             }
         }
 
@@ -3491,12 +3476,12 @@ namespace A
             {
                 foreach (MusicCellTextBox cell in _selectedCells)
                 {
-                    VKU.F(cell, isDoubleUnderlined);
+                    cell.DoubleUnderline = isDoubleUnderlined;
                 }
             }
             else
             {
-                VKU.F(_lastFocusedCell, isDoubleUnderlined);
+                _lastFocusedCell.DoubleUnderline = isDoubleUnderlined;
             }
         }
 
@@ -3508,7 +3493,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(16932), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(16932), ex), false, this);
             }
         }
 
@@ -3524,7 +3509,7 @@ namespace A
                     // opened.
                     if (!File.Exists(filePath))
                     {
-                        MessageBox.Show(GJU.J(17005) + filePath + GJU.J(17008), GJU.J(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(StringPool.Get(17005) + filePath + StringPool.Get(17008), StringPool.Get(9412), MessageBoxButton.OK, MessageBoxImage.Warning);
                         removeRecentDocument(filePath);
                         return;
                     }
@@ -3534,7 +3519,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17115), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17115), ex), false, this);
             }
 
             e.Handled = true;
@@ -3544,14 +3529,14 @@ namespace A
         {
             try
             {
-                // The font list is built on the first opening and then kept; when KRU.J reports 0,
+                // The font list is built on the first opening and then kept; when the catalog holds no fonts,
                 // nothing is added.
-                if (KRU.J(_segoeUiIndices) == 0 || menuItem_EditFonts.Items.Count > 0)
+                if (_segoeUiIndices.Count == 0 || menuItem_EditFonts.Items.Count > 0)
                 {
                     return;
                 }
 
-                foreach (string fontName in YFZ.J(_segoeUiIndices).OrderBy(name => name))
+                foreach (string fontName in _segoeUiIndices.Keys.OrderBy(name => name))
                 {
                     MenuItem menuItem = new MenuItem();
                     menuItem.Header = fontName;
@@ -3569,7 +3554,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17188), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17188), ex), false, this);
             }
 
             e.Handled = true;
@@ -3601,11 +3586,11 @@ namespace A
 
                 selectedMenuItem.IsChecked = true;
 
-                TextElement.SetFontFamily(mgBase, PRU.J(_segoeUiIndices, fontName));
+                TextElement.SetFontFamily(mgBase, _segoeUiIndices[fontName]);
             }
             catch (Exception ex)
             {
-                RFF.J(ex, false);
+                AppLogger.HandleException(ex, false);
             }
 
             e.Handled = true;
@@ -3634,7 +3619,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17261), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17261), ex), false, this);
             }
 
             e.Handled = true;
@@ -3648,7 +3633,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17334), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17334), ex), false, this);
             }
 
             e.Handled = true;
@@ -3662,7 +3647,7 @@ namespace A
             e.Handled = true;
         }
 
-        private void FontColorPicker_ColorChanged(object sender, F e)
+        private void FontColorPicker_ColorChanged(object sender, ColorChangedEventArgs e)
         {
             try
             {
@@ -3675,17 +3660,17 @@ namespace A
                 {
                     foreach (MusicCellTextBox cell in _selectedCells)
                     {
-                        JXU.F(cell, GFZ.J(e));
+                        cell.Foreground = e.Brush();
                     }
                 }
                 else
                 {
-                    JXU.F(_lastFocusedCell, GFZ.J(e));
+                    _lastFocusedCell.Foreground = e.Brush();
                 }
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17407), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17407), ex), false, this);
             }
         }
 
@@ -3735,7 +3720,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(17480), ex);
+                throw new CymevikException(StringPool.Get(17480), ex);
             }
         }
 
@@ -3759,7 +3744,7 @@ namespace A
                     int gridIndex = Grid.GetRow(CurrentFocusedGrid);
                     int rowIndex = Grid.GetRow(_lastFocusedCell);
 
-                    if (gridIndex < mgBase.RowDefinitions.Count - WJU.J(4112) || rowIndex < CurrentFocusedGrid.RowDefinitions.Count - WJU.J(4116))
+                    if (gridIndex < mgBase.RowDefinitions.Count - ConstantPool.ReadInt32(4112) || rowIndex < CurrentFocusedGrid.RowDefinitions.Count - ConstantPool.ReadInt32(4116))
                     {
                         // Moving onto hiddenLastBox would fire its GotFocus and add a section, so
                         // Down stops at the last cell instead.
@@ -3772,7 +3757,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                throw new CymevikException(GJU.J(17553), ex);
+                throw new CymevikException(StringPool.Get(17553), ex);
             }
         }
 
@@ -3784,7 +3769,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17626), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17626), ex), false, this);
             }
         }
 
@@ -3796,7 +3781,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17699), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17699), ex), false, this);
             }
 
             e.Handled = true;
@@ -3810,7 +3795,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17772), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17772), ex), false, this);
             }
 
             e.Handled = true;
@@ -3836,7 +3821,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17845), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17845), ex), false, this);
             }
         }
 
@@ -3857,7 +3842,7 @@ namespace A
 
         private void HandleActivateLicenseItemClick(object sender, RoutedEventArgs e)
         {
-            new DFF(DLZ.U, WJU.J(4164) != 0, (WFF)WJU.J(4168)).ShowDialog();
+            new ActivationDialog(AppData.DataFilePath, ConstantPool.ReadInt32(4164) != 0, (Cymevik.Core.Wpf.CymevikFreeEditions)ConstantPool.ReadInt32(4168)).ShowDialog();
         }
 
         protected override void OnPreviewDragEnter(DragEventArgs e)
@@ -3868,7 +3853,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17918), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17918), ex), false, this);
             }
         }
 
@@ -3880,7 +3865,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(17991), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(17991), ex), false, this);
             }
         }
 
@@ -3892,7 +3877,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(18064), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(18064), ex), false, this);
             }
         }
 
@@ -3904,7 +3889,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(18137), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(18137), ex), false, this);
             }
         }
 
@@ -3923,11 +3908,11 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(18210), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(18210), ex), false, this);
             }
         }
 
-        private void HandleTextJustificationChanged(object sender, ADF e)
+        private void HandleTextJustificationChanged(object sender, TextJustificationChangedEventArgs e)
         {
             if (_lastFocusedCell == null)
             {
@@ -3936,12 +3921,12 @@ namespace A
 
             try
             {
-                HorizontalAlignment justification = WFZ.J(e);
+                HorizontalAlignment justification = e.TextAlignment;
                 if (IsRangeSelected)
                 {
                     foreach (MusicCellTextBox cell in _selectedCells)
                     {
-                        AXU.F(cell, justification);
+                        cell.HorizontalContentAlignment = justification;
                     }
                 }
                 else
@@ -3953,12 +3938,12 @@ namespace A
                         return;
                     }
 
-                    AXU.F(_lastFocusedCell, justification);
+                    _lastFocusedCell.HorizontalContentAlignment = justification;
                 }
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException(GJU.J(18283), ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException(StringPool.Get(18283), ex), false, this);
             }
         }
 
@@ -3974,7 +3959,7 @@ namespace A
             // expanding.
             if (!string.IsNullOrWhiteSpace(folderName) && _shortcutExpansions.TryGetValue(folderName, out expansions))
             {
-                _selectedExpansions = IFZ.J(expansions);
+                _selectedExpansions = expansions.ToPairDictionary();
                 _selectedExpansionIndex = cb_ShortcutTextExpansions.SelectedIndex;
 
                 return;
@@ -4032,7 +4017,7 @@ namespace A
                     _validationThreadExitingEvent.Set();
                     if (_validationTask != null)
                     {
-                        _validationTask.Wait(WJU.J(4228));
+                        _validationTask.Wait(ConstantPool.ReadInt32(4228));
                     }
 
                     _validationThreadExitingEvent.Dispose();
@@ -4083,7 +4068,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException("The last change could not be undone.", ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException("The last change could not be undone.", ex), false, this);
             }
 
             e.Handled = true;
@@ -4099,23 +4084,23 @@ namespace A
             }
             catch (Exception ex)
             {
-                RFF.J(new CymevikException("The change could not be redone.", ex), false, this);
+                AppLogger.ReportWithElement(new CymevikException("The change could not be redone.", ex), false, this);
             }
 
             e.Handled = true;
         }
 
-        private void HandleMediaPlayerFileChanged(object sender, HK e)
+        private void HandleMediaPlayerFileChanged(object sender, App.Player.MediaChangedEventArgs e)
         {
             try
             {
-                ZUZ.J(mediaPlayer, RZU.J(GJU.J(18356), GJU.J(18375), WAU.J(AUZ.J(e))));
-                _recentMedia.Remove(AUZ.J(e));
-                _recentMedia.Insert(0, AUZ.J(e));
+                DockingManager.SetHeader(mediaPlayer, string.Concat(StringPool.Get(18356), StringPool.Get(18375), Path.GetFileName(e.NewPath)));
+                _recentMedia.Remove(e.NewPath);
+                _recentMedia.Insert(0, e.NewPath);
             }
             catch (Exception ex)
             {
-                RFF.J(GJU.J(18400), ex, this);
+                AppLogger.ReportElementError(StringPool.Get(18400), ex, this);
             }
         }
 
@@ -4126,32 +4111,32 @@ namespace A
                 // Handles both Checked and Unchecked; IsChecked tells which one happened.
                 if (menuItem_ShowMediaPlayer.IsChecked)
                 {
-                    XUZ.J(dockingManager, mediaPlayer, Syncfusion.Windows.Tools.Controls.DockState.Dock);
-                    TUZ.J(dockingManager, mediaPlayer);
+                    DockingManager.SetState(mediaPlayer, DockState.Dock);
+                    dockingManager.ActivateWindow(mediaPlayer);
                 }
                 else
                 {
-                    VUZ.J(dockingManager, mediaPlayer);
+                    dockingManager.CloseWindow(mediaPlayer);
                 }
 
                 e.Handled = true;
             }
             catch (Exception ex)
             {
-                RFF.J(GJU.J(18473), ex, this);
+                AppLogger.ReportElementError(StringPool.Get(18473), ex, this);
             }
 
             e.Handled = true;
         }
 
-        private void HandleMediaPlayerWindowClosing(object sender, Syncfusion.Windows.Tools.Controls.WindowClosingEventArgs e)
+        private void HandleMediaPlayerWindowClosing(object sender, WindowClosingEventArgs e)
         {
             // Closing the player from its own window or button unchecks the menu item, which then
             // runs HandleShowMediaPlayerChecked through Unchecked.
             menuItem_ShowMediaPlayer.IsChecked = false;
         }
 
-        private void HandleMediaPlayerCloseButtonClick(object sender, Syncfusion.Windows.Tools.Controls.CloseButtonEventArgs e)
+        private void HandleMediaPlayerCloseButtonClick(object sender, CloseButtonEventArgs e)
         {
             menuItem_ShowMediaPlayer.IsChecked = false;
         }
@@ -4163,14 +4148,14 @@ namespace A
                 int failedChecks = 0;
                 Random random = new Random();
 
-                // The loop stops when failedChecks reaches WJU.J(4292) or when the exit event is
+                // The loop stops when failedChecks reaches ConstantPool.ReadInt32(4292) or when the exit event is
                 // set. WaitOne also serves as the pause between checks, and it returns true at
-                // once when OnClosing or disposeFields sets the event. After more than WJU.J(4296)
-                // failures in a row, the pause is the fixed WJU.J(4308). Before that it is a
-                // random value from WJU.J(4300) to one less than WJU.J(4304), because Random.Next
+                // once when OnClosing or disposeFields sets the event. After more than ConstantPool.ReadInt32(4296)
+                // failures in a row, the pause is the fixed ConstantPool.ReadInt32(4308). Before that it is a
+                // random value from ConstantPool.ReadInt32(4300) to one less than ConstantPool.ReadInt32(4304), because Random.Next
                 // excludes its upper bound.
-                while (failedChecks < WJU.J(4292)
-                       && !_validationThreadExitingEvent.WaitOne(failedChecks > WJU.J(4296) ? WJU.J(4308) : random.Next(WJU.J(4300), WJU.J(4304))))
+                while (failedChecks < ConstantPool.ReadInt32(4292)
+                       && !_validationThreadExitingEvent.WaitOne(failedChecks > ConstantPool.ReadInt32(4296) ? ConstantPool.ReadInt32(4308) : random.Next(ConstantPool.ReadInt32(4300), ConstantPool.ReadInt32(4304))))
                 {
                     // isLicenseValid returns false only when the check itself throws. A licence
                     // found invalid is handled inside that call and still counts as a completed
@@ -4188,9 +4173,9 @@ namespace A
                 // WaitOne(0) polls without blocking, so a loop that ended because the window is
                 // closing never reaches the failure handler. The handler runs through
                 // Dispatcher.Invoke because it shows dialogs and closes the window.
-                if (!_validationThreadExitingEvent.WaitOne(0) && failedChecks >= WJU.J(4316))
+                if (!_validationThreadExitingEvent.WaitOne(0) && failedChecks >= ConstantPool.ReadInt32(4316))
                 {
-                    RFF.J(GJU.J(18651) + failedChecks, false);
+                    AppLogger.DebugMasked(StringPool.Get(18651) + failedChecks, false);
                     Dispatcher.Invoke(new Action(onLicenseValidationFailed));
                 }
             }
@@ -4216,27 +4201,27 @@ namespace A
             try
             {
                 Version availableVersion = getAvailableVersion();
-                Version currentVersion = UUU.J(IUZ.J(WZU.J(QFU.J())));
+                Version currentVersion = AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version;
                 // Only a strictly newer version prompts; an equal or older one is silent.
                 if (availableVersion.CompareTo(currentVersion) > 0)
                 {
                     Dispatcher.Invoke(new Action(() =>
                     {
-                        if (MessageBox.Show(GJU.J(20778), GJU.J(20952), MessageBoxButton.YesNo, MessageBoxImage.Information, MessageBoxResult.Yes) == MessageBoxResult.Yes)
+                        if (MessageBox.Show(StringPool.Get(20778), StringPool.Get(20952), MessageBoxButton.YesNo, MessageBoxImage.Information, MessageBoxResult.Yes) == MessageBoxResult.Yes)
                         {
                             // Dispatcher.Invoke is synchronous, so downloadProcess is assigned
                             // before the finally block reads it. Process.Start can return null,
                             // hence that null check. Disposing the Process object releases its
                             // handle and leaves the launched program running.
-                            downloadProcess = Process.Start(new ProcessStartInfo(GJU.J(20995)));
+                            downloadProcess = Process.Start(new ProcessStartInfo(StringPool.Get(20995)));
                         }
                     }));
                 }
             }
             catch (Exception ex)
             {
-                CymevikException wrapped = new CymevikException(GJU.J(18688), ex);
-                RFF.J(GJU.J(12201), wrapped);
+                CymevikException wrapped = new CymevikException(StringPool.Get(18688), ex);
+                AppLogger.DebugException(StringPool.Get(12201), wrapped);
             }
             finally
             {
@@ -4261,17 +4246,17 @@ namespace A
 
         private void restoreShortcutExpansionSelection()
         {
-            // A remembered index of 0 falls back to index WJU.J(4332).
+            // A remembered index of 0 falls back to index ConstantPool.ReadInt32(4332).
             if (_selectedExpansionIndex != 0)
             {
                 cb_ShortcutTextExpansions.SelectedIndex = _selectedExpansionIndex;
             }
             else
             {
-                cb_ShortcutTextExpansions.SelectedIndex = WJU.J(4332);
+                cb_ShortcutTextExpansions.SelectedIndex = ConstantPool.ReadInt32(4332);
             }
 
-            NUZ.J(cb_ShortcutTextExpansions, true);
+            cb_ShortcutTextExpansions.IsDropDownOpen = true;
         }
 
         /// <summary>
@@ -4280,19 +4265,19 @@ namespace A
         /// </summary>
         internal sealed class GridElement
         {
-            public GridElement(KDF grid, MusicSection section)
+            public GridElement(SplashPanel grid, MusicSection section)
             {
                 Grid = grid;
                 Section = section;
             }
 
-            public KDF Grid { get; set; }
+            public SplashPanel Grid { get; set; }
 
             public MusicSection Section { get; set; }
         }
 
         /// <summary>
-        /// Keeps the sections as the bytes from AC.J. Sections is rebuilt from those bytes on every
+        /// Keeps the sections as protobuf bytes. Sections is rebuilt from those bytes on every
         /// read, and is an empty array, not null, when none were given. SelectionStart and
         /// SelectionLength stay 0 when no cell is given.
         /// </summary>
@@ -4302,7 +4287,7 @@ namespace A
 
             public RDF(MusicSection[] sections = null, MusicCellTextBox cell = null, int cellIndex = -1)
             {
-                _sections = sections == null ? null : AC.J<MusicSection[]>(sections);
+                _sections = sections == null ? null : ProtoArrayConverter.a(sections);
                 CellIndex = cellIndex;
 
                 if (cell != null)
@@ -4327,7 +4312,10 @@ namespace A
                         return new MusicSection[0];
                     }
 
-                    return AC.U<MusicSection[]>(_sections);
+                    using (MemoryStream stream = new MemoryStream(_sections))
+                    {
+                        return ProtoBuf.Serializer.Deserialize<MusicSection[]>(stream);
+                    }
                 }
             }
 

@@ -20,60 +20,60 @@ namespace A
 
         public TextExpansionMenu(ExpansionPair[] expansionPairs)
         {
-            A.RK.J<ExpansionPair[]>(expansionPairs, A.StringPool.Get(6119));
+            ArgumentGuard.NotNull(expansionPairs, A.StringPool.Get(6119));
             // The characters of this pool string supply keys, in order, for entries that don't
             // supply their own.
             List<char> keyCharacters = System.Linq.Enumerable.ToList<char>(A.StringPool.Get(6140));
-            int count = A.KBU.J((int)A.WPZ.J(expansionPairs), A.CBU.J(keyCharacters));
-            char[] keys = A.IPZ.J(count);
+            int count = Math.Min(expansionPairs.Length, keyCharacters.Count);
+            char[] keys = new char[count];
             for (int j = A.ConstantPool.ReadInt32(1404); j < count; j += A.ConstantPool.ReadInt32(1416))
             {
                 ExpansionPair expansionPair = expansionPairs[j];
                 // An entry keeps a key from its own text only when that text is non-empty and the
                 // character is one of keyCharacters.
-                if (!A.RFU.J(A.XBU.J(expansionPair)) && A.PBU.J(keyCharacters, A.HLU.J(A.XBU.J(expansionPair), A.ConstantPool.ReadInt32(1408))))
+                if (!string.IsNullOrEmpty(expansionPair.KeyPress) && keyCharacters.Contains(expansionPair.KeyPress[A.ConstantPool.ReadInt32(1408)]))
                 {
-                    keys[j] = A.HLU.J(A.XBU.J(expansionPair), A.ConstantPool.ReadInt32(1412));
+                    keys[j] = expansionPair.KeyPress[A.ConstantPool.ReadInt32(1412)];
                 }
             }
             int nextKeyIndex = A.ConstantPool.ReadInt32(1420);
             int k = A.ConstantPool.ReadInt32(1424);
             // Slots still holding '\0' take the next key character. nextKeyIndex advances only
             // when a slot is filled here.
-            while (k < (int)A.NPZ.J(keys))
+            while (k < keys.Length)
             {
                 if (keys[k] == '\0')
                 {
                     int keyIndex = nextKeyIndex;
                     nextKeyIndex = keyIndex + A.ConstantPool.ReadInt32(1428);
-                    keys[k] = A.TBU.J(keyCharacters, keyIndex);
+                    keys[k] = keyCharacters[keyIndex];
                 }
                 k += A.ConstantPool.ReadInt32(1432);
             }
-            this.expansionsByKey = new System.Collections.Generic.Dictionary<string, string[]>((int)A.WPZ.J(expansionPairs));
+            this.expansionsByKey = new System.Collections.Generic.Dictionary<string, string[]>(expansionPairs.Length);
             for (int l = A.ConstantPool.ReadInt32(1436); l < count; l += A.ConstantPool.ReadInt32(1452))
             {
                 // keyLabel is the dictionary key that OnKeyDown matches against the converted key
                 // name.
-                string keyLabel = A.UZU.J(A.StringPool.Get(6213), (object)keys[l]);
-                string expansionText = A.VBU.J(expansionPairs[l]);
-                char[] separators = A.IPZ.J(A.ConstantPool.ReadInt32(1440));
+                string keyLabel = string.Format(A.StringPool.Get(6213), (object)keys[l]);
+                string expansionText = expansionPairs[l].ExpansionText;
+                char[] separators = new char[A.ConstantPool.ReadInt32(1440)];
                 separators[A.ConstantPool.ReadInt32(1444)] = (char)A.ConstantPool.ReadInt32(1448);
                 // Each expansion is split into parts. The item's content shows every part through
                 // one format, joined by a pool string.
-                string[] parts = A.ABU.J(expansionText, separators);
-                A.ZBU.J(this.expansionsByKey, keyLabel, parts);
+                string[] parts = expansionText.Split(separators);
+                this.expansionsByKey.Add(keyLabel, parts);
                 System.Windows.Controls.MenuItem o = new System.Windows.Controls.MenuItem();
-                A.FBU.J(o, A.UBU.J(A.StringPool.Get(159), System.Linq.Enumerable.Select<string, string>(parts, delegate(string item)
+                o.Header = string.Join(A.StringPool.Get(159), System.Linq.Enumerable.Select<string, string>(parts, delegate(string item)
                 {
-                    return A.WFU.J(A.StringPool.Get(20772), item, A.StringPool.Get(20775));
-                })));
-                A.JBU.J(o, keyLabel);
-                A.DMU.J(o, parts);
+                    return string.Concat(A.StringPool.Get(20772), item, A.StringPool.Get(20775));
+                }));
+                o.InputGestureText = keyLabel;
+                o.Tag = parts;
                 System.Windows.Controls.MenuItem menuItem = o;
                 // The click handler reads the expansion back from the parts attached to this item.
-                A.QMU.J(menuItem, new System.Windows.RoutedEventHandler(this.TextExpansionMenuItemClick));
-                A.PVU.J(A.CVU.F(this), menuItem);
+                menuItem.Click += new System.Windows.RoutedEventHandler(this.TextExpansionMenuItemClick);
+                this.Items.Add(menuItem);
             }
         }
 
@@ -87,28 +87,28 @@ namespace A
         /// </summary>
         protected override void OnKeyDown(System.Windows.Input.KeyEventArgs e)
         {
-            System.Windows.Input.KeyConverter keyConverter = A.WBU.J();
-            string text = A.HBU.J(A.GBU.J(keyConverter, (object)A.CPU.J(e)), A.StringPool.Get(6106), "");
-            string[] array = A.GPZ.J;
-            if (A.RBU.J(this.expansionsByKey, text, ref array))
+            System.Windows.Input.KeyConverter keyConverter = new KeyConverter();
+            string text = keyConverter.ConvertToString(e.Key).Replace(A.StringPool.Get(6106), "");
+            string[] array = null;
+            if (this.expansionsByKey.TryGetValue(text, out array))
             {
                 Expansion = array;
-                A.BFU.J(e, A.ConstantPool.ReadInt32(1376) != 0);
+                e.Handled = A.ConstantPool.ReadInt32(1376) != 0;
             }
             else
             {
-                text = A.SBU.J(keyConverter, (object)A.CPU.J(e));
-                if (A.XLU.J(text) == A.ConstantPool.ReadInt32(1380))
+                text = keyConverter.ConvertToInvariantString(e.Key);
+                if (text.Length == A.ConstantPool.ReadInt32(1380))
                 {
-                    if (A.EBU.J((System.Windows.Input.Key)A.ConstantPool.ReadInt32(1384)) == EnumsNET.FlagEnums.HasAllFlags<System.Windows.Input.ModifierKeys>(A.SCU.J(), (System.Windows.Input.ModifierKeys)A.ConstantPool.ReadInt32(1388)))
+                    if (Keyboard.IsKeyToggled((System.Windows.Input.Key)A.ConstantPool.ReadInt32(1384)) == EnumsNET.FlagEnums.HasAllFlags<System.Windows.Input.ModifierKeys>(Keyboard.Modifiers, (System.Windows.Input.ModifierKeys)A.ConstantPool.ReadInt32(1388)))
                     {
-                        text = A.OBU.J(text);
+                        text = text.ToLower();
                     }
                     KeyText = text;
                 }
             }
             // Both paths end here, so this state is set on every key press.
-            A.MBU.J(this, A.ConstantPool.ReadInt32(1392) != 0);
+            this.IsOpen = A.ConstantPool.ReadInt32(1392) != 0;
             KeyboardEvent = e;
         }
 
@@ -120,13 +120,13 @@ namespace A
         /// </summary>
         private void TextExpansionMenuItemClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            System.Windows.Controls.MenuItem menuItem = A.RPZ.J(sender);
+            System.Windows.Controls.MenuItem menuItem = sender as MenuItem;
             if (menuItem != null)
             {
-                Expansion = A.HPZ.J(A.NVU.J(menuItem));
-                A.MBU.J(this, A.ConstantPool.ReadInt32(1396) != 0);
+                Expansion = (string[])menuItem.Tag;
+                this.IsOpen = A.ConstantPool.ReadInt32(1396) != 0;
             }
-            A.BFU.J(e, A.ConstantPool.ReadInt32(1400) != 0);
+            e.Handled = A.ConstantPool.ReadInt32(1400) != 0;
         }
     }
 }

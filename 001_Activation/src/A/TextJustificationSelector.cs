@@ -17,29 +17,29 @@ namespace A
 
         public TextJustificationSelector()
         {
-            A.AOU.J(this, this);
-            A.ZOU.J(this);
+            this.DataContext = this;
+            this.InitializeComponent();
             // All three images are registered before the lookup below, which fetches the image for
             // the current justification.
-            A.UOU.J(this.justificationImages, (System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1492), A.TKZ.J(A.ICU.J(this, A.StringPool.Get(6414))));
-            A.UOU.J(this.justificationImages, (System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1496), A.TKZ.J(A.ICU.J(this, A.StringPool.Get(6459))));
-            A.UOU.J(this.justificationImages, (System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1500), A.TKZ.J(A.ICU.J(this, A.StringPool.Get(6508))));
-            A.DBU.J(this.justificationImage, A.JOU.J(this.justificationImages, A.FOU.J(this)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1492), (ImageSource)this.TryFindResource(A.StringPool.Get(6414)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1496), (ImageSource)this.TryFindResource(A.StringPool.Get(6459)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1500), (ImageSource)this.TryFindResource(A.StringPool.Get(6508)));
+            this.justificationImage.Source = this.justificationImages[this.CurrentTextJustification];
             // Binding the command on this instance lets the popup buttons route their selection
             // here.
-            int bindingIndex = A.NBU.J(A.QBU.J(this), new System.Windows.Input.CommandBinding(SelectJustificationCommand, new System.Windows.Input.ExecutedRoutedEventHandler(this.SelectJustificationCommandExecute)));
+            int bindingIndex = this.CommandBindings.Add(new System.Windows.Input.CommandBinding(SelectJustificationCommand, new System.Windows.Input.ExecutedRoutedEventHandler(this.SelectJustificationCommandExecute)));
         }
 
         /// <summary>
         /// The default value comes from ConstantPool, and every change runs
         /// OnCurrentTextJustificationChanged.
         /// </summary>
-        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = A.OXU.J(A.StringPool.Get(6555), A.HUU.J(A.AKZ.J()), A.HUU.J(A.VKZ.J()), A.TOU.J((object)(System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
+        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = DependencyProperty.Register(A.StringPool.Get(6555), typeof(HorizontalAlignment), typeof(TextJustificationSelector), new PropertyMetadata((object)(System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
 
         /// <summary>
         /// The command's text and name are the same pool string.
         /// </summary>
-        public static System.Windows.Input.RoutedUICommand SelectJustificationCommand = A.VOU.J(A.StringPool.Get(6604), A.StringPool.Get(6604), A.HUU.J(A.VKZ.J()));
+        public static System.Windows.Input.RoutedUICommand SelectJustificationCommand = new RoutedUICommand(A.StringPool.Get(6604), A.StringPool.Get(6604), typeof(TextJustificationSelector));
 
         public event EventHandler<A.TextJustificationChangedEventArgs> TextJustificationChanged;
 
@@ -47,7 +47,7 @@ namespace A
         {
             get
             {
-                return (System.Windows.HorizontalAlignment)A.SXU.J(this, TextJustificationSelector.CurrentTextJustificationProperty);
+                return (System.Windows.HorizontalAlignment)this.GetValue(TextJustificationSelector.CurrentTextJustificationProperty);
             }
             set
             {
@@ -55,23 +55,23 @@ namespace A
                 // dependency property.
                 if ((int)value == A.ConstantPool.ReadInt32(1456))
                 {
-                    throw A.KOU.J(A.StringPool.Get(6220));
+                    throw new ArgumentException(A.StringPool.Get(6220));
                 }
-                A.YXU.J(this, TextJustificationSelector.CurrentTextJustificationProperty, (object)value);
+                this.SetValue(TextJustificationSelector.CurrentTextJustificationProperty, (object)value);
             }
         }
 
         public void ApplyJustification(System.Windows.HorizontalAlignment alignment)
         {
             // Set before the value changes, because the change callback reads the flag
-            // synchronously while COU.J runs.
-            this.suppressNotification = (alignment == A.FOU.J(this) ? 1 : 0) == A.ConstantPool.ReadInt32(1460);
-            A.COU.J(this, alignment);
+            // synchronously while the setter runs.
+            this.suppressNotification = (alignment == this.CurrentTextJustification ? 1 : 0) == A.ConstantPool.ReadInt32(1460);
+            this.CurrentTextJustification = alignment;
         }
 
         private void SelectJustificationCommandExecute(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            A.COU.J(this, (System.Windows.HorizontalAlignment)A.LOU.J(e));
+            this.CurrentTextJustification = (System.Windows.HorizontalAlignment)e.Parameter;
         }
 
         /// <summary>
@@ -80,8 +80,8 @@ namespace A
         /// </summary>
         private void HandlePopupButtonClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            A.MOU.J(this.justificationPopup, A.ConstantPool.ReadInt32(1464) != 0);
-            A.BFU.J(e, A.ConstantPool.ReadInt32(1468) != 0);
+            this.justificationPopup.IsOpen = A.ConstantPool.ReadInt32(1464) != 0;
+            e.Handled = A.ConstantPool.ReadInt32(1468) != 0;
         }
 
         /// <summary>
@@ -90,12 +90,12 @@ namespace A
         /// </summary>
         private static void OnCurrentTextJustificationChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
-            A.TextJustificationSelector selector = A.UKZ.J(d);
-            System.Windows.HorizontalAlignment value = (System.Windows.HorizontalAlignment)A.BOU.J(ref e);
+            A.TextJustificationSelector selector = d as TextJustificationSelector;
+            System.Windows.HorizontalAlignment value = (System.Windows.HorizontalAlignment)e.NewValue;
             if ((object)selector != null)
             {
                 selector.RaiseTextJustificationChanged(new A.TextJustificationChangedEventArgs(value));
-                A.DBU.J(selector.justificationImage, A.JOU.J(selector.justificationImages, value));
+                selector.justificationImage.Source = selector.justificationImages[value];
             }
         }
 
@@ -103,7 +103,7 @@ namespace A
         {
             if (this.TextJustificationChanged != null && !this.suppressNotification)
             {
-                A.OOU.J(this.TextJustificationChanged, this, args);
+                this.TextJustificationChanged.Invoke(this, args);
             }
             // Reset after every raise, so a suppression lasts for one change at most.
             this.suppressNotification = (A.ConstantPool.ReadInt32(1472) != 0);

@@ -35,8 +35,8 @@ namespace CyteTro
                     || (license.Status != LogicNP.CryptoLicensing.LicenseStatus.Valid))
                 {
                     throw new Cymevik.Core.CymevikException(
-                        HC.J(786),
-                        HC.J(859));
+                        StringPool.Get(786),
+                        StringPool.Get(859));
                 }
 
                 // This holds the result of IsTrial with a real-time check, not a separate expiry
@@ -153,7 +153,7 @@ namespace CyteTro
             }
             catch (Exception ex)
             {
-                RFF.F(new CymevikException(HC.J(32), ex));
+                AppLogger.ReportException(new CymevikException(StringPool.Get(32), ex));
             }
             finally
             {
@@ -182,8 +182,8 @@ namespace CyteTro
                 }
 
                 return result +
-                    HC.J(159) +
-                    (this.isTrialExpired ? HC.J(175) : HC.J(162));
+                    StringPool.Get(159) +
+                    (this.isTrialExpired ? StringPool.Get(175) : StringPool.Get(162));
             }
         }
 
@@ -207,7 +207,7 @@ namespace CyteTro
                     s = this.GetXmlNodeValue(XPathVersion);
                 }
 
-                return s + HC.J(235) + EpochClock.Epoch.ToString(HC.J(240)) + HC.J(243);
+                return s + StringPool.Get(235) + EpochClock.Epoch.ToString(StringPool.Get(240)) + StringPool.Get(243);
             }
         }
 
@@ -218,7 +218,7 @@ namespace CyteTro
         {
             get
             {
-                string trial = this.isTrialExpired ? HC.J(261) : HC.J(246);
+                string trial = this.isTrialExpired ? StringPool.Get(261) : StringPool.Get(246);
                 return this.CalculatePropertyValue<AssemblyProductAttribute>(
                     PropertyNameProduct,
                     XPathProduct) + trial;
@@ -237,7 +237,7 @@ namespace CyteTro
                     XPathCompany);
                 return this.CalculatePropertyValue<AssemblyCopyrightAttribute>(
                     PropertyNameCopyright,
-                    XPathCopyright) + HC.J(470) + company;
+                    XPathCopyright) + StringPool.Get(470) + company;
             }
         }
 
@@ -279,7 +279,7 @@ namespace CyteTro
         /// <summary>
         /// Gets the Licenses LicensedTo string
         /// </summary>
-        public string LicensedTo { get { return HC.J(567) + this.licensedTo; } }
+        public string LicensedTo { get { return StringPool.Get(567) + this.licensedTo; } }
 
         /// <summary>
         /// Gets the string for when the trial license expires.
@@ -289,9 +289,9 @@ namespace CyteTro
             get
             {
                 // DateTime.MaxValue stands for no expiry date and shows fixed text instead.
-                return HC.J(594) + (this.licenseExpirationDate != DateTime.MaxValue
+                return StringPool.Get(594) + (this.licenseExpirationDate != DateTime.MaxValue
                     ? this.licenseExpirationDate.ToLocalTime().ToLongDateString()
-                    : HC.J(629));
+                    : StringPool.Get(629));
             }
         }
 
@@ -304,9 +304,9 @@ namespace CyteTro
             {
                 // TimeSpan.Days truncates toward zero. An expiry 2.9 days ahead shows 2, and 0.5
                 // days past shows 0. Only a full day past shows a negative number.
-                return HC.J(640) + (this.licenseExpirationDate != DateTime.MaxValue
+                return StringPool.Get(640) + (this.licenseExpirationDate != DateTime.MaxValue
                     ? this.licenseExpirationDate.Subtract(DateTime.Now).Days.ToString()
-                    : HC.J(673));
+                    : StringPool.Get(673));
             }
         }
 
@@ -321,7 +321,7 @@ namespace CyteTro
                 // the lookup is retried on each access.
                 if (this.resourceXmlDocument == null)
                 {
-                    var provider = this.TryFindResource(HC.J(680)) as System.Windows.Data.XmlDataProvider;
+                    var provider = this.TryFindResource(StringPool.Get(680)) as System.Windows.Data.XmlDataProvider;
                     if (provider != null)
                     {
                         this.resourceXmlDocument = provider.Document;
@@ -332,18 +332,18 @@ namespace CyteTro
             }
         }
 
-        private static readonly string PropertyNameTitle = HC.J(105);
-        private static readonly string PropertyNameProduct = HC.J(276);
-        private static readonly string PropertyNameCopyright = HC.J(400);
-        private static readonly string PropertyNameCompany = HC.J(338);
+        private static readonly string PropertyNameTitle = StringPool.Get(105);
+        private static readonly string PropertyNameProduct = StringPool.Get(276);
+        private static readonly string PropertyNameCopyright = StringPool.Get(400);
+        private static readonly string PropertyNameCompany = StringPool.Get(338);
 
-        private static readonly string XPathTitle = HC.J(116);
-        private static readonly string XPathVersion = HC.J(188);
-        private static readonly string XPathProduct = HC.J(291);
-        private static readonly string XPathCopyright = HC.J(419);
-        private static readonly string XPathCompany = HC.J(353);
-        private static readonly string XPathLink = HC.J(475);
-        private static readonly string XPathLinkUri = HC.J(516);
+        private static readonly string XPathTitle = StringPool.Get(116);
+        private static readonly string XPathVersion = StringPool.Get(188);
+        private static readonly string XPathProduct = StringPool.Get(291);
+        private static readonly string XPathCopyright = StringPool.Get(419);
+        private static readonly string XPathCompany = StringPool.Get(353);
+        private static readonly string XPathLink = StringPool.Get(475);
+        private static readonly string XPathLinkUri = StringPool.Get(516);
 
         private bool isTrialExpired;  // trial version
         private System.DateTime licenseExpirationDate;  // expiration DateTime

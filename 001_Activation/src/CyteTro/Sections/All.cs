@@ -16,6 +16,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using A;
 using RenneTo.MusicEditor.Core;
+using RenneTo.MusicEditor.UI.Properties;
 
 namespace CyteTro.Sections
 {
@@ -66,11 +67,11 @@ namespace CyteTro.Sections
         procedure = string.Empty;
       string str1 = procedure + "\\Sections";
       bool flag = Directory.Exists(str1);
-      AppLogger.DebugMasked(string.Format(GJU.J(1456), (object) flag, (object) str1), false);
+      AppLogger.DebugMasked(string.Format(StringPool.Get(1456), (object) flag, (object) str1), false);
       if (flag)
       {
         EditSectionWindow.LoadSections(str1 + "\\General", EditSectionWindow._generalSections);
-        EditSectionWindow.LoadSections(str1 + GJU.J(1532), EditSectionWindow._chapuSections);
+        EditSectionWindow.LoadSections(str1 + StringPool.Get(1532), EditSectionWindow._chapuSections);
         EditSectionWindow.LoadBasicSections(str1);
       }
       if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
@@ -79,9 +80,9 @@ namespace CyteTro.Sections
         MusicCell blankLineCell = new MusicCell();
         blankLineCell.CellType = MusicCellType.Note;
         blankLineCell.Alignment = HorizontalAlignment.Center;
-        PZU.J(blankLineCell, true);
-        XZU.J(blankLineCell, true);
-        TZU.J(blankLineSection, blankLineCell, WJU.J(428), WJU.J(432));
+        blankLineCell.AllowAutoTab = true;
+        blankLineCell.TabToSameCellType = true;
+        blankLineSection.AddCell(blankLineCell, ConstantPool.ReadInt32(428), ConstantPool.ReadInt32(432));
         EditSectionWindow._generalSections.Add(blankLineSection.Name, blankLineSection);
       }
       if (flag)
@@ -89,7 +90,7 @@ namespace CyteTro.Sections
         if (0 == EditSectionWindow.BadFiles.Length)
           EditSectionWindow.BadFiles = null;
         else
-          AppLogger.DebugMasked(GJU.J(1577) + EditSectionWindow.BadFiles.ToString(), false);
+          AppLogger.DebugMasked(StringPool.Get(1577) + EditSectionWindow.BadFiles.ToString(), false);
       }
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
@@ -98,25 +99,25 @@ namespace CyteTro.Sections
     {
       if (EditSectionWindow.BadFiles != null && EditSectionWindow.BadFiles.Length > 0)
       {
-        EditSectionWindow.BadFiles.Insert(0, GJU.J(1612));
+        EditSectionWindow.BadFiles.Insert(0, StringPool.Get(1612));
         string badFiles = EditSectionWindow.BadFiles.ToString();
         EditSectionWindow.BadFiles = null;
-        MessageBox.Show(this, badFiles, GJU.J(1711), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show(this, badFiles, StringPool.Get(1711), MessageBoxButton.OK, MessageBoxImage.Exclamation);
       }
       this.InitializeComponent();
       this.DataContext = (object) viewModel;
       this._viewModel = viewModel;
-      ZAU.J(this, DZU.J(VAU.J(UAU.J()), AAU.J(this)));
-      QZU.J(this, DZU.J(FAU.J(UAU.J()), JAU.J(this)));
+      this.Width = Math.Max(Settings.Default.SectionWindowWidth, this.MinWidth);
+      this.Height = Math.Max(Settings.Default.SectionWindowHeight, this.MinHeight);
     }
 
     private static void LoadSections(string folder, Dictionary<string, MusicSection> sections)
     {
-      foreach (string file in Directory.EnumerateFiles(folder, GJU.J(1045), SearchOption.TopDirectoryOnly))
+      foreach (string file in Directory.EnumerateFiles(folder, StringPool.Get(1045), SearchOption.TopDirectoryOnly))
       {
         try
         {
-          MusicSection section = XMZ.J<MusicSection>(file);
+          MusicSection section = HashedFileStore.LoadFromFile<MusicSection>(file);
           sections.Add(section.Name, section);
           EditSectionWindow._allSections.Add(section.Name, section);
         }
@@ -130,19 +131,19 @@ namespace CyteTro.Sections
 
     private static void LoadBasicSections(string folder)
     {
-      Regex regex = new Regex(GJU.J(1056), RegexOptions.IgnoreCase);
-      foreach (string file in Directory.EnumerateFiles(folder + GJU.J(1222), GJU.J(1045), SearchOption.TopDirectoryOnly))
+      Regex regex = new Regex(StringPool.Get(1056), RegexOptions.IgnoreCase);
+      foreach (string file in Directory.EnumerateFiles(folder + StringPool.Get(1222), StringPool.Get(1045), SearchOption.TopDirectoryOnly))
       {
         try
         {
-          MusicSection section = XMZ.J<MusicSection>(file);
+          MusicSection section = HashedFileStore.LoadFromFile<MusicSection>(file);
           string fileName = Path.GetFileNameWithoutExtension(file);
           Match match = regex.Match(fileName);
           if (match.Success)
           {
             GroupCollection groups = match.Groups;
-            string key = groups[GJU.J(1247)].Value;
-            string name = groups[GJU.J(1270)].Value;
+            string key = groups[StringPool.Get(1247)].Value;
+            string name = groups[StringPool.Get(1270)].Value;
             section.Name = name;
             EditSectionWindow._basicSections.Add(key, section);
             EditSectionWindow._allSections.Add(name, section);
@@ -158,18 +159,18 @@ namespace CyteTro.Sections
 
     protected override void OnClosing(CancelEventArgs e)
     {
-      FVU.J(UAU.J(), UVU.J(this));
-      DAU.J(UAU.J(), JVU.J(this));
-      QAU.J(UAU.J());
+      Settings.Default.SectionWindowWidth = this.Width;
+      Settings.Default.SectionWindowHeight = this.Height;
+      Settings.Default.Save();
       base.OnClosing(e);
     }
 
     private void HandleOkClick(object sender, RoutedEventArgs e)
     {
       if (this._selectedTab == EditSectionWindow.SectionTab.Basic)
-        this.MusicSection = VVU.J(this.GetSelectedBasicSection(), true);
+        this.MusicSection = this.GetSelectedBasicSection().Clone(true);
       else
-        this.MusicSection = VVU.J(this.GetSelectedSection(), true);
+        this.MusicSection = this.GetSelectedSection().Clone(true);
       this.DialogResult = new bool?(true);
     }
 
@@ -202,7 +203,7 @@ namespace CyteTro.Sections
       this.Preview.Children.Clear();
       if (section == null)
         return;
-      this.Preview.Children.Add(PDF.aru(section));
+      this.Preview.Children.Add(section.BuildGridElement(new SectionGridBuilder.GridBuildOptions()));
     }
 
     private void HandleListSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -214,7 +215,7 @@ namespace CyteTro.Sections
     {
       if (e.ChangedButton != MouseButton.Left)
         return;
-      this.MusicSection = VVU.J(this.GetSelectedSection(), true);
+      this.MusicSection = this.GetSelectedSection().Clone(true);
       this.DialogResult = new bool?(true);
     }
 
@@ -258,9 +259,9 @@ namespace CyteTro.Sections
       object[] args = new object[5];
       args[0] = ((ContentControl) this.FirstComboBox.SelectedItem).Content;
       args[1] = ((ContentControl) this.SecondComboBox.SelectedItem).Content;
-      args[2] = this.MantraCheckBox.IsChecked.Value ? WJU.J(208) : WJU.J(204);
+      args[2] = this.MantraCheckBox.IsChecked.Value ? ConstantPool.ReadInt32(208) : ConstantPool.ReadInt32(204);
       args[3] = ((ContentControl) this.ThirdComboBox.SelectedItem).Content;
-      args[4] = this.MizhavuCheckBox.IsChecked.Value ? WJU.J(220) : WJU.J(216);
+      args[4] = this.MizhavuCheckBox.IsChecked.Value ? ConstantPool.ReadInt32(220) : ConstantPool.ReadInt32(216);
       string key = string.Format("{0}-{1}{2}-{3}{4}", args);
       MusicSection musicSection;
       if (!EditSectionWindow._basicSections.TryGetValue(key, out musicSection))

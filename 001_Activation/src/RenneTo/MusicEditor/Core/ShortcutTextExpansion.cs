@@ -158,6 +158,22 @@ namespace RenneTo.MusicEditor.Core
             // Lookups ignore case, matching the uniqueness rule in Add.
             return ArgumentGuard.ToReadOnlyDictionary(Pairs, a => a.Shortcut, a => a.Expansions, System.StringComparer.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// An expansion set is a folder of JSON files, each holding expansions. A shortcut that an
+        /// earlier file (in name order) already has keeps that file's expansions.
+        /// </summary>
+        public static ShortcutTextExpansions LoadFolder(string folder)
+        {
+            var expansions = new ShortcutTextExpansions();
+            string[] files = System.IO.Directory.GetFiles(folder);
+            System.Array.Sort(files, System.StringComparer.OrdinalIgnoreCase);
+            foreach (string file in files)
+            {
+                expansions.Add(JsonHelper.Deserialize<ShortcutTextExpansions>(System.IO.File.ReadAllText(file)).Pairs);
+            }
+            return expansions;
+        }
         #endregion Methods
     }
 }
