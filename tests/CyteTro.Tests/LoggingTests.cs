@@ -5,6 +5,10 @@ using Ionic.Zip;
 using log4net.Config;
 using Xunit;
 
+// The tests share one log file; one that writes to it while another zips it breaks the zip's
+// password check, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class LoggingTests
 {
     private static readonly string LogFolder;
