@@ -98,16 +98,16 @@ public static class AppLogger {
 
 	public static void DebugMasked(string a, bool b) {
 		if (AppLogger.IsInitialized()) {
-			// When b is true the text is passed through ArgumentGuard.a before it is logged.
+			// When b is true the text is passed through ArgumentGuard.EscapeControlCharacters before it is logged.
 			AppLogger.logger.Debug(b?
-				ArgumentGuard.a(a): a);
+				ArgumentGuard.EscapeControlCharacters(a): a);
 		}
 	}
 
 	public static void DebugLabeled(string a, string b, bool c) {
 		if (AppLogger.IsInitialized()) {
 			AppLogger.logger.Debug(a + "\r\n" + (c?
-				ArgumentGuard.a(b): b));
+				ArgumentGuard.EscapeControlCharacters(b): b));
 		}
 	}
 
@@ -158,7 +158,7 @@ public static class AppLogger {
 	public static void ErrorMasked(string a, bool b) {
 		if (AppLogger.IsInitialized()) {
 			AppLogger.logger.Error(b?
-				ArgumentGuard.a(a): a);
+				ArgumentGuard.EscapeControlCharacters(a): a);
 		}
 	}
 

@@ -18,7 +18,7 @@ internal static class ArgumentGuard
         }
     }
 
-    public static void a(string value, string message)
+    public static void NotNullOrEmpty(string value, string message)
     {
         if (string.IsNullOrEmpty(value))
         {
@@ -29,7 +29,7 @@ internal static class ArgumentGuard
     /// <summary>
     /// Escapes line breaks and other control characters, so one logged text stays one entry.
     /// </summary>
-    public static string a(string text)
+    public static string EscapeControlCharacters(string text)
     {
         if (text == null)
         {
@@ -105,12 +105,12 @@ internal static class ArgumentGuard
     /// <summary>
     /// Upper-case hexadecimal, two digits a byte.
     /// </summary>
-    public static string c(byte[] data)
+    public static string ToHexString(byte[] data)
     {
         return string.Concat(data.Select(b => b.ToString("X2")));
     }
 
-    public static void a(IDisposable value)
+    public static void DisposeIfNotNull(IDisposable value)
     {
         value?.Dispose();
     }
@@ -118,7 +118,7 @@ internal static class ArgumentGuard
     /// <summary>
     /// The elements of a two-dimensional array, row by row.
     /// </summary>
-    public static IEnumerable<T> f<T>(T[,] values)
+    public static IEnumerable<T> Elements<T>(T[,] values)
     {
         return values.Cast<T>();
     }

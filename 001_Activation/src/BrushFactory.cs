@@ -5,7 +5,7 @@ internal static class BrushFactory
     /// <summary>
     /// A frozen solid brush, so it can be shared.
     /// </summary>
-    internal static Brush a(Color color)
+    internal static Brush CreateFrozen(Color color)
     {
         SolidColorBrush brush = new SolidColorBrush(color);
         brush.Freeze();

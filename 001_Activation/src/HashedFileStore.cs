@@ -6,12 +6,12 @@ public static class HashedFileStore
 {
 	public static T LoadFromFile<T>(string path)
 	{
-		ArgumentGuard.a(path, "Json path cannot be null or empty.");
+		ArgumentGuard.NotNullOrEmpty(path, "Json path cannot be null or empty.");
 		return JsonHelper.Deserialize<T>(HashedFileStore.ReadText(path));
 	}
 	public static void SaveToFile<T>(this T value, string path)
 	{
-		ArgumentGuard.a(path, "Json path cannot be null or empty.");
+		ArgumentGuard.NotNullOrEmpty(path, "Json path cannot be null or empty.");
 		string directory = Path.GetDirectoryName(path);
 		// GetDirectoryName returns null for a root path. Missing folders are created before
 		// writing.
@@ -23,12 +23,12 @@ public static class HashedFileStore
 	}
 	public static string ComputeHashHex<T>(this T value)
 	{
-		return ArgumentGuard.c(value.ComputeHash());
+		return ArgumentGuard.ToHexString(value.ComputeHash());
 	}
 	public static byte[] ComputeHash<T>(this T value)
 	{
 		// The hash is MD5 over the converted bytes, always 16 bytes long.
-		return HashedFileStore.Hasher.ComputeHash(ProtoArrayConverter.a(value));
+		return HashedFileStore.Hasher.ComputeHash(ProtoArrayConverter.ToBytes(value));
 	}
 	private static readonly MD5Cng Hasher = new System.Security.Cryptography.MD5Cng();
 	private static void WriteText(string path, string text)

@@ -325,11 +325,11 @@ public static partial class MidiPlayback
         // Cell indices count the arohanam section's note cells first, then the other sections in
         // list order, wherever the arohanam sits. The increment comes before use, so indices start
         // at 1 and 0 never names a cell.
-        cellIndex += ArgumentGuard.f<MusicCell>(arohanam.Section).Count(x => x.CellType == MusicCellType.Note);
+        cellIndex += ArgumentGuard.Elements<MusicCell>(arohanam.Section).Count(x => x.CellType == MusicCellType.Note);
 
         foreach (var section in sections.Where(x => x != arohanam))
         {
-            var cells = ArgumentGuard.f<MusicCell>(section.Section).Where(x => x.CellType == MusicCellType.Note).ToArray();
+            var cells = ArgumentGuard.Elements<MusicCell>(section.Section).Where(x => x.CellType == MusicCellType.Note).ToArray();
 
             double beatsPerMinuteRatio = 1.0;
 

@@ -57,11 +57,11 @@ public sealed class MusicDocumentPaginator : System.Windows.Documents.DocumentPa
 			// PageFrom is 1-based, so with PageFrom 3 a request for page 0 returns pages[2].
 			pageNumber += this.pageRange.Value.PageFrom - 1;
 		}
-		nc pageVisual = new nc(this.pages[pageNumber].Rows, this.fontFamily, this.fontSize, this.option);
+		MusicPageVisual pageVisual = new MusicPageVisual(this.pages[pageNumber].Rows, this.fontFamily, this.fontSize, this.option);
 		pageVisual.Width = this.PageSize.Width;
 		pageVisual.Height = this.PageSize.Height;
-		pageVisual.a(new Thickness(this.GetMargin()));
-		pageVisual.a(this.GetHeader());
+		pageVisual.SetMargin(new Thickness(this.GetMargin()));
+		pageVisual.SetHeader(this.GetHeader());
 		pageVisual.Measure(this.PageSize);
 		pageVisual.Arrange(this.bleedBox);
 		pageVisual.UpdateLayout();
@@ -135,7 +135,7 @@ public sealed class MusicDocumentPaginator : System.Windows.Documents.DocumentPa
 		// not pile up stale entries.
 		this.overflowCells.Clear();
 		this.rows.Clear();
-		double pixelsPerDip = VisualTreeHelper.GetDpi(nc.alj()).PixelsPerDip;
+		double pixelsPerDip = VisualTreeHelper.GetDpi(MusicPageVisual.CreateDpiSource()).PixelsPerDip;
 		double availableWidth = this.pageSize.Width - 2.0 * this.margin;
 		Typeface normalTypeface = new Typeface(this.fontFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
 		Typeface boldTypeface = new Typeface(this.fontFamily, FontStyles.Normal, FontWeights.Bold, FontStretches.Normal);

@@ -10,7 +10,7 @@ using RenneTo.MusicEditor.Core;
 /// each cell in its column's share of the width, in the cell's weight, colour, underline and
 /// alignment. With option set, every cell gets a light border.
 /// </summary>
-internal sealed class nc : FrameworkElement
+internal sealed class MusicPageVisual : FrameworkElement
 {
     private readonly List<MusicDocumentPaginator.RowLayout> rows;
     private readonly FontFamily fontFamily;
@@ -19,7 +19,7 @@ internal sealed class nc : FrameworkElement
     private Thickness margin;
     private string header;
 
-    public nc(List<MusicDocumentPaginator.RowLayout> rows, FontFamily fontFamily, double fontSize, bool option)
+    public MusicPageVisual(List<MusicDocumentPaginator.RowLayout> rows, FontFamily fontFamily, double fontSize, bool option)
     {
         this.rows = rows;
         this.fontFamily = fontFamily;
@@ -27,12 +27,12 @@ internal sealed class nc : FrameworkElement
         this.option = option;
     }
 
-    public void a(Thickness value)
+    public void SetMargin(Thickness value)
     {
         margin = value;
     }
 
-    public void a(string value)
+    public void SetHeader(string value)
     {
         header = value;
     }
@@ -40,7 +40,7 @@ internal sealed class nc : FrameworkElement
     /// <summary>
     /// A visual to read the display's DPI from.
     /// </summary>
-    public static Visual alj()
+    public static Visual CreateDpiSource()
     {
         return new DrawingVisual();
     }

@@ -3,13 +3,13 @@ using System;
 /// <summary>
 /// A digit typed into an empty Note cell, asking to move by that many cells.
 /// </summary>
-internal delegate void NoteAction(object sender, Hc e);
+internal delegate void NoteAction(object sender, NoteNavigationEventArgs e);
 
-internal sealed class Hc : EventArgs
+internal sealed class NoteNavigationEventArgs : EventArgs
 {
     private readonly int value;
 
-    public Hc(int value)
+    public NoteNavigationEventArgs(int value)
     {
         this.value = value;
     }

@@ -7,7 +7,7 @@ using ProtoBuf;
 /// </summary>
 internal static class ProtoArrayConverter
 {
-    public static byte[] a<T>(T value)
+    public static byte[] ToBytes<T>(T value)
     {
         using (MemoryStream stream = new MemoryStream())
         {

@@ -22,24 +22,24 @@ internal static class SectionGridBuilder
     /// Brushes are read from Settings once, at type initialisation, so later changes to these
     /// settings do not reach them.
     /// </summary>
-    private static readonly Brush NoteUnfocusedBrush = BrushFactory.a(Settings.Default.NoteUnfocused);
-    private static readonly Brush NoteFocusedBrush = BrushFactory.a(Settings.Default.NoteFocused);
-    private static readonly Brush TextUnfocusedBrush = BrushFactory.a(Settings.Default.TextUnfocused);
-    private static readonly Brush TextFocusedBrush = BrushFactory.a(Settings.Default.TextFocused);
-    private static readonly Brush LabelUnfocusedBrush = BrushFactory.a(Settings.Default.LabelUnfocused);
-    private static readonly Brush LabelFocusedBrush = BrushFactory.a(Settings.Default.LabelFocused);
-    private static readonly Brush BlankUnfocusedBrush = BrushFactory.a(Settings.Default.BlankUnfocused);
-    private static readonly Brush BlankFocusedBrush = BrushFactory.a(Settings.Default.BlankFocused);
-    private static readonly Brush PageBreakFocusedBrush = BrushFactory.a(Colors.Black);
-    private static readonly Brush PageBreakUnfocusedBrush = BrushFactory.a(Colors.Black);
+    private static readonly Brush NoteUnfocusedBrush = BrushFactory.CreateFrozen(Settings.Default.NoteUnfocused);
+    private static readonly Brush NoteFocusedBrush = BrushFactory.CreateFrozen(Settings.Default.NoteFocused);
+    private static readonly Brush TextUnfocusedBrush = BrushFactory.CreateFrozen(Settings.Default.TextUnfocused);
+    private static readonly Brush TextFocusedBrush = BrushFactory.CreateFrozen(Settings.Default.TextFocused);
+    private static readonly Brush LabelUnfocusedBrush = BrushFactory.CreateFrozen(Settings.Default.LabelUnfocused);
+    private static readonly Brush LabelFocusedBrush = BrushFactory.CreateFrozen(Settings.Default.LabelFocused);
+    private static readonly Brush BlankUnfocusedBrush = BrushFactory.CreateFrozen(Settings.Default.BlankUnfocused);
+    private static readonly Brush BlankFocusedBrush = BrushFactory.CreateFrozen(Settings.Default.BlankFocused);
+    private static readonly Brush PageBreakFocusedBrush = BrushFactory.CreateFrozen(Colors.Black);
+    private static readonly Brush PageBreakUnfocusedBrush = BrushFactory.CreateFrozen(Colors.Black);
     /// <summary>
     /// Creating a TextBox needs an STA thread, so the first use of this class must happen on the UI
     /// thread.
     /// </summary>
     private static readonly Brush DefaultBrush = new TextBox().Background;
 
-    internal static readonly Brush SpringGreenBrush = BrushFactory.a(Color.FromRgb(0, 255, 127));
-    internal static readonly Brush IvoryBrush = BrushFactory.a(Color.FromRgb(255, 255, 240));
+    internal static readonly Brush SpringGreenBrush = BrushFactory.CreateFrozen(Color.FromRgb(0, 255, 127));
+    internal static readonly Brush IvoryBrush = BrushFactory.CreateFrozen(Color.FromRgb(255, 255, 240));
     internal static readonly Thickness CellPadding = new Thickness(3, 6, 3, 6);
     private static readonly Thickness GridLineThickness = new Thickness(1);
 

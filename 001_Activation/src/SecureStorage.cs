@@ -50,8 +50,8 @@ internal static class SecureStorage
     /// </summary>
     public static void SaveObject<T>(string path, T value)
     {
-        VersionedPayload payload = new VersionedPayload(1, ProtoArrayConverter.a(value));
-        File.WriteAllBytes(path, ProtoArrayConverter.a(payload));
+        VersionedPayload payload = new VersionedPayload(1, ProtoArrayConverter.ToBytes(value));
+        File.WriteAllBytes(path, ProtoArrayConverter.ToBytes(payload));
     }
 
     public static void SaveBytes(string path, byte[] data)

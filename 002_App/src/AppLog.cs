@@ -113,9 +113,9 @@ public static class AppLog
     {
         if (!IsEnabled()) { return; }
 
-        // When formatForLog is true the text goes through ArgumentGuard.a before it
+        // When formatForLog is true the text goes through ArgumentGuard.EscapeControlCharacters before it
         // is written.
-        Write(LogLevel.Debug, (formatForLog ? ArgumentGuard.a(message) : message));
+        Write(LogLevel.Debug, (formatForLog ? ArgumentGuard.EscapeControlCharacters(message) : message));
     }
 
     public static void DebugConcatenated(string message, string data, bool formatForLog)
@@ -123,7 +123,7 @@ public static class AppLog
         if (!IsEnabled()) { return; }
 
         // Only data is escaped; the message prefix is written as given.
-        Write(LogLevel.Debug, message + ": " + (formatForLog ? ArgumentGuard.a(data) : data));
+        Write(LogLevel.Debug, message + ": " + (formatForLog ? ArgumentGuard.EscapeControlCharacters(data) : data));
     }
 
     public static void DebugException(string message, Exception x)
@@ -190,7 +190,7 @@ public static class AppLog
     {
         if (!IsEnabled()) { return; }
 
-        Write(LogLevel.Error, (formatForLog ? ArgumentGuard.a(message) : message));
+        Write(LogLevel.Error, (formatForLog ? ArgumentGuard.EscapeControlCharacters(message) : message));
     }
 
     public static void HandleException(Exception ex, bool exit)

@@ -317,7 +317,7 @@ public sealed class LicenseManager : IDisposable
 
     public static string GetMachineCodeHash()
     {
-        return ArgumentGuard.c(LicenseManager.machineCode);
+        return ArgumentGuard.ToHexString(LicenseManager.machineCode);
     }
 
     public static byte[] GetMachineCodeBytes()

@@ -36,8 +36,8 @@ internal static class ProtectedAssemblyLoader
 
     public static void SaveObject<T>(string path, T value)
     {
-        PayloadEnvelope envelope = new PayloadEnvelope(1, ProtoArrayConverter.a<T>(value));
-        File.WriteAllBytes(path, ProtoArrayConverter.a<PayloadEnvelope>(envelope));
+        PayloadEnvelope envelope = new PayloadEnvelope(1, ProtoArrayConverter.ToBytes<T>(value));
+        File.WriteAllBytes(path, ProtoArrayConverter.ToBytes<PayloadEnvelope>(envelope));
     }
 
     public static void SaveBytes(string path, byte[] data)

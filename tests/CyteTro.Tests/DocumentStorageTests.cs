@@ -11,7 +11,7 @@ public class DocumentStorageTests
         string[,] cells = { { "a", "b", "c" }, { "d", "e", "f" } };
 
         ArrayContainer<string> container = ProtoArrayConverter.ToArrayContainer(cells);
-        string[,] back = ProtoArrayConverter.To2DArray(Serializer.Deserialize<ArrayContainer<string>>(new System.IO.MemoryStream(ProtoArrayConverter.a(container))));
+        string[,] back = ProtoArrayConverter.To2DArray(Serializer.Deserialize<ArrayContainer<string>>(new System.IO.MemoryStream(ProtoArrayConverter.ToBytes(container))));
 
         Assert.Equal(new[] { 2, 3 }, container.Ints);
         Assert.Equal(cells, back);

@@ -119,8 +119,8 @@ namespace A
         private ReadOnlyDictionary<string, ExpansionPair[]> _selectedExpansions;
         private int _selectedExpansionIndex;
         private int _savedUndoCount;
-        private FixedSizeStack<RDF> _undoRecords = new FixedSizeStack<RDF>(ConstantPool.ReadInt32(4368), null);
-        private FixedSizeStack<RDF> _redoRecords = new FixedSizeStack<RDF>(ConstantPool.ReadInt32(4372), null);
+        private FixedSizeStack<UndoRecord> _undoRecords = new FixedSizeStack<UndoRecord>(ConstantPool.ReadInt32(4368), null);
+        private FixedSizeStack<UndoRecord> _redoRecords = new FixedSizeStack<UndoRecord>(ConstantPool.ReadInt32(4372), null);
 
         public TJU()
         {
@@ -423,7 +423,7 @@ namespace A
                 mgBase.Children.Add(grid);
             }
 
-            L();
+            invalidateCommands();
             updateTitleBar();
 
             return grid;
@@ -607,7 +607,7 @@ namespace A
                     }
                 }
 
-                L();
+                invalidateCommands();
                 setCellTypeLegendColors();
                 checkForUpdatesInBackground();
             }
@@ -702,7 +702,7 @@ namespace A
         /// <summary>
         /// Refreshes which commands can run, after focus or the sections change.
         /// </summary>
-        private void L()
+        private void invalidateCommands()
         {
             CommandManager.InvalidateRequerySuggested();
         }
@@ -845,10 +845,10 @@ namespace A
             underlineButton.IsChecked = musicCell.Underline;
             doubleUnderlineButton.IsChecked = musicCell.DoubleUnderline;
 
-            fontColorPicker.F(BrushFactory.a(musicCell.FontColor));
+            fontColorPicker.ShowColor(BrushFactory.CreateFrozen(musicCell.FontColor));
             justificationPicker.ApplyJustification(musicCell.Alignment);
 
-            L();
+            invalidateCommands();
         }
 
         private void musicCell_LostFocus(object sender, RoutedEventArgs e)
@@ -1218,7 +1218,7 @@ namespace A
         /// Pushes the document as it stands, with the given cell's caret, onto records. A new edit
         /// recorded for undo ends what could be redone.
         /// </summary>
-        private void addUndoRecord(FixedSizeStack<RDF> records, string oldText = null, MusicCellTextBox cell = null)
+        private void addUndoRecord(FixedSizeStack<UndoRecord> records, string oldText = null, MusicCellTextBox cell = null)
         {
             records.Push(getUndoRecord(cell));
             if (records == _undoRecords)
@@ -1229,7 +1229,7 @@ namespace A
             updateTitleBar();
         }
 
-        private RDF getUndoRecord(MusicCellTextBox cell)
+        private UndoRecord getUndoRecord(MusicCellTextBox cell)
         {
             int cellIndex;
             if (cell == null || !_cellGridIndices.TryGetValue(cell, out cellIndex))
@@ -1237,14 +1237,14 @@ namespace A
                 cellIndex = -1;
             }
 
-            return new RDF(_grids.Select(element => element.Section).ToArray(), cell, cellIndex);
+            return new UndoRecord(_grids.Select(element => element.Section).ToArray(), cell, cellIndex);
         }
 
         /// <summary>
         /// Rebuilds the whole view from the record's sections, then restores focus and caret by
         /// index into the rebuilt _textCells; a CellIndex of -1 means there is no cell to restore.
         /// </summary>
-        private void restoreUndoRecord(RDF record)
+        private void restoreUndoRecord(UndoRecord record)
         {
             // The grids are rebuilt, so a selected range would hold removed cells.
             if (_selectedCells != null)
@@ -2207,7 +2207,7 @@ namespace A
                             break;
 
                         case Key.Enter:
-                            F(isControlDown);
+                            moveFocusUpOrDown(isControlDown);
                             e.Handled = true;
                             break;
 
@@ -2729,7 +2729,7 @@ namespace A
                     }
                 }
 
-                L();
+                invalidateCommands();
             }
             catch (Exception ex)
             {
@@ -2818,7 +2818,7 @@ namespace A
                     menuItem_PrintNormalMargin.IsChecked = true;
                     menuItem_PrintSmallMargin.IsChecked = false;
 
-                    L();
+                    invalidateCommands();
                 }
             }
             catch (Exception ex)
@@ -2914,7 +2914,7 @@ namespace A
         /// <summary>
         /// Prints the document, laid out as in the preview, on the printer the user picks.
         /// </summary>
-        private void V()
+        private void printDocument()
         {
             PrintDialog printDialog = new PrintDialog();
             printDialog.PrintTicket.PageOrientation = _isLandscape ? PageOrientation.Landscape : PageOrientation.Portrait;
@@ -2929,7 +2929,7 @@ namespace A
         {
             try
             {
-                V();
+                printDocument();
             }
             catch (Exception ex)
             {
@@ -3182,7 +3182,7 @@ namespace A
                         // look of the source cells as well as their text.
                         targetCell.SetTextSilently(musicCell.Text);
                         targetCell.HorizontalContentAlignment = musicCell.Alignment;
-                        targetCell.Foreground = BrushFactory.a(musicCell.FontColor);
+                        targetCell.Foreground = BrushFactory.CreateFrozen(musicCell.FontColor);
                         targetCell.FontWeight = musicCell.Bold ? FontWeights.Bold : FontWeights.Normal;
                         targetCell.Underline = musicCell.Underline;
                         targetCell.DoubleUnderline = musicCell.DoubleUnderline;
@@ -3677,7 +3677,7 @@ namespace A
         /// <summary>
         /// Enter moves focus down a row, as Down does; with Ctrl held it moves up a row.
         /// </summary>
-        private void F(bool up)
+        private void moveFocusUpOrDown(bool up)
         {
             if (up)
             {
@@ -4062,7 +4062,7 @@ namespace A
         {
             try
             {
-                RDF record = _undoRecords.Pop();
+                UndoRecord record = _undoRecords.Pop();
                 _redoRecords.Push(getUndoRecord(_lastFocusedCell));
                 restoreUndoRecord(record);
             }
@@ -4078,7 +4078,7 @@ namespace A
         {
             try
             {
-                RDF record = _redoRecords.Pop();
+                UndoRecord record = _redoRecords.Pop();
                 _undoRecords.Push(getUndoRecord(_lastFocusedCell));
                 restoreUndoRecord(record);
             }
@@ -4281,13 +4281,13 @@ namespace A
         /// read, and is an empty array, not null, when none were given. SelectionStart and
         /// SelectionLength stay 0 when no cell is given.
         /// </summary>
-        internal sealed class RDF
+        internal sealed class UndoRecord
         {
             private byte[] _sections;
 
-            public RDF(MusicSection[] sections = null, MusicCellTextBox cell = null, int cellIndex = -1)
+            public UndoRecord(MusicSection[] sections = null, MusicCellTextBox cell = null, int cellIndex = -1)
             {
-                _sections = sections == null ? null : ProtoArrayConverter.a(sections);
+                _sections = sections == null ? null : ProtoArrayConverter.ToBytes(sections);
                 CellIndex = cellIndex;
 
                 if (cell != null)
@@ -4319,9 +4319,9 @@ namespace A
                 }
             }
 
-            public sealed class SDF : RoutedEventArgs
+            public sealed class OldTextEventArgs : RoutedEventArgs
             {
-                public SDF(string oldText, RoutedEvent routedEvent) : base(routedEvent)
+                public OldTextEventArgs(string oldText, RoutedEvent routedEvent) : base(routedEvent)
                 {
                     OldText = oldText;
                 }
@@ -4329,7 +4329,7 @@ namespace A
                 public string OldText { get; private set; }
             }
 
-            public delegate void YDF(object sender, SDF e);
+            public delegate void OldTextEventHandler(object sender, OldTextEventArgs e);
         }
     }
 }

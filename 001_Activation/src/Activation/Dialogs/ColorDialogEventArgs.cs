@@ -12,22 +12,22 @@ namespace Activation.Dialogs
         private SolidColorBrush brush;
         private DialogResult result;
 
-        public void a(SolidColorBrush value)
+        public void SetBrush(SolidColorBrush value)
         {
             brush = value;
         }
 
-        public SolidColorBrush akf()
+        public SolidColorBrush GetBrush()
         {
             return brush;
         }
 
-        public void a(DialogResult value)
+        public void SetResult(DialogResult value)
         {
             result = value;
         }
 
-        public DialogResult a()
+        public DialogResult GetResult()
         {
             return result;
         }

@@ -44,7 +44,7 @@ namespace Activation.Dialogs
         /// <summary>
         /// Shows the colour of the focused cell without raising ColorChanged.
         /// </summary>
-        public void F(Brush brush)
+        public void ShowColor(Brush brush)
         {
             this.quiet = true;
             try
@@ -166,9 +166,9 @@ namespace Activation.Dialogs
         {
             this.colorWindow.Close();
             ColorDialogEventArgs dialogArgs = (ColorDialogEventArgs)e;
-            if (dialogArgs.a() != DialogResult.Cancel)
+            if (dialogArgs.GetResult() != DialogResult.Cancel)
             {
-                this.CurrentColor = dialogArgs.akf();
+                this.CurrentColor = dialogArgs.GetBrush();
             }
         }
 

@@ -60,7 +60,7 @@ namespace Activation.Dialogs
             }
             finally
             {
-                ArgumentGuard.a(xpsDocument);
+                ArgumentGuard.DisposeIfNotNull(xpsDocument);
                 tempFile?.Dispose();
             }
         }

@@ -36,7 +36,7 @@ namespace Activation.Dialogs
         public static readonly RoutedEvent ShortcutTextExpansionEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074877966), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.ShortcutTextExpansionRoutedEventHandler), typeof(MusicCellTextBox));
         /// <summary>
         /// A double underline: the font's underline and a second line 2 pixels below it. The
-        /// printed page (nc) draws it the same way.
+        /// printed page (MusicPageVisual) draws it the same way.
         /// </summary>
         internal static readonly TextDecorationCollection DoubleUnderlineDecorations = new TextDecorationCollection
         {
@@ -93,11 +93,11 @@ namespace Activation.Dialogs
             {
                 // Setting Foreground runs OnForegroundChanged, which writes the colour back into
                 // Cell; that is why Cell is assigned first.
-                Foreground = (Brush)BrushFactory.a(cell.FontColor);
+                Foreground = (Brush)BrushFactory.CreateFrozen(cell.FontColor);
             }
             else
             {
-                Foreground = (Brush)BrushFactory.a(Colors.White);
+                Foreground = (Brush)BrushFactory.CreateFrozen(Colors.White);
                 Background = unfocusedBrush;
             }
             if (cell.Bold)
@@ -344,7 +344,7 @@ namespace Activation.Dialogs
             }
             if (CellType != MusicCellType.PageBreak)
             {
-                Foreground = (Brush)BrushFactory.a(cell.FontColor);
+                Foreground = (Brush)BrushFactory.CreateFrozen(cell.FontColor);
             }
             FontWeight = cell.Bold ? FontWeights.Bold : FontWeights.Normal;
             HorizontalContentAlignment = cell.Alignment;
@@ -1176,7 +1176,7 @@ namespace Activation.Dialogs
                 NoteAction handler = navigationHandler;
                 if (handler != null)
                 {
-                    handler(this, new Hc(value));
+                    handler(this, new NoteNavigationEventArgs(value));
                 }
             }
             catch (Exception ex)
@@ -1290,7 +1290,7 @@ namespace Activation.Dialogs
                 if (CellType != MusicCellType.PageBreak)
                 {
                     SetTextSilently(string.Empty);
-                    Foreground = (Brush)BrushFactory.a(RenneTo.MusicEditor.Core.MusicCell.DefaultFontColor);
+                    Foreground = (Brush)BrushFactory.CreateFrozen(RenneTo.MusicEditor.Core.MusicCell.DefaultFontColor);
                 }
                 FontWeight = FontWeights.Normal;
                 // FontWeight has no callback into Cell, so Bold is cleared on the model directly.

@@ -236,15 +236,15 @@ namespace Activation.Dialogs
         private void OnOkClick(object sender, System.Windows.RoutedEventArgs e)
         {
             ColorDialogEventArgs args = new ColorDialogEventArgs();
-            args.a(SelectedBrush);
-            args.a(CustomWPFColorPicker.DialogResult.Ok);
+            args.SetBrush(SelectedBrush);
+            args.SetResult(CustomWPFColorPicker.DialogResult.Ok);
             this.RaiseColorChanged(args);
         }
 
         private void OnCancelClick(object sender, System.Windows.RoutedEventArgs e)
         {
             ColorDialogEventArgs args = new ColorDialogEventArgs();
-            args.a(CustomWPFColorPicker.DialogResult.Cancel);
+            args.SetResult(CustomWPFColorPicker.DialogResult.Cancel);
             this.RaiseColorChanged(args);
         }
     }

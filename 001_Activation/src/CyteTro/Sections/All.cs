@@ -292,7 +292,7 @@ namespace CyteTro.Sections
         this.SecondComboBox.SelectedIndex = 3;
       if (this.ThirdComboBox.SelectedIndex == -1)
         this.ThirdComboBox.SelectedIndex = 2;
-      this.arm();
+      this.ShowBasicSelection();
     }
 
     private void HandleChapuTabSelected(object sender, RoutedEventArgs e)
@@ -324,12 +324,12 @@ namespace CyteTro.Sections
 
     private void HandleBasicComboBoxChanged(object sender, SelectionChangedEventArgs e)
     {
-      this.arm();
+      this.ShowBasicSelection();
     }
 
     private void HandleBasicCheckboxChecked(object sender, RoutedEventArgs e)
     {
-      this.arm();
+      this.ShowBasicSelection();
     }
 
     private void HandleAllSearchBoxTextChanged(object sender, TextChangedEventArgs e)
@@ -345,7 +345,7 @@ namespace CyteTro.Sections
     /// <summary>
     /// The basic tab's choice: its preview, and OK only when the chosen combination exists.
     /// </summary>
-    private void arm()
+    private void ShowBasicSelection()
     {
       MusicSection section = this.GetSelectedBasicSection();
       this.OkButton.IsEnabled = section != null;
