@@ -37,7 +37,7 @@ internal static class StringUtil
     }
 }
 
-namespace A
+namespace CyteTro
 {
     internal static class StringPool
     {

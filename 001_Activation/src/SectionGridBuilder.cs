@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-using A;
+using CyteTro;
 using Activation.Dialogs;
 using RenneTo.MusicEditor.Core;
 using RenneTo.MusicEditor.UI.Properties;

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using A;
+using CyteTro;
 using ObreliaSoftware.Utilities;
 using Xunit;
 

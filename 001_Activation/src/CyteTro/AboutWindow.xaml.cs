@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using System.Reflection;
-using A;
 #region FxCop suppression
 #pragma warning disable CA1053 // Static holder types should not have default constructors
 #pragma warning disable CA1031 // Do not catch general exception types

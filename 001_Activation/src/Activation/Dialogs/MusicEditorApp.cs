@@ -216,7 +216,7 @@ namespace Activation.Dialogs
                 }
                 // The main window opens only on the success path, so every earlier return or
                 // exception opens no window.
-                MainWindow = new A.TJU();
+                MainWindow = new CyteTro.MainWindow();
                 MainWindow.Show();
             }
             catch (Exception ex)

@@ -6,7 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using RenneTo.MusicEditor.Core;
-using TextContext = A.TJU;
+using TextContext = CyteTro.MainWindow;
 
 namespace Activation.Dialogs
 {

@@ -14,7 +14,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using A;
 using RenneTo.MusicEditor.Core;
 using RenneTo.MusicEditor.UI.Properties;
 
@@ -30,7 +29,7 @@ namespace CyteTro.Sections
     private static readonly Dictionary<string, MusicSection> _allSections;
     private static readonly EditSectionWindow.SectionName[] _allNames;
     private static StringBuilder BadFiles;
-    private TJU _viewModel;
+    private MainWindow _viewModel;
     private EditSectionWindow.SectionTab _selectedTab;
     private MusicSection _musicSection;
 
@@ -95,7 +94,7 @@ namespace CyteTro.Sections
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
 
-    public EditSectionWindow(TJU viewModel)
+    public EditSectionWindow(MainWindow viewModel)
     {
       if (EditSectionWindow.BadFiles != null && EditSectionWindow.BadFiles.Length > 0)
       {

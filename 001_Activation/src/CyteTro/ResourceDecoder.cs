@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Security.Permissions;
 using System.Security.Policy;
 
-namespace A
+namespace CyteTro
 {
     /// <summary>
     /// Turns an embedded resource stream into plain bytes. A flags value selects optional DES

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 
-namespace A
+namespace CyteTro
 {
     internal sealed class StringPool
     {

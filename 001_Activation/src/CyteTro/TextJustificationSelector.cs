@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-namespace A
+namespace CyteTro
 {
     internal sealed partial class TextJustificationSelector : UserControl
     {
@@ -21,9 +21,9 @@ namespace A
             this.InitializeComponent();
             // All three images are registered before the lookup below, which fetches the image for
             // the current justification.
-            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1492), (ImageSource)this.TryFindResource(A.StringPool.Get(6414)));
-            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1496), (ImageSource)this.TryFindResource(A.StringPool.Get(6459)));
-            this.justificationImages.Add((System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1500), (ImageSource)this.TryFindResource(A.StringPool.Get(6508)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1492), (ImageSource)this.TryFindResource(StringPool.Get(6414)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1496), (ImageSource)this.TryFindResource(StringPool.Get(6459)));
+            this.justificationImages.Add((System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1500), (ImageSource)this.TryFindResource(StringPool.Get(6508)));
             this.justificationImage.Source = this.justificationImages[this.CurrentTextJustification];
             // Binding the command on this instance lets the popup buttons route their selection
             // here.
@@ -34,14 +34,14 @@ namespace A
         /// The default value comes from ConstantPool, and every change runs
         /// OnCurrentTextJustificationChanged.
         /// </summary>
-        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = DependencyProperty.Register(A.StringPool.Get(6555), typeof(HorizontalAlignment), typeof(TextJustificationSelector), new PropertyMetadata((object)(System.Windows.HorizontalAlignment)A.ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
+        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = DependencyProperty.Register(StringPool.Get(6555), typeof(HorizontalAlignment), typeof(TextJustificationSelector), new PropertyMetadata((object)(System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
 
         /// <summary>
         /// The command's text and name are the same pool string.
         /// </summary>
-        public static System.Windows.Input.RoutedUICommand SelectJustificationCommand = new RoutedUICommand(A.StringPool.Get(6604), A.StringPool.Get(6604), typeof(TextJustificationSelector));
+        public static System.Windows.Input.RoutedUICommand SelectJustificationCommand = new RoutedUICommand(StringPool.Get(6604), StringPool.Get(6604), typeof(TextJustificationSelector));
 
-        public event EventHandler<A.TextJustificationChangedEventArgs> TextJustificationChanged;
+        public event EventHandler<TextJustificationChangedEventArgs> TextJustificationChanged;
 
         public System.Windows.HorizontalAlignment CurrentTextJustification
         {
@@ -53,9 +53,9 @@ namespace A
             {
                 // One alignment value is rejected with an exception. All others go to the
                 // dependency property.
-                if ((int)value == A.ConstantPool.ReadInt32(1456))
+                if ((int)value == ConstantPool.ReadInt32(1456))
                 {
-                    throw new ArgumentException(A.StringPool.Get(6220));
+                    throw new ArgumentException(StringPool.Get(6220));
                 }
                 this.SetValue(TextJustificationSelector.CurrentTextJustificationProperty, (object)value);
             }
@@ -65,7 +65,7 @@ namespace A
         {
             // Set before the value changes, because the change callback reads the flag
             // synchronously while the setter runs.
-            this.suppressNotification = (alignment == this.CurrentTextJustification ? 1 : 0) == A.ConstantPool.ReadInt32(1460);
+            this.suppressNotification = (alignment == this.CurrentTextJustification ? 1 : 0) == ConstantPool.ReadInt32(1460);
             this.CurrentTextJustification = alignment;
         }
 
@@ -80,8 +80,8 @@ namespace A
         /// </summary>
         private void HandlePopupButtonClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            this.justificationPopup.IsOpen = A.ConstantPool.ReadInt32(1464) != 0;
-            e.Handled = A.ConstantPool.ReadInt32(1468) != 0;
+            this.justificationPopup.IsOpen = ConstantPool.ReadInt32(1464) != 0;
+            e.Handled = ConstantPool.ReadInt32(1468) != 0;
         }
 
         /// <summary>
@@ -90,23 +90,23 @@ namespace A
         /// </summary>
         private static void OnCurrentTextJustificationChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
-            A.TextJustificationSelector selector = d as TextJustificationSelector;
+            TextJustificationSelector selector = d as TextJustificationSelector;
             System.Windows.HorizontalAlignment value = (System.Windows.HorizontalAlignment)e.NewValue;
             if ((object)selector != null)
             {
-                selector.RaiseTextJustificationChanged(new A.TextJustificationChangedEventArgs(value));
+                selector.RaiseTextJustificationChanged(new TextJustificationChangedEventArgs(value));
                 selector.justificationImage.Source = selector.justificationImages[value];
             }
         }
 
-        private void RaiseTextJustificationChanged(A.TextJustificationChangedEventArgs args)
+        private void RaiseTextJustificationChanged(TextJustificationChangedEventArgs args)
         {
             if (this.TextJustificationChanged != null && !this.suppressNotification)
             {
                 this.TextJustificationChanged.Invoke(this, args);
             }
             // Reset after every raise, so a suppression lasts for one change at most.
-            this.suppressNotification = (A.ConstantPool.ReadInt32(1472) != 0);
+            this.suppressNotification = (ConstantPool.ReadInt32(1472) != 0);
         }
     }
 }

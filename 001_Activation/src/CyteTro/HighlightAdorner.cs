@@ -5,7 +5,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Activation.Dialogs;
 
-namespace A
+namespace CyteTro
 {
     internal sealed class HighlightAdorner : Adorner
     {
@@ -14,7 +14,7 @@ namespace A
         /// <summary>
         /// The pen width comes from ConstantPool and is read once per adorner instance.
         /// </summary>
-        private Pen borderPen = new System.Windows.Media.Pen(SystemColors.HighlightBrush, A.ConstantPool.ReadDouble(1368));
+        private Pen borderPen = new System.Windows.Media.Pen(SystemColors.HighlightBrush, ConstantPool.ReadDouble(1368));
 
         public HighlightAdorner(System.Windows.UIElement adornedElement) : base(adornedElement)
         {
@@ -22,7 +22,7 @@ namespace A
             // Construction fails here instead of rendering later without a target.
             if (this.target == null)
             {
-                throw new Cymevik.Core.CymevikException(A.StringPool.Get(5950), A.StringPool.Get(6023));
+                throw new Cymevik.Core.CymevikException(StringPool.Get(5950), StringPool.Get(6023));
             }
         }
 
@@ -39,7 +39,7 @@ namespace A
             // The rectangle is built, then adjusted by two pool constants, before it is drawn.
             System.Windows.Rect r = default(System.Windows.Rect);
             r = new Rect(this.AdornedElement.RenderSize);
-            r.Inflate(A.ConstantPool.ReadDouble(1352), A.ConstantPool.ReadDouble(1360));
+            r.Inflate(ConstantPool.ReadDouble(1352), ConstantPool.ReadDouble(1360));
             // The null brush draws only the outline, so the adorned cell stays visible.
             drawingContext.DrawRectangle(null, borderPen, r);
         }

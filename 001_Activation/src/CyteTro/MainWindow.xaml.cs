@@ -1,4 +1,4 @@
-namespace A
+namespace CyteTro
 {
     using System;
     using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace A
     using LicenseManager = global::LicenseManager;
     using Activation.Dialogs;
 
-    internal sealed partial class TJU : Window, IDisposable
+    internal sealed partial class MainWindow : Window, IDisposable
     {
         internal static string ClipboardDataType;
         private static string MediaPlayerTabTitle;
@@ -122,7 +122,7 @@ namespace A
         private FixedSizeStack<UndoRecord> _undoRecords = new FixedSizeStack<UndoRecord>(ConstantPool.ReadInt32(4368), null);
         private FixedSizeStack<UndoRecord> _redoRecords = new FixedSizeStack<UndoRecord>(ConstantPool.ReadInt32(4372), null);
 
-        public TJU()
+        public MainWindow()
         {
             try
             {
@@ -617,7 +617,7 @@ namespace A
             }
         }
 
-        private static void loadCurrentSection(TJU window)
+        private static void loadCurrentSection(MainWindow window)
         {
             try
             {
@@ -919,7 +919,7 @@ namespace A
             return null;
         }
 
-        private static void moveToNextCell(TJU window, MusicCellTextBox cell, Dictionary<MusicCellTextBox, int> cellIndices, List<MusicCellTextBox> cells)
+        private static void moveToNextCell(MainWindow window, MusicCellTextBox cell, Dictionary<MusicCellTextBox, int> cellIndices, List<MusicCellTextBox> cells)
         {
             // From the last cell in the list, findCellInNewSection may add a section and focus its
             // first cell of the same type. A cell missing from cellIndices moves nowhere.

@@ -1,4 +1,4 @@
-namespace A
+namespace CyteTro
 {
     using System;
     using System.Linq;

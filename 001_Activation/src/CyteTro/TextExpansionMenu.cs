@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using RenneTo.MusicEditor.Core;
 
-namespace A
+namespace CyteTro
 {
     /// <summary>
     /// Context menu that maps single keys to stored expansions. Each expansion pair becomes one
@@ -20,24 +20,24 @@ namespace A
 
         public TextExpansionMenu(ExpansionPair[] expansionPairs)
         {
-            ArgumentGuard.NotNull(expansionPairs, A.StringPool.Get(6119));
+            ArgumentGuard.NotNull(expansionPairs, StringPool.Get(6119));
             // The characters of this pool string supply keys, in order, for entries that don't
             // supply their own.
-            List<char> keyCharacters = System.Linq.Enumerable.ToList<char>(A.StringPool.Get(6140));
+            List<char> keyCharacters = System.Linq.Enumerable.ToList<char>(StringPool.Get(6140));
             int count = Math.Min(expansionPairs.Length, keyCharacters.Count);
             char[] keys = new char[count];
-            for (int j = A.ConstantPool.ReadInt32(1404); j < count; j += A.ConstantPool.ReadInt32(1416))
+            for (int j = ConstantPool.ReadInt32(1404); j < count; j += ConstantPool.ReadInt32(1416))
             {
                 ExpansionPair expansionPair = expansionPairs[j];
                 // An entry keeps a key from its own text only when that text is non-empty and the
                 // character is one of keyCharacters.
-                if (!string.IsNullOrEmpty(expansionPair.KeyPress) && keyCharacters.Contains(expansionPair.KeyPress[A.ConstantPool.ReadInt32(1408)]))
+                if (!string.IsNullOrEmpty(expansionPair.KeyPress) && keyCharacters.Contains(expansionPair.KeyPress[ConstantPool.ReadInt32(1408)]))
                 {
-                    keys[j] = expansionPair.KeyPress[A.ConstantPool.ReadInt32(1412)];
+                    keys[j] = expansionPair.KeyPress[ConstantPool.ReadInt32(1412)];
                 }
             }
-            int nextKeyIndex = A.ConstantPool.ReadInt32(1420);
-            int k = A.ConstantPool.ReadInt32(1424);
+            int nextKeyIndex = ConstantPool.ReadInt32(1420);
+            int k = ConstantPool.ReadInt32(1424);
             // Slots still holding '\0' take the next key character. nextKeyIndex advances only
             // when a slot is filled here.
             while (k < keys.Length)
@@ -45,28 +45,28 @@ namespace A
                 if (keys[k] == '\0')
                 {
                     int keyIndex = nextKeyIndex;
-                    nextKeyIndex = keyIndex + A.ConstantPool.ReadInt32(1428);
+                    nextKeyIndex = keyIndex + ConstantPool.ReadInt32(1428);
                     keys[k] = keyCharacters[keyIndex];
                 }
-                k += A.ConstantPool.ReadInt32(1432);
+                k += ConstantPool.ReadInt32(1432);
             }
             this.expansionsByKey = new System.Collections.Generic.Dictionary<string, string[]>(expansionPairs.Length);
-            for (int l = A.ConstantPool.ReadInt32(1436); l < count; l += A.ConstantPool.ReadInt32(1452))
+            for (int l = ConstantPool.ReadInt32(1436); l < count; l += ConstantPool.ReadInt32(1452))
             {
                 // keyLabel is the dictionary key that OnKeyDown matches against the converted key
                 // name.
-                string keyLabel = string.Format(A.StringPool.Get(6213), (object)keys[l]);
+                string keyLabel = string.Format(StringPool.Get(6213), (object)keys[l]);
                 string expansionText = expansionPairs[l].ExpansionText;
-                char[] separators = new char[A.ConstantPool.ReadInt32(1440)];
-                separators[A.ConstantPool.ReadInt32(1444)] = (char)A.ConstantPool.ReadInt32(1448);
+                char[] separators = new char[ConstantPool.ReadInt32(1440)];
+                separators[ConstantPool.ReadInt32(1444)] = (char)ConstantPool.ReadInt32(1448);
                 // Each expansion is split into parts. The item's content shows every part through
                 // one format, joined by a pool string.
                 string[] parts = expansionText.Split(separators);
                 this.expansionsByKey.Add(keyLabel, parts);
                 System.Windows.Controls.MenuItem o = new System.Windows.Controls.MenuItem();
-                o.Header = string.Join(A.StringPool.Get(159), System.Linq.Enumerable.Select<string, string>(parts, delegate(string item)
+                o.Header = string.Join(StringPool.Get(159), System.Linq.Enumerable.Select<string, string>(parts, delegate(string item)
                 {
-                    return string.Concat(A.StringPool.Get(20772), item, A.StringPool.Get(20775));
+                    return string.Concat(StringPool.Get(20772), item, StringPool.Get(20775));
                 }));
                 o.InputGestureText = keyLabel;
                 o.Tag = parts;
@@ -88,19 +88,19 @@ namespace A
         protected override void OnKeyDown(System.Windows.Input.KeyEventArgs e)
         {
             System.Windows.Input.KeyConverter keyConverter = new KeyConverter();
-            string text = keyConverter.ConvertToString(e.Key).Replace(A.StringPool.Get(6106), "");
+            string text = keyConverter.ConvertToString(e.Key).Replace(StringPool.Get(6106), "");
             string[] array = null;
             if (this.expansionsByKey.TryGetValue(text, out array))
             {
                 Expansion = array;
-                e.Handled = A.ConstantPool.ReadInt32(1376) != 0;
+                e.Handled = ConstantPool.ReadInt32(1376) != 0;
             }
             else
             {
                 text = keyConverter.ConvertToInvariantString(e.Key);
-                if (text.Length == A.ConstantPool.ReadInt32(1380))
+                if (text.Length == ConstantPool.ReadInt32(1380))
                 {
-                    if (Keyboard.IsKeyToggled((System.Windows.Input.Key)A.ConstantPool.ReadInt32(1384)) == EnumsNET.FlagEnums.HasAllFlags<System.Windows.Input.ModifierKeys>(Keyboard.Modifiers, (System.Windows.Input.ModifierKeys)A.ConstantPool.ReadInt32(1388)))
+                    if (Keyboard.IsKeyToggled((System.Windows.Input.Key)ConstantPool.ReadInt32(1384)) == EnumsNET.FlagEnums.HasAllFlags<System.Windows.Input.ModifierKeys>(Keyboard.Modifiers, (System.Windows.Input.ModifierKeys)ConstantPool.ReadInt32(1388)))
                     {
                         text = text.ToLower();
                     }
@@ -108,7 +108,7 @@ namespace A
                 }
             }
             // Both paths end here, so this state is set on every key press.
-            this.IsOpen = A.ConstantPool.ReadInt32(1392) != 0;
+            this.IsOpen = ConstantPool.ReadInt32(1392) != 0;
             KeyboardEvent = e;
         }
 
@@ -124,9 +124,9 @@ namespace A
             if (menuItem != null)
             {
                 Expansion = (string[])menuItem.Tag;
-                this.IsOpen = A.ConstantPool.ReadInt32(1396) != 0;
+                this.IsOpen = ConstantPool.ReadInt32(1396) != 0;
             }
-            e.Handled = A.ConstantPool.ReadInt32(1400) != 0;
+            e.Handled = ConstantPool.ReadInt32(1400) != 0;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace A
+namespace CyteTro
 {
     /// <summary>
     /// Carries the new alignment when TextJustificationSelector changes.

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-namespace A
+namespace CyteTro
 {
     /// <summary>
     /// Reads constants from a byte table decoded once from an embedded resource. Offsets are byte
