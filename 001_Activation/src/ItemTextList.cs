@@ -7,7 +7,7 @@ internal sealed class ItemTextList : ElementStyler<string>
     private MusicCellTextBox selectedItem;
 
     public ItemTextList(TextContext context, IEnumerable<MusicCellTextBox> items)
-        : base(context, items, StringTable.a(-2074875291))
+        : base(context, items, StringTable.Get(-2074875291))
     {
         // Texts are captured once, in item order. PushValues pairs b[i] with adi[i], so b needs at
         // least adi.Length entries.

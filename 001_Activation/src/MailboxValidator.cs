@@ -24,15 +24,15 @@ internal static class MailboxValidator
 		// duplicate entries collapse to one in the set.
 		return new HashSet<string>(new string[140]
 		{
-			StringTable.a(-2074891748), StringTable.a(-2074891766), StringTable.a(-2074891720), StringTable.a(-2074891734), StringTable.a(-2074890787), StringTable.a(-2074890803), StringTable.a(-2074890757), StringTable.a(-2074890784), StringTable.a(-2074890863), StringTable.a(-2074890877), StringTable.a(-2074890825), StringTable.a(-2074890843), StringTable.a(-2074890926), StringTable.a(-2074890943), StringTable.a(-2074890881), StringTable.a(-2074890898),
-			StringTable.a(-2074890990), StringTable.a(-2074891004), StringTable.a(-2074890956), StringTable.a(-2074890970), StringTable.a(-2074891050), StringTable.a(-2074891016), StringTable.a(-2074891032), StringTable.a(-2074891034), StringTable.a(-2074891115), StringTable.a(-2074891080), StringTable.a(-2074891095), StringTable.a(-2074891175), StringTable.a(-2074891191), StringTable.a(-2074891141), StringTable.a(-2074891158), StringTable.a(-2074891236),
-			StringTable.a(-2074891252), StringTable.a(-2074891215), StringTable.a(-2074891226), StringTable.a(-2074890294), StringTable.a(-2074890248), StringTable.a(-2074890250), StringTable.a(-2074890266), StringTable.a(-2074890347), StringTable.a(-2074890362), StringTable.a(-2074890326), StringTable.a(-2074890404), StringTable.a(-2074890422), StringTable.a(-2074890370), StringTable.a(-2074890387), StringTable.a(-2074890478), StringTable.a(-2074890440),
-			StringTable.a(-2074890449), StringTable.a(-2074890539), StringTable.a(-2074890554), StringTable.a(-2074890519), StringTable.a(-2074890600), StringTable.a(-2074890615), StringTable.a(-2074890617), StringTable.a(-2074890580), StringTable.a(-2074890672), StringTable.a(-2074890687), StringTable.a(-2074890635), StringTable.a(-2074890654), StringTable.a(-2074890735), StringTable.a(-2074890737), StringTable.a(-2074890692), StringTable.a(-2074890708),
-			StringTable.a(-2074889762), StringTable.a(-2074889779), StringTable.a(-2074889732), StringTable.a(-2074889746), StringTable.a(-2074889840), StringTable.a(-2074889854), StringTable.a(-2074889804), StringTable.a(-2074889817), StringTable.a(-2074889910), StringTable.a(-2074889864), StringTable.a(-2074889866), StringTable.a(-2074889881), StringTable.a(-2074889975), StringTable.a(-2074889926), StringTable.a(-2074889944), StringTable.a(-2074890022),
-			StringTable.a(-2074890039), StringTable.a(-2074889990), StringTable.a(-2074890006), StringTable.a(-2074890009), StringTable.a(-2074890092), StringTable.a(-2074890110), StringTable.a(-2074890064), StringTable.a(-2074890067), StringTable.a(-2074890146), StringTable.a(-2074890164), StringTable.a(-2074890116), StringTable.a(-2074890130), StringTable.a(-2074890213), StringTable.a(-2074890230), StringTable.a(-2074890182), StringTable.a(-2074890196),
-			StringTable.a(-2074889251), StringTable.a(-2074889270), StringTable.a(-2074889221), StringTable.a(-2074889238), StringTable.a(-2074889320), StringTable.a(-2074889321), StringTable.a(-2074889338), StringTable.a(-2074889293), StringTable.a(-2074889310), StringTable.a(-2074889390), StringTable.a(-2074889408), StringTable.a(-2074889359), StringTable.a(-2074889375), StringTable.a(-2074889443), StringTable.a(-2074889461), StringTable.a(-2074889412),
-			StringTable.a(-2074889430), StringTable.a(-2074889510), StringTable.a(-2074889513), StringTable.a(-2074889477), StringTable.a(-2074889492), StringTable.a(-2074889583), StringTable.a(-2074889597), StringTable.a(-2074889546), StringTable.a(-2074889636), StringTable.a(-2074889664), StringTable.a(-2074889613), StringTable.a(-2074889626), StringTable.a(-2074889720), StringTable.a(-2074889671), StringTable.a(-2074889682), StringTable.a(-2074888749),
-			StringTable.a(-2074888762), StringTable.a(-2074888725), StringTable.a(-2074888816), StringTable.a(-2074888831), StringTable.a(-2074888782), StringTable.a(-2074888795), StringTable.a(-2074888875), StringTable.a(-2074888834), StringTable.a(-2074888853), StringTable.a(-2074888944), StringTable.a(-2074888960), StringTable.a(-2074888908)
+			StringTable.Get(-2074891748), StringTable.Get(-2074891766), StringTable.Get(-2074891720), StringTable.Get(-2074891734), StringTable.Get(-2074890787), StringTable.Get(-2074890803), StringTable.Get(-2074890757), StringTable.Get(-2074890784), StringTable.Get(-2074890863), StringTable.Get(-2074890877), StringTable.Get(-2074890825), StringTable.Get(-2074890843), StringTable.Get(-2074890926), StringTable.Get(-2074890943), StringTable.Get(-2074890881), StringTable.Get(-2074890898),
+			StringTable.Get(-2074890990), StringTable.Get(-2074891004), StringTable.Get(-2074890956), StringTable.Get(-2074890970), StringTable.Get(-2074891050), StringTable.Get(-2074891016), StringTable.Get(-2074891032), StringTable.Get(-2074891034), StringTable.Get(-2074891115), StringTable.Get(-2074891080), StringTable.Get(-2074891095), StringTable.Get(-2074891175), StringTable.Get(-2074891191), StringTable.Get(-2074891141), StringTable.Get(-2074891158), StringTable.Get(-2074891236),
+			StringTable.Get(-2074891252), StringTable.Get(-2074891215), StringTable.Get(-2074891226), StringTable.Get(-2074890294), StringTable.Get(-2074890248), StringTable.Get(-2074890250), StringTable.Get(-2074890266), StringTable.Get(-2074890347), StringTable.Get(-2074890362), StringTable.Get(-2074890326), StringTable.Get(-2074890404), StringTable.Get(-2074890422), StringTable.Get(-2074890370), StringTable.Get(-2074890387), StringTable.Get(-2074890478), StringTable.Get(-2074890440),
+			StringTable.Get(-2074890449), StringTable.Get(-2074890539), StringTable.Get(-2074890554), StringTable.Get(-2074890519), StringTable.Get(-2074890600), StringTable.Get(-2074890615), StringTable.Get(-2074890617), StringTable.Get(-2074890580), StringTable.Get(-2074890672), StringTable.Get(-2074890687), StringTable.Get(-2074890635), StringTable.Get(-2074890654), StringTable.Get(-2074890735), StringTable.Get(-2074890737), StringTable.Get(-2074890692), StringTable.Get(-2074890708),
+			StringTable.Get(-2074889762), StringTable.Get(-2074889779), StringTable.Get(-2074889732), StringTable.Get(-2074889746), StringTable.Get(-2074889840), StringTable.Get(-2074889854), StringTable.Get(-2074889804), StringTable.Get(-2074889817), StringTable.Get(-2074889910), StringTable.Get(-2074889864), StringTable.Get(-2074889866), StringTable.Get(-2074889881), StringTable.Get(-2074889975), StringTable.Get(-2074889926), StringTable.Get(-2074889944), StringTable.Get(-2074890022),
+			StringTable.Get(-2074890039), StringTable.Get(-2074889990), StringTable.Get(-2074890006), StringTable.Get(-2074890009), StringTable.Get(-2074890092), StringTable.Get(-2074890110), StringTable.Get(-2074890064), StringTable.Get(-2074890067), StringTable.Get(-2074890146), StringTable.Get(-2074890164), StringTable.Get(-2074890116), StringTable.Get(-2074890130), StringTable.Get(-2074890213), StringTable.Get(-2074890230), StringTable.Get(-2074890182), StringTable.Get(-2074890196),
+			StringTable.Get(-2074889251), StringTable.Get(-2074889270), StringTable.Get(-2074889221), StringTable.Get(-2074889238), StringTable.Get(-2074889320), StringTable.Get(-2074889321), StringTable.Get(-2074889338), StringTable.Get(-2074889293), StringTable.Get(-2074889310), StringTable.Get(-2074889390), StringTable.Get(-2074889408), StringTable.Get(-2074889359), StringTable.Get(-2074889375), StringTable.Get(-2074889443), StringTable.Get(-2074889461), StringTable.Get(-2074889412),
+			StringTable.Get(-2074889430), StringTable.Get(-2074889510), StringTable.Get(-2074889513), StringTable.Get(-2074889477), StringTable.Get(-2074889492), StringTable.Get(-2074889583), StringTable.Get(-2074889597), StringTable.Get(-2074889546), StringTable.Get(-2074889636), StringTable.Get(-2074889664), StringTable.Get(-2074889613), StringTable.Get(-2074889626), StringTable.Get(-2074889720), StringTable.Get(-2074889671), StringTable.Get(-2074889682), StringTable.Get(-2074888749),
+			StringTable.Get(-2074888762), StringTable.Get(-2074888725), StringTable.Get(-2074888816), StringTable.Get(-2074888831), StringTable.Get(-2074888782), StringTable.Get(-2074888795), StringTable.Get(-2074888875), StringTable.Get(-2074888834), StringTable.Get(-2074888853), StringTable.Get(-2074888944), StringTable.Get(-2074888960), StringTable.Get(-2074888908)
 		}, StringComparer.OrdinalIgnoreCase);
 	}
 
@@ -44,7 +44,7 @@ internal static class MailboxValidator
 	{
 		if (string.IsNullOrWhiteSpace(a))
 		{
-			return new ValidationResult(false, StringTable.a(-2074888924));
+			return new ValidationResult(false, StringTable.Get(-2074888924));
 		}
 		// RemoveEmptyEntries drops empty pieces, so "a@@b" gives two parts and passes, "@b" gives
 		// one and fails, and "a@b@c" gives three and fails.
@@ -54,7 +54,7 @@ internal static class MailboxValidator
 		}, StringSplitOptions.RemoveEmptyEntries);
 		if (array.Length != 2)
 		{
-			return new ValidationResult(false, StringTable.a(-2074889016));
+			return new ValidationResult(false, StringTable.Get(-2074889016));
 		}
 		string text = array[0];
 		string text2 = array[1];
@@ -62,16 +62,16 @@ internal static class MailboxValidator
 		// entirely.
 		if (knownDomains.Contains(text2))
 		{
-			return new ValidationResult(true, StringTable.a(-2074888971));
+			return new ValidationResult(true, StringTable.Get(-2074888971));
 		}
 		// The parts are joined as typed; the client URL-encodes the value once when it adds the
 		// parameter.
-		string resource = text + StringTable.a(-2074889068) + text2;
-		RestRequest restRequest = new RestRequest(StringTable.a(-2074889046), Method.GET);
-		restRequest.AddParameter(StringTable.a(-2074889050), StringTable.a(-2074889129));
-		restRequest.AddParameter(StringTable.a(-2074889106), resource);
+		string resource = text + StringTable.Get(-2074889068) + text2;
+		RestRequest restRequest = new RestRequest(StringTable.Get(-2074889046), Method.GET);
+		restRequest.AddParameter(StringTable.Get(-2074889050), StringTable.Get(-2074889129));
+		restRequest.AddParameter(StringTable.Get(-2074889106), resource);
 		// A new client is made per call, and Execute waits for the answer or failure.
-		IRestResponse<MailboxLayerReturnData> iRestResponse = new RestClient(StringTable.a(-2074889076)).Execute<MailboxLayerReturnData>(restRequest);
+		IRestResponse<MailboxLayerReturnData> iRestResponse = new RestClient(StringTable.Get(-2074889076)).Execute<MailboxLayerReturnData>(restRequest);
 		// No data or an empty Email means the body is not a result, so the raw content is read
 		// again as error data.
 		if (iRestResponse.Data == null || string.IsNullOrEmpty(iRestResponse.Data.Email))

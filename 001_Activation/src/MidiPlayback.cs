@@ -13,7 +13,7 @@ public static partial class MidiPlayback
     static MidiPlayback()
     {
         // Array.IndexOf gives -1 if the name is not in the list.
-        DefaultInstrumentIndex = Array.IndexOf(GetInstrumentNames(), StringTable.a(-2074894580));
+        DefaultInstrumentIndex = Array.IndexOf(GetInstrumentNames(), StringTable.Get(-2074894580));
 
         // Playback starts unpaused: the note-cut event starts reset and the next-event gate starts
         // open. Both are static, so Pause and Resume affect every playback at once.
@@ -31,7 +31,7 @@ public static partial class MidiPlayback
 
     public static string[] GetInstrumentNames()
     {
-        return StringTable.a(-2074874033).Split(new[] { ',' });
+        return StringTable.Get(-2074874033).Split(new[] { ',' });
     }
 
     static (SwaraMapping start, SwaraMapping end) GetRagamStartEnd(MusicSection arohanam)
@@ -39,7 +39,7 @@ public static partial class MidiPlayback
         // There are two layouts. A name with this suffix keeps the ascending and descending scales
         // in cells [1,1] and [1,3]; otherwise cell [1,0] must hold exactly two parts separated by
         // '-'.
-        if (arohanam.Name.EndsWith(StringTable.a(-2074874091), StringComparison.Ordinal))
+        if (arohanam.Name.EndsWith(StringTable.Get(-2074874091), StringComparison.Ordinal))
         {
             return (new SwaraMapping(arohanam.Section[1, 1].Text), new SwaraMapping(arohanam.Section[1, 3].Text));
         }
@@ -49,8 +49,8 @@ public static partial class MidiPlayback
         if (swaras.Length != 2)
         {
             throw new DetailedException(
-                StringTable.a(-2074874098),
-                StringTable.a(-2074874151) + Environment.NewLine + StringTable.a(-2074874169));
+                StringTable.Get(-2074874098),
+                StringTable.Get(-2074874151) + Environment.NewLine + StringTable.Get(-2074874169));
         }
 
         return (new SwaraMapping(swaras[0]), new SwaraMapping(swaras[1]));
@@ -90,7 +90,7 @@ public static partial class MidiPlayback
         return true;
     }
 
-    static bool IsBeatLineMarker(MusicSection x) => x.Name.StartsWith(StringTable.a(-2074874358), StringComparison.Ordinal);
+    static bool IsBeatLineMarker(MusicSection x) => x.Name.StartsWith(StringTable.Get(-2074874358), StringComparison.Ordinal);
 
     public static bool HasMidiDevices()
     {
@@ -120,7 +120,7 @@ public static partial class MidiPlayback
         // MIDI velocity is 7-bit. 0 is excluded, since a note-on with velocity 0 acts as a
         // note-off in MIDI.
         if (velocity < 1 || velocity > 127)
-            throw new ArgumentOutOfRangeException(StringTable.a(-2074874313), StringTable.a(-2074873381));
+            throw new ArgumentOutOfRangeException(StringTable.Get(-2074874313), StringTable.Get(-2074873381));
 
         // Written atomically because the playback thread reads it for every note; a change takes
         // effect from the next note sent.
@@ -308,8 +308,8 @@ public static partial class MidiPlayback
         if (arohanam == null)
         {
             throw new DetailedException(
-                StringTable.a(-2074873364),
-                StringTable.a(-2074873465) + Environment.NewLine + StringTable.a(-2074873505));
+                StringTable.Get(-2074873364),
+                StringTable.Get(-2074873465) + Environment.NewLine + StringTable.Get(-2074873505));
         }
         else
         {
@@ -424,8 +424,8 @@ public static partial class MidiPlayback
         // int.MinValue from GetMidiCode means the swara could not be given a pitch.
         if (midiCode == int.MinValue)
         {
-            DetailedException ex = new DetailedException(StringTable.a(-2074873612), string.Format(StringTable.a(-2074873713), x) + StringTable.a(-2074873792));
-            ex.AddData(StringTable.a(-2074874028), x, false);
+            DetailedException ex = new DetailedException(StringTable.Get(-2074873612), string.Format(StringTable.Get(-2074873713), x) + StringTable.Get(-2074873792));
+            ex.AddData(StringTable.Get(-2074874028), x, false);
             throw ex;
         }
 
@@ -434,7 +434,7 @@ public static partial class MidiPlayback
 
     static string GetCellTextWithoutMarkers(MusicCell cell)
     {
-        (string, string)[] tagsToEliminate = new [] {(StringTable.a(-2074897833), string.Empty), (StringTable.a(-2074899184), string.Empty) };
+        (string, string)[] tagsToEliminate = new [] {(StringTable.Get(-2074897833), string.Empty), (StringTable.Get(-2074899184), string.Empty) };
         string swarams = ConversionExtensions.ReplaceAll(cell.Text, tagsToEliminate);
         return swarams;
     }
@@ -466,8 +466,8 @@ public static partial class MidiPlayback
         // Rejects characters that are not enum members before the cast is used.
         if (!Enums.IsValid((CarnaticNotes)c))
         {
-            DetailedException ex = new DetailedException(StringTable.a(-2074873842), string.Format(StringTable.a(-2074872871), c));
-            ex.AddData(StringTable.a(-2074874028), c, false);
+            DetailedException ex = new DetailedException(StringTable.Get(-2074873842), string.Format(StringTable.Get(-2074872871), c));
+            ex.AddData(StringTable.Get(-2074874028), c, false);
             throw ex;
         }
 
@@ -670,11 +670,11 @@ public static partial class MidiPlayback
 
             // The enum name's prefix picks the low or high variant, and the middle one otherwise,
             // so the letter's octave carries over to the resolved variant.
-            if (s.StartsWith(StringTable.a(-2074875275)))
+            if (s.StartsWith(StringTable.Get(-2074875275)))
             {
                 return GetFirst();
             }
-            else if (s.StartsWith(StringTable.a(-2074875283)))
+            else if (s.StartsWith(StringTable.Get(-2074875283)))
             {
                 return GetThird();
             }
@@ -740,11 +740,11 @@ public static partial class MidiPlayback
         {
             // Two markers are stripped before parsing. A false result is turned into an exception
             // that carries the original text.
-            var isPopulated = GetNrgForAnyCase(ConversionExtensions.ReplaceAll(s, new[] { (StringTable.a(-2074897833), string.Empty), (StringTable.a(-2074875291), string.Empty) }));
+            var isPopulated = GetNrgForAnyCase(ConversionExtensions.ReplaceAll(s, new[] { (StringTable.Get(-2074897833), string.Empty), (StringTable.Get(-2074875291), string.Empty) }));
             if (!isPopulated.Item1)
             {
-                var exception = new DetailedException(StringTable.a(-2074875363), StringTable.a(-2074875352));
-                exception.AddData(StringTable.a(-2074874486), s, false);
+                var exception = new DetailedException(StringTable.Get(-2074875363), StringTable.Get(-2074875352));
+                exception.AddData(StringTable.Get(-2074874486), s, false);
                 throw exception;
             }
         }
@@ -769,8 +769,8 @@ public static partial class MidiPlayback
                     if (!otherSa.paUpRg.Equals(paUpRg))
                     {
                         throw new DetailedException(
-                            StringTable.a(-2074874490),
-                            string.Format(StringTable.a(-2074874543), StringTable.a(-2074894572)));
+                            StringTable.Get(-2074874490),
+                            string.Format(StringTable.Get(-2074874543), StringTable.Get(-2074894572)));
                     }
                 }
             }
@@ -789,8 +789,8 @@ public static partial class MidiPlayback
                     if (!otherSa.dhaUpRg.Equals(this.dhaUpRg))
                     {
                         throw new DetailedException(
-                            StringTable.a(-2074874739),
-                            string.Format(StringTable.a(-2074874543), StringTable.a(-2074894580)));
+                            StringTable.Get(-2074874739),
+                            string.Format(StringTable.Get(-2074874543), StringTable.Get(-2074894580)));
                     }
                 }
             }
@@ -809,8 +809,8 @@ public static partial class MidiPlayback
                     if (!otherSa.basVarUpRg.Equals(this.basVarUpRg))
                     {
                         throw new DetailedException(
-                            StringTable.a(-2074874792),
-                            string.Format(StringTable.a(-2074874543), StringTable.a(-2074894588)));
+                            StringTable.Get(-2074874792),
+                            string.Format(StringTable.Get(-2074874543), StringTable.Get(-2074894588)));
                     }
                 }
             }
@@ -829,8 +829,8 @@ public static partial class MidiPlayback
                     if (!otherSa.karvaiUpRg.Equals(this.karvaiUpRg))
                     {
                         throw new DetailedException(
-                            StringTable.a(-2074874765),
-                            string.Format(StringTable.a(-2074874543), StringTable.a(-2074899508)));
+                            StringTable.Get(-2074874765),
+                            string.Format(StringTable.Get(-2074874543), StringTable.Get(-2074899508)));
                     }
                 }
             }
@@ -850,8 +850,8 @@ public static partial class MidiPlayback
                     if (!otherSa.digUpRg.Equals(this.digUpRg))
                     {
                         throw new DetailedException(
-                            StringTable.a(-2074874866),
-                            string.Format(StringTable.a(-2074874543), StringTable.a(-2074898558)));
+                            StringTable.Get(-2074874866),
+                            string.Format(StringTable.Get(-2074874543), StringTable.Get(-2074898558)));
                     }
                 }
             }
@@ -970,8 +970,8 @@ public static partial class MidiPlayback
             // note throws.
             if (!lookUpTable.TryGetValue(other, out var ragam))
             {
-                DetailedException ex = new DetailedException(StringTable.a(-2074873895), string.Format(StringTable.a(-2074873868), other));
-                ex.AddData(StringTable.a(-2074874028), other, false);
+                DetailedException ex = new DetailedException(StringTable.Get(-2074873895), string.Format(StringTable.Get(-2074873868), other));
+                ex.AddData(StringTable.Get(-2074874028), other, false);
                 throw ex;
             }
 

@@ -43,7 +43,7 @@ public abstract class ObservableObject : INotifyPropertyChanged
         // public, instance property on this object.
         if (TypeDescriptor.GetProperties(this)[propertyName] == null)
         {
-            string msg = StringTable.a(-2074895117) + propertyName;
+            string msg = StringTable.Get(-2074895117) + propertyName;
 
             // A name with no matching property throws only when ShouldThrowOnMissing returns true;
             // otherwise the mismatch is ignored.

@@ -25,7 +25,7 @@ internal static partial class PowerManager
 		// right afterwards.
 		if (PowerManager.SetThreadExecutionState(state) == 0)
 		{
-			throw new TrackedException(StringTable.a(-2074899235), string.Format(StringTable.a(-2074899224), Marshal.GetLastWin32Error()));
+			throw new TrackedException(StringTable.Get(-2074899235), string.Format(StringTable.Get(-2074899224), Marshal.GetLastWin32Error()));
 		}
 	}
 

@@ -96,7 +96,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static SplashPanel BuildGridWithOptions(this MusicSection section, GridBuildOptions options)
     {
-        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.Get(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -110,7 +110,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static SplashPanel BuildGrid(this MusicSection section, bool showGridLines)
     {
-        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.Get(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -125,7 +125,7 @@ internal static class SectionGridBuilder
     /// </summary>
     public static Grid BuildGridElement(this MusicSection section, GridBuildOptions options)
     {
-        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.Get(-2074885856));
 
         var grid = CreateGrid(section);
 
@@ -140,7 +140,7 @@ internal static class SectionGridBuilder
     /// </summary>
     private static SplashPanel CreateGrid(MusicSection section)
     {
-        ArgumentGuard.NotNull<MusicSection>(section, StringTable.a(-2074885856));
+        ArgumentGuard.NotNull<MusicSection>(section, StringTable.Get(-2074885856));
 
         var grid = new SplashPanel
         {
@@ -166,8 +166,8 @@ internal static class SectionGridBuilder
     /// </summary>
     private static void AddCells(this Grid grid, MusicCell[,] cells, bool readOnly, GridBuildOptions options)
     {
-        ArgumentGuard.NotNull<Grid>(grid, StringTable.a(-2074923891));
-        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.a(-2074923848));
+        ArgumentGuard.NotNull<Grid>(grid, StringTable.Get(-2074923891));
+        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.Get(-2074923848));
 
         for (var i = 0; i < cells.GetLength(0); i++)
         {
@@ -238,8 +238,8 @@ internal static class SectionGridBuilder
     /// </summary>
     private static void AddLabels(this Grid grid, MusicCell[,] cells, bool showGridLines)
     {
-        ArgumentGuard.NotNull<Grid>(grid, StringTable.a(-2074923891));
-        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.a(-2074923848));
+        ArgumentGuard.NotNull<Grid>(grid, StringTable.Get(-2074923891));
+        ArgumentGuard.NotNull<MusicCell[,]>(cells, StringTable.Get(-2074923848));
 
         for (var i = 0; i < cells.GetLength(0); i++)
         {

@@ -14,10 +14,10 @@ internal static class SecureStorage
 {
     private static readonly HashSet<string> ReservedNames = new HashSet<string>
     {
-        StringTable.a(-2074886502),
-        StringTable.a(-2074886475),
-        StringTable.a(-2074886592),
-        StringTable.a(-2074886629)
+        StringTable.Get(-2074886502),
+        StringTable.Get(-2074886475),
+        StringTable.Get(-2074886592),
+        StringTable.Get(-2074886629)
     };
 
     /// <summary>

@@ -10,9 +10,9 @@ namespace Activation.Dialogs
 		/// Changing either underline flag re-runs arrange and render, so whatever draws the lines
 		/// picks up the new value without a manual invalidate.
 		/// </summary>
-		public static readonly DependencyProperty UnderlineProperty = DependencyProperty.Register(StringTable.a(-2074878735), typeof(bool), typeof(CellLabel), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
+		public static readonly DependencyProperty UnderlineProperty = DependencyProperty.Register(StringTable.Get(-2074878735), typeof(bool), typeof(CellLabel), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
-		public static readonly DependencyProperty DoubleUnderlineProperty = DependencyProperty.Register(StringTable.a(-2074878751), typeof(bool), typeof(CellLabel), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
+		public static readonly DependencyProperty DoubleUnderlineProperty = DependencyProperty.Register(StringTable.Get(-2074878751), typeof(bool), typeof(CellLabel), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
 		public CellLabel(RenneTo.MusicEditor.Core.MusicCell cell)
 		{

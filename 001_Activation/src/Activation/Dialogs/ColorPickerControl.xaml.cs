@@ -45,7 +45,7 @@ namespace Activation.Dialogs
         }
 
         public static System.Windows.DependencyProperty SelectedBrushProperty = System.Windows.DependencyProperty.Register(
-            StringTable.a(-2074892174), typeof(System.Windows.Media.SolidColorBrush), typeof(ColorPicker), new System.Windows.PropertyMetadata(Brushes.White));
+            StringTable.Get(-2074892174), typeof(System.Windows.Media.SolidColorBrush), typeof(ColorPicker), new System.Windows.PropertyMetadata(Brushes.White));
 
         public void AddColorChanged(System.EventHandler value)
         {

@@ -27,13 +27,13 @@ namespace Activation.Dialogs
         /// SelectedEnd drives the adorner. Underline and DoubleUnderline are mirrored into Cell by
         /// their callbacks.
         /// </summary>
-        public static readonly DependencyProperty SelectedEndProperty = DependencyProperty.Register(StringTable.a(-2074878974), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyEditFlag) });
-        public static readonly DependencyProperty UnderlineProperty = DependencyProperty.Register(StringTable.a(-2074878735), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyUnderline) });
-        public static readonly DependencyProperty DoubleUnderlineProperty = DependencyProperty.Register(StringTable.a(-2074878751), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyDoubleUnderline) });
-        public static readonly RoutedEvent AutoTabEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074878924), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MusicCellTextBox));
-        public static readonly RoutedEvent TextChangedUndoRecordEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074878942), RoutingStrategy.Bubble, typeof(CellTextCommand.CellChangedHandler), typeof(MusicCellTextBox));
-        public static readonly RoutedEvent AutoOctaveEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074878015), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.AutoOctaveRoutedEventHandler), typeof(MusicCellTextBox));
-        public static readonly RoutedEvent ShortcutTextExpansionEvent = EventManager.RegisterRoutedEvent(StringTable.a(-2074877966), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.ShortcutTextExpansionRoutedEventHandler), typeof(MusicCellTextBox));
+        public static readonly DependencyProperty SelectedEndProperty = DependencyProperty.Register(StringTable.Get(-2074878974), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyEditFlag) });
+        public static readonly DependencyProperty UnderlineProperty = DependencyProperty.Register(StringTable.Get(-2074878735), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyUnderline) });
+        public static readonly DependencyProperty DoubleUnderlineProperty = DependencyProperty.Register(StringTable.Get(-2074878751), typeof(bool), typeof(MusicCellTextBox), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender) { PropertyChangedCallback = new PropertyChangedCallback(ApplyDoubleUnderline) });
+        public static readonly RoutedEvent AutoTabEvent = EventManager.RegisterRoutedEvent(StringTable.Get(-2074878924), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MusicCellTextBox));
+        public static readonly RoutedEvent TextChangedUndoRecordEvent = EventManager.RegisterRoutedEvent(StringTable.Get(-2074878942), RoutingStrategy.Bubble, typeof(CellTextCommand.CellChangedHandler), typeof(MusicCellTextBox));
+        public static readonly RoutedEvent AutoOctaveEvent = EventManager.RegisterRoutedEvent(StringTable.Get(-2074878015), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.AutoOctaveRoutedEventHandler), typeof(MusicCellTextBox));
+        public static readonly RoutedEvent ShortcutTextExpansionEvent = EventManager.RegisterRoutedEvent(StringTable.Get(-2074877966), RoutingStrategy.Bubble, typeof(RenneTo.MusicEditor.Core.ShortcutTextExpansionRoutedEventHandler), typeof(MusicCellTextBox));
         /// <summary>
         /// A double underline: the font's underline and a second line 2 pixels below it. The
         /// printed page (MusicPageVisual) draws it the same way.
@@ -113,7 +113,7 @@ namespace Activation.Dialogs
             }
             if (CellType == MusicCellType.Label)
             {
-                ToolTip = new TextBlock { Text = StringTable.a(-2074878050) };
+                ToolTip = new TextBlock { Text = StringTable.Get(-2074878050) };
             }
             // DoubleUnderline is applied second. A cell carrying both flags therefore ends with
             // double underline only, and Cell.Underline is cleared through the callbacks.
@@ -330,7 +330,7 @@ namespace Activation.Dialogs
             // only ever switched on here, never off.
             if (cell.CellType != CellType)
             {
-                throw new ArgumentException(StringTable.a(-2074878028), StringTable.a(-2074878143));
+                throw new ArgumentException(StringTable.Get(-2074878028), StringTable.Get(-2074878143));
             }
             Cell.UpdateVisualFromCell(cell);
             if (cell.AllowMultiline)
@@ -380,7 +380,7 @@ namespace Activation.Dialogs
                 }
                 // For this format, the default paste is cancelled and the text context takes over.
                 // Without a context, the default paste goes ahead.
-                if (e.DataObject.GetDataPresent(StringTable.a(-2074870359)))
+                if (e.DataObject.GetDataPresent(StringTable.Get(-2074870359)))
                 {
                     if (box.GetTextContext() != null)
                     {
@@ -401,7 +401,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportException(new TrackedException(StringTable.a(-2074878084), ex));
+                AppLogger.ReportException(new TrackedException(StringTable.Get(-2074878084), ex));
             }
         }
 
@@ -433,7 +433,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878185), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878185), ex), false, this);
             }
             base.OnGotFocus(e);
         }
@@ -452,7 +452,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878174), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878174), ex), false, this);
             }
             base.OnLostFocus(e);
         }
@@ -480,7 +480,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878211), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878211), ex), false, this);
             }
             base.OnMouseLeftButtonDown(e);
         }
@@ -489,11 +489,11 @@ namespace Activation.Dialogs
         {
             if (e.ChangedButton == MouseButton.Left && CellType == MusicCellType.Label)
             {
-                InputDialog2 dialog = new InputDialog2(VisualTreeUtils.FindAncestor<Window>(this), StringTable.a(-2074878328), StringTable.a(-2074878277), Text);
+                InputDialog2 dialog = new InputDialog2(VisualTreeUtils.FindAncestor<Window>(this), StringTable.Get(-2074878328), StringTable.Get(-2074878277), Text);
                 dialog.SetFontFamily(FontFamily);
                 dialog.SetQuestionVisible(false);
                 dialog.SetFontSize(FontSize);
-                dialog.SetButtonStyle(FindResource(StringTable.a(-2074878304)) as Style);
+                dialog.SetButtonStyle(FindResource(StringTable.Get(-2074878304)) as Style);
                 bool? result = dialog.ShowDialog();
                 if (result.HasValue && result.Value)
                 {
@@ -649,7 +649,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878390), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878390), ex), false, this);
             }
             base.OnPreviewKeyDown(e);
         }
@@ -734,7 +734,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878363), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878363), ex), false, this);
             }
             base.OnKeyDown(e);
         }
@@ -775,7 +775,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074878416), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074878416), ex), false, this);
             }
             base.OnTextChanged(e);
         }
@@ -788,7 +788,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926645), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926645), ex), false, this);
             }
         }
 
@@ -800,7 +800,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926618), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926618), ex), false, this);
             }
         }
 
@@ -812,7 +812,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926671), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926671), ex), false, this);
             }
         }
 
@@ -824,7 +824,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926772), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926772), ex), false, this);
             }
         }
 
@@ -850,7 +850,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926745), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926745), ex), false, this);
             }
         }
 
@@ -866,7 +866,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926798), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926798), ex), false, this);
                 e.Handled = true;
             }
         }
@@ -879,7 +879,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926899), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926899), ex), false, this);
                 e.Handled = true;
             }
         }
@@ -898,7 +898,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926952), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926952), ex), false, this);
             }
         }
 
@@ -915,7 +915,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926925), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926925), ex), false, this);
             }
         }
 
@@ -930,7 +930,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportElementError(StringTable.a(-2074927026), ex, this);
+                AppLogger.ReportElementError(StringTable.Get(-2074927026), ex, this);
             }
         }
 
@@ -947,7 +947,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074927079), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074927079), ex), false, this);
                 e.Handled = true;
             }
         }
@@ -957,10 +957,10 @@ namespace Activation.Dialogs
             // The table is read in groups of four. index / 4 * 4 is the start of c's group, and
             // shift picks a slot in it; index 9 gives the group at 8–11. A zero slot means there
             // is no variant, so c is returned.
-            int index = StringTable.a(-2074927052).IndexOf(c);
+            int index = StringTable.Get(-2074927052).IndexOf(c);
             if (index >= 0)
             {
-                string group = StringTable.a(-2074927052).Substring(index / 4 * 4, 4);
+                string group = StringTable.Get(-2074927052).Substring(index / 4 * 4, 4);
                 if (group[shift] == 0)
                 {
                     return c;
@@ -975,10 +975,10 @@ namespace Activation.Dialogs
             // The table is read in groups of three. Up moves to the next slot and down to the
             // previous, with no wrap. Index 4 sits at slot 1 of group 3–5, so up gives slot 2 and
             // down gives slot 0; from slot 2, up returns c unchanged.
-            int index = StringTable.a(-2074926089).IndexOf(c);
+            int index = StringTable.Get(-2074926089).IndexOf(c);
             if (index >= 0)
             {
-                string group = StringTable.a(-2074926089).Substring(index / 3 * 3, 3);
+                string group = StringTable.Get(-2074926089).Substring(index / 3 * 3, 3);
                 index = index % 3 + (up ? 1 : -1);
                 if (index > -1 && index < 3)
                 {
@@ -992,10 +992,10 @@ namespace Activation.Dialogs
         {
             // The table is read in groups of four. c becomes the next slot in its group, or the
             // group's first slot when that next slot is zero.
-            int index = StringTable.a(-2074926163).IndexOf(c);
+            int index = StringTable.Get(-2074926163).IndexOf(c);
             if (index >= 0)
             {
-                string group = StringTable.a(-2074926163).Substring(index / 4 * 4, 4);
+                string group = StringTable.Get(-2074926163).Substring(index / 4 * 4, 4);
                 index = index % 4 + 1;
                 if (group[index] != 0)
                 {
@@ -1008,7 +1008,7 @@ namespace Activation.Dialogs
 
         private static char MapToUpperCase(char c)
         {
-            if (StringTable.a(-2074878956).IndexOf(c) >= 0)
+            if (StringTable.Get(-2074878956).IndexOf(c) >= 0)
             {
                 return char.ToUpper(c);
             }
@@ -1078,11 +1078,11 @@ namespace Activation.Dialogs
             switch (key)
             {
                 case Key.Space:
-                    return StringTable.a(-2074897833);
+                    return StringTable.Get(-2074897833);
                 case Key.OemMinus:
-                    return StringTable.a(-2074899184);
+                    return StringTable.Get(-2074899184);
                 case Key.OemComma:
-                    return StringTable.a(-2074875291);
+                    return StringTable.Get(-2074875291);
             }
             return key.ToString();
         }
@@ -1094,7 +1094,7 @@ namespace Activation.Dialogs
 
         internal void ReplaceSelection(string text, bool moveCaret)
         {
-            ArgumentGuard.NotNull<string>(text, StringTable.a(-2074926284));
+            ArgumentGuard.NotNull<string>(text, StringTable.Get(-2074926284));
             // Stops OnTextChanged from cleaning or expanding the inserted text. The finally
             // restores processing even if the assignment throws. The text must not be null.
             suppressTextProcessing = true;
@@ -1127,7 +1127,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926289), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926289), ex), false, this);
             }
         }
 
@@ -1139,7 +1139,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926342), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926342), ex), false, this);
             }
         }
 
@@ -1151,7 +1151,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926443), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926443), ex), false, this);
             }
         }
 
@@ -1163,7 +1163,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportWithElement(new TrackedException(StringTable.a(-2074926432), ex), false, this);
+                AppLogger.ReportWithElement(new TrackedException(StringTable.Get(-2074926432), ex), false, this);
             }
         }
 
@@ -1181,7 +1181,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportElementError(StringTable.a(-2074926469), ex, this);
+                AppLogger.ReportElementError(StringTable.Get(-2074926469), ex, this);
             }
         }
 
@@ -1204,7 +1204,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportException(new TrackedException(StringTable.a(-2074926570), ex));
+                AppLogger.ReportException(new TrackedException(StringTable.Get(-2074926570), ex));
                 throw;
             }
         }
@@ -1222,7 +1222,7 @@ namespace Activation.Dialogs
             }
             catch (Exception ex)
             {
-                AppLogger.ReportException(new TrackedException(StringTable.a(-2074926559), ex));
+                AppLogger.ReportException(new TrackedException(StringTable.Get(-2074926559), ex));
                 throw;
             }
         }

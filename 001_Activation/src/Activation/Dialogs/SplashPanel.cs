@@ -13,7 +13,7 @@ namespace Activation.Dialogs
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.a(-2074925694), System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri(StringTable.Get(-2074925694), System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 

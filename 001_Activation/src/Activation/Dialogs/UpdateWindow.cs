@@ -45,7 +45,7 @@ namespace Activation.Dialogs
                 {
                     try
                     {
-                        using (TempFile tempFile = new TempFile(StringTable.a(-2074895326), null))
+                        using (TempFile tempFile = new TempFile(StringTable.Get(-2074895326), null))
                         {
                             string authorizationClean = tempFile.GetPath();
                             AppLogger.OpenLogFolder(authorizationClean);
@@ -87,7 +87,7 @@ namespace Activation.Dialogs
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.a(-2074894371), System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri(StringTable.Get(-2074894371), System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 
