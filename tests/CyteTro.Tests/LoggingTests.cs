@@ -54,7 +54,7 @@ public class LoggingTests
         AppLogger.DebugMasked(id, false);
         string zipPath = Path.Combine(Path.GetTempPath(), id + ".zip");
 
-        AppLogger.OpenLogFolder(zipPath);
+        AppLogger.ZipLogFolder(zipPath);
 
         using (ZipFile zip = ZipFile.Read(zipPath))
         using (MemoryStream content = new MemoryStream())

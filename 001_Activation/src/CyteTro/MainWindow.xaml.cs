@@ -3279,7 +3279,7 @@ namespace CyteTro
                 saveFileDialog.Filter = "Zip files (*.zip)|*.zip";
                 if (saveFileDialog.ShowDialog(this) == true)
                 {
-                    AppLogger.OpenLogFolder(saveFileDialog.FileName);
+                    AppLogger.ZipLogFolder(saveFileDialog.FileName);
                 }
             }
             catch (Exception ex)

@@ -48,7 +48,7 @@ namespace Activation.Dialogs
                         using (TempFile tempFile = new TempFile(StringTable.Get(-2074895326), null))
                         {
                             string authorizationClean = tempFile.GetPath();
-                            AppLogger.OpenLogFolder(authorizationClean);
+                            AppLogger.ZipLogFolder(authorizationClean);
                             string authorizationHash = tempFile.GetPath();
                             AppLogger.SendErrorReport(authorizationHash, edition, version, authorization, this);
                         }

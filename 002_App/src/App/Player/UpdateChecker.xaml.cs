@@ -49,7 +49,7 @@ namespace App.Player
                     // The temporary file lives only for the open and send calls.
                     using (var downloadedFile = new TempFile("error-logs", null))
                     {
-                        AppLogger.OpenLogFolder(downloadedFile.GetFilePath());
+                        AppLogger.ZipLogFolder(downloadedFile.GetFilePath());
                         AppLogger.SendErrorReport(downloadedFile.GetFilePath(), licenseMethods, latestVersion, url, this);
                     }
                 } catch (Exception ex)
