@@ -40,15 +40,15 @@ internal static class MailboxValidator
 	/// Blank and malformed input returns a result without throwing. Any other domain makes a
 	/// blocking network call.
 	/// </summary>
-	public static ValidationResult Validate(string a)
+	public static ValidationResult Validate(string email)
 	{
-		if (string.IsNullOrWhiteSpace(a))
+		if (string.IsNullOrWhiteSpace(email))
 		{
 			return new ValidationResult(false, StringTable.Get(-2074888924));
 		}
 		// RemoveEmptyEntries drops empty pieces, so "a@@b" gives two parts and passes, "@b" gives
 		// one and fails, and "a@b@c" gives three and fails.
-		string[] array = a.Split(new char[1]
+		string[] array = email.Split(new char[1]
 		{
 			'@'
 		}, StringSplitOptions.RemoveEmptyEntries);

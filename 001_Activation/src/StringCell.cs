@@ -5,8 +5,8 @@ internal sealed class StringCell : ByteSource {
 		return this.value;
 	}
 
-	public void WriteString(string a) {
-		this.value = a;
+	public void WriteString(string value) {
+		this.value = value;
 	}
 
 	/// <summary>

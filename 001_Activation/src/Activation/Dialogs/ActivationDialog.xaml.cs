@@ -20,7 +20,7 @@ namespace Activation.Dialogs
         private readonly string originalLicenseDirectory;
         private readonly EditionSettings edition;
 
-        public ActivationDialog(string licenseFilepath, bool freeDayMode, Cymevik.Core.Wpf.CymevikFreeEditions hfe = Cymevik.Core.Wpf.CymevikFreeEditions.None)
+        public ActivationDialog(string licenseFilepath, bool freeDayMode, Cymevik.Core.Wpf.CymevikFreeEditions freeEdition = Cymevik.Core.Wpf.CymevikFreeEditions.None)
         {
             ArgumentGuard.NotNull(licenseFilepath, StringTable.Get(-2074896735));
             InitializeComponent();
@@ -30,7 +30,7 @@ namespace Activation.Dialogs
                 this.Title = this.Title + StringTable.Get(-2074896809);
             }
 
-            switch (hfe)
+            switch (freeEdition)
             {
                 case Cymevik.Core.Wpf.CymevikFreeEditions.None:
                     this.activateButton.Visibility = Visibility.Collapsed;
@@ -59,9 +59,9 @@ namespace Activation.Dialogs
 
         public string GetLicenseKey() => this.keyTextBox.Text;
 
-        public void SetLicenseKey(string txt)
+        public void SetLicenseKey(string key)
         {
-            this.keyTextBox.Text = txt ?? string.Empty;
+            this.keyTextBox.Text = key ?? string.Empty;
         }
 
         private void Button1_Click(object sender, RoutedEventArgs e)
