@@ -29,7 +29,7 @@ namespace CyteTro.Sections
     private static readonly Dictionary<string, MusicSection> _allSections;
     private static readonly EditSectionWindow.SectionName[] _allNames;
     private static StringBuilder BadFiles;
-    private MainWindow _viewModel;
+    private MainWindow _mainWindow;
     private EditSectionWindow.SectionTab _selectedTab;
     private MusicSection _musicSection;
 
@@ -61,17 +61,17 @@ namespace CyteTro.Sections
       _chapuSections = new Dictionary<string, MusicSection>();
       _allSections = new Dictionary<string, MusicSection>();
       BadFiles = new StringBuilder();
-      string procedure = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-      if (procedure == null)
-        procedure = string.Empty;
-      string str1 = procedure + "\\Sections";
-      bool flag = Directory.Exists(str1);
-      AppLogger.DebugMasked(string.Format(StringPool.Get(1456), (object) flag, (object) str1), false);
-      if (flag)
+      string appFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+      if (appFolder == null)
+        appFolder = string.Empty;
+      string sectionsFolder = appFolder + "\\Sections";
+      bool sectionsFolderExists = Directory.Exists(sectionsFolder);
+      AppLogger.DebugMasked(string.Format(StringPool.Get(1456), sectionsFolderExists, sectionsFolder), false);
+      if (sectionsFolderExists)
       {
-        EditSectionWindow.LoadSections(str1 + "\\General", EditSectionWindow._generalSections);
-        EditSectionWindow.LoadSections(str1 + StringPool.Get(1532), EditSectionWindow._chapuSections);
-        EditSectionWindow.LoadBasicSections(str1);
+        EditSectionWindow.LoadSections(sectionsFolder + "\\General", EditSectionWindow._generalSections);
+        EditSectionWindow.LoadSections(sectionsFolder + StringPool.Get(1532), EditSectionWindow._chapuSections);
+        EditSectionWindow.LoadBasicSections(sectionsFolder);
       }
       if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
       {
@@ -84,7 +84,7 @@ namespace CyteTro.Sections
         blankLineSection.AddCell(blankLineCell, ConstantPool.ReadInt32(428), ConstantPool.ReadInt32(432));
         EditSectionWindow._generalSections.Add(blankLineSection.Name, blankLineSection);
       }
-      if (flag)
+      if (sectionsFolderExists)
       {
         if (0 == EditSectionWindow.BadFiles.Length)
           EditSectionWindow.BadFiles = null;
@@ -94,7 +94,7 @@ namespace CyteTro.Sections
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
 
-    public EditSectionWindow(MainWindow viewModel)
+    public EditSectionWindow(MainWindow mainWindow)
     {
       if (EditSectionWindow.BadFiles != null && EditSectionWindow.BadFiles.Length > 0)
       {
@@ -104,8 +104,8 @@ namespace CyteTro.Sections
         MessageBox.Show(this, badFiles, StringPool.Get(1711), MessageBoxButton.OK, MessageBoxImage.Exclamation);
       }
       this.InitializeComponent();
-      this.DataContext = (object) viewModel;
-      this._viewModel = viewModel;
+      this.DataContext = mainWindow;
+      this._mainWindow = mainWindow;
       this.Width = Math.Max(Settings.Default.SectionWindowWidth, this.MinWidth);
       this.Height = Math.Max(Settings.Default.SectionWindowHeight, this.MinHeight);
     }
@@ -170,18 +170,15 @@ namespace CyteTro.Sections
         this.MusicSection = this.GetSelectedBasicSection().Clone(true);
       else
         this.MusicSection = this.GetSelectedSection().Clone(true);
-      this.DialogResult = new bool?(true);
+      this.DialogResult = true;
     }
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
       EditSectionWindow.FillList(this.GeneralTabSectionsListView, EditSectionWindow._generalSections.Keys.OrderBy(name => name), true);
       EditSectionWindow.FillList(this.ChapuTabChapuListView, EditSectionWindow._chapuSections.Keys.OrderBy(name => name), true);
-      ListView namesListView = this.AllNamesListView;
-      IEnumerable<string> keys = (IEnumerable<string>) EditSectionWindow._allSections.Keys;
-      IOrderedEnumerable<string> orderedEnumerable = keys.OrderBy(name => name);
-      EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
-      EditSectionWindow.FillList(this.RecentNamesListView, this._viewModel.openFiles.Select(section => section.Name), true);
+      EditSectionWindow.FillList(this.AllNamesListView, EditSectionWindow._allSections.Keys.OrderBy(name => name), true);
+      EditSectionWindow.FillList(this.RecentNamesListView, this._mainWindow.openFiles.Select(section => section.Name), true);
       this.GeneralBasicChapuAllTabControl.SelectedIndex = 0;
     }
 
@@ -192,7 +189,7 @@ namespace CyteTro.Sections
         items.Clear();
       foreach (string name in names)
       {
-        items.Add((object) name);
+        items.Add(name);
       }
       listView.SelectedIndex = items.Count > 0 ? 0 : -1;
     }
@@ -215,7 +212,7 @@ namespace CyteTro.Sections
       if (e.ChangedButton != MouseButton.Left)
         return;
       this.MusicSection = this.GetSelectedSection().Clone(true);
-      this.DialogResult = new bool?(true);
+      this.DialogResult = true;
     }
 
     private MusicSection GetSelectedSection()
@@ -225,27 +222,24 @@ namespace CyteTro.Sections
       {
         case EditSectionWindow.SectionTab.General:
           if (this.GeneralTabSectionsListView.SelectedIndex < 0)
-            return (MusicSection) null;
-          string key1 = this.GeneralTabSectionsListView.SelectedItem.ToString();
-          musicSection = EditSectionWindow._generalSections[key1];
+            return null;
+          musicSection = EditSectionWindow._generalSections[this.GeneralTabSectionsListView.SelectedItem.ToString()];
           break;
         case EditSectionWindow.SectionTab.Chapu:
           if (this.ChapuTabChapuListView.SelectedIndex < 0)
-            return (MusicSection) null;
-          string key2 = this.ChapuTabChapuListView.SelectedItem.ToString();
-          musicSection = EditSectionWindow._chapuSections[key2];
+            return null;
+          musicSection = EditSectionWindow._chapuSections[this.ChapuTabChapuListView.SelectedItem.ToString()];
           break;
         case EditSectionWindow.SectionTab.Recent:
           if (this.RecentNamesListView.SelectedIndex < 0)
-            return (MusicSection) null;
+            return null;
           string selectedName = this.RecentNamesListView.SelectedItem.ToString();
-          musicSection = this._viewModel.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
+          musicSection = this._mainWindow.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
           break;
         case EditSectionWindow.SectionTab.All:
           if (this.AllNamesListView.SelectedIndex < 0)
-            return (MusicSection) null;
-          string key3 = this.AllNamesListView.SelectedItem.ToString();
-          musicSection = EditSectionWindow._allSections[key3];
+            return null;
+          musicSection = EditSectionWindow._allSections[this.AllNamesListView.SelectedItem.ToString()];
           break;
       }
       return musicSection;
@@ -254,7 +248,7 @@ namespace CyteTro.Sections
     private MusicSection GetSelectedBasicSection()
     {
       if (this.FirstComboBox.SelectedIndex < 0 || this.SecondComboBox.SelectedIndex < 0 || this.ThirdComboBox.SelectedIndex < 0)
-        return (MusicSection) null;
+        return null;
       object[] args = new object[5];
       args[0] = ((ContentControl) this.FirstComboBox.SelectedItem).Content;
       args[1] = ((ContentControl) this.SecondComboBox.SelectedItem).Content;
@@ -264,7 +258,7 @@ namespace CyteTro.Sections
       string key = string.Format("{0}-{1}{2}-{3}{4}", args);
       MusicSection musicSection;
       if (!EditSectionWindow._basicSections.TryGetValue(key, out musicSection))
-        return (MusicSection) null;
+        return null;
       return musicSection;
     }
 
@@ -334,11 +328,8 @@ namespace CyteTro.Sections
     private void HandleAllSearchBoxTextChanged(object sender, TextChangedEventArgs e)
     {
       string searchText = this.AllNamesSearchTextBox.Text.ToLower();
-      ListView namesListView = this.AllNamesListView;
       IEnumerable<EditSectionWindow.SectionName> matches = EditSectionWindow._allNames.Where(entry => entry.LowerName.Contains(searchText));
-      IEnumerable<string> enumerable1 = matches.Select(entry => entry.Name);
-      IOrderedEnumerable<string> orderedEnumerable = enumerable1.OrderBy(name => name);
-      EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
+      EditSectionWindow.FillList(this.AllNamesListView, matches.Select(entry => entry.Name).OrderBy(name => name), true);
     }
 
     /// <summary>
@@ -355,7 +346,7 @@ namespace CyteTro.Sections
     {
       if (!this.AllTabTabItem.IsVisible)
         return;
-      this.Dispatcher.BeginInvoke((Delegate) new Action(this.FocusSearchBox), DispatcherPriority.SystemIdle, new object[0]);
+      this.Dispatcher.BeginInvoke(new Action(this.FocusSearchBox), DispatcherPriority.SystemIdle);
     }
 
     private void FocusSearchBox()
