@@ -32,32 +32,32 @@ internal static class DataProtector {
 		{
 			return 0;
 		}
-		int num = 0;
+		int bits = 0;
 		if ((value & 0xFFFF0000u) != 0)
 		{
 			value >>= 16;
-			num += 16;
+			bits += 16;
 		}
 		if ((value & 0xFF00u) != 0)
 		{
 			value >>= 8;
-			num += 8;
+			bits += 8;
 		}
 		if ((value & 0xF0u) != 0)
 		{
 			value >>= 4;
-			num += 4;
+			bits += 4;
 		}
 		if ((value & 0xCu) != 0)
 		{
 			value >>= 2;
-			num += 2;
+			bits += 2;
 		}
 		if ((value & 2u) != 0)
 		{
-			num++;
+			bits++;
 		}
-		return num + 1;
+		return bits + 1;
 	}
 
 	static DataProtector()
@@ -65,11 +65,10 @@ internal static class DataProtector {
 		Random random = new Random();
 		// Entropy (64 to 127 bytes) is new each run, so data only unprotects within the run that
 		// protected it.
-		byte[] array = new byte[random.Next(64, 128)];
+		entropy = new byte[random.Next(64, 128)];
 		using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
 		{
-			generator.GetBytes(array);
+			generator.GetBytes(entropy);
 		}
-		entropy = array;
 	}
 }

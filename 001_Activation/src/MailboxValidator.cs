@@ -48,51 +48,48 @@ internal static class MailboxValidator
 		}
 		// RemoveEmptyEntries drops empty pieces, so "a@@b" gives two parts and passes, "@b" gives
 		// one and fails, and "a@b@c" gives three and fails.
-		string[] array = email.Split(new char[1]
-		{
-			'@'
-		}, StringSplitOptions.RemoveEmptyEntries);
-		if (array.Length != 2)
+		string[] parts = email.Split(new[] { '@' }, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length != 2)
 		{
 			return new ValidationResult(false, StringTable.Get(-2074889016));
 		}
-		string text = array[0];
-		string text2 = array[1];
+		string localPart = parts[0];
+		string domain = parts[1];
 		// The domain is used exactly as split, with no trimming, and a match skips the service
 		// entirely.
-		if (knownDomains.Contains(text2))
+		if (knownDomains.Contains(domain))
 		{
 			return new ValidationResult(true, StringTable.Get(-2074888971));
 		}
 		// The parts are joined as typed; the client URL-encodes the value once when it adds the
 		// parameter.
-		string resource = text + StringTable.Get(-2074889068) + text2;
+		string resource = localPart + StringTable.Get(-2074889068) + domain;
 		RestRequest restRequest = new RestRequest(StringTable.Get(-2074889046), Method.GET);
 		restRequest.AddParameter(StringTable.Get(-2074889050), StringTable.Get(-2074889129));
 		restRequest.AddParameter(StringTable.Get(-2074889106), resource);
 		// A new client is made per call, and Execute waits for the answer or failure.
-		IRestResponse<MailboxLayerReturnData> iRestResponse = new RestClient(StringTable.Get(-2074889076)).Execute<MailboxLayerReturnData>(restRequest);
+		IRestResponse<MailboxLayerReturnData> response = new RestClient(StringTable.Get(-2074889076)).Execute<MailboxLayerReturnData>(restRequest);
 		// No data or an empty Email means the body is not a result, so the raw content is read
 		// again as error data.
-		if (iRestResponse.Data == null || string.IsNullOrEmpty(iRestResponse.Data.Email))
+		if (response.Data == null || string.IsNullOrEmpty(response.Data.Email))
 		{
-			MailboxLayerErrorData mailboxLayerErrorData = JsonConvert.DeserializeObject<MailboxLayerErrorData>(iRestResponse.Content);
+			MailboxLayerErrorData errorData = JsonConvert.DeserializeObject<MailboxLayerErrorData>(response.Content);
 			// Only codes 104 and 999 accept the address; any other error code, or an error that
 			// cannot be read, rejects it. Either way the raw response becomes the message.
-			if (mailboxLayerErrorData?.Error != null && (mailboxLayerErrorData.Error.Code == 104 || mailboxLayerErrorData.Error.Code == 999))
+			if (errorData?.Error != null && (errorData.Error.Code == 104 || errorData.Error.Code == 999))
 			{
-				return new ValidationResult(true, iRestResponse.Content);
+				return new ValidationResult(true, response.Content);
 			}
-			return new ValidationResult(false, iRestResponse.Content);
+			return new ValidationResult(false, response.Content);
 		}
-		MailboxLayerReturnData data = iRestResponse.Data;
+		MailboxLayerReturnData data = response.Data;
 		// Rejects an address with a bad format, a disposable mailbox, or a score under 0.15. For
 		// example, 0.14 fails and exactly 0.15 passes.
 		if (!data.FormatValid || data.DisposableEmail || data.Score < 0.15)
 		{
-			return new ValidationResult(false, iRestResponse.Content);
+			return new ValidationResult(false, response.Content);
 		}
-		return new ValidationResult(true, iRestResponse.Content);
+		return new ValidationResult(true, response.Content);
 	}
 
 	/// <summary>
