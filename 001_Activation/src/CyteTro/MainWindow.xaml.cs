@@ -1589,9 +1589,10 @@ namespace CyteTro
                 // With no stored position string, the window position is built from the five
                 // separate settings; otherwise the stored string is used. The docking layout is
                 // restored only when one was saved.
-                (string.IsNullOrWhiteSpace(Settings.Default.WindowPosition)
+                WindowPositionSettings windowPosition = string.IsNullOrWhiteSpace(Settings.Default.WindowPosition)
                           ? new WindowPositionSettings(Settings.Default.Top, Settings.Default.Left, Settings.Default.Height, Settings.Default.Width, Settings.Default.WindowState)
-                          : JsonHelper.Deserialize<WindowPositionSettings>(Settings.Default.WindowPosition)).RestoreWindowSettings(this);
+                          : JsonHelper.Deserialize<WindowPositionSettings>(Settings.Default.WindowPosition);
+                windowPosition.RestoreWindowSettings(this);
 
                 if (!string.IsNullOrEmpty(Settings.Default.DockingLayout))
                 {

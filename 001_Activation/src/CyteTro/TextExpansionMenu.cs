@@ -55,7 +55,7 @@ namespace CyteTro
             {
                 // keyLabel is the dictionary key that OnKeyDown matches against the converted key
                 // name.
-                string keyLabel = string.Format(StringPool.Get(6213), (object)keys[l]);
+                string keyLabel = string.Format(StringPool.Get(6213), keys[l]);
                 string expansionText = expansionPairs[l].ExpansionText;
                 char[] separators = new char[ConstantPool.ReadInt32(1440)];
                 separators[ConstantPool.ReadInt32(1444)] = (char)ConstantPool.ReadInt32(1448);

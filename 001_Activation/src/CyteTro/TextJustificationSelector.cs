@@ -34,7 +34,7 @@ namespace CyteTro
         /// The default value comes from ConstantPool, and every change runs
         /// OnCurrentTextJustificationChanged.
         /// </summary>
-        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = DependencyProperty.Register(StringPool.Get(6555), typeof(HorizontalAlignment), typeof(TextJustificationSelector), new PropertyMetadata((object)(System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
+        public static System.Windows.DependencyProperty CurrentTextJustificationProperty = DependencyProperty.Register(StringPool.Get(6555), typeof(HorizontalAlignment), typeof(TextJustificationSelector), new PropertyMetadata((System.Windows.HorizontalAlignment)ConstantPool.ReadInt32(1504), new System.Windows.PropertyChangedCallback(TextJustificationSelector.OnCurrentTextJustificationChanged)));
 
         /// <summary>
         /// The command's text and name are the same pool string.
@@ -57,7 +57,7 @@ namespace CyteTro
                 {
                     throw new ArgumentException(StringPool.Get(6220));
                 }
-                this.SetValue(TextJustificationSelector.CurrentTextJustificationProperty, (object)value);
+                this.SetValue(TextJustificationSelector.CurrentTextJustificationProperty, value);
             }
         }
 
