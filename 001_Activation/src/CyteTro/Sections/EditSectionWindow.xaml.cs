@@ -29,7 +29,7 @@ namespace CyteTro.Sections
     private static readonly Dictionary<string, MusicSection> _allSections;
     private static readonly EditSectionWindow.SectionName[] _allNames;
     private static StringBuilder BadFiles;
-    private MainWindow _mainWindow;
+    private MainWindow _viewModel;
     private EditSectionWindow.SectionTab _selectedTab;
     private MusicSection _musicSection;
 
@@ -61,17 +61,17 @@ namespace CyteTro.Sections
       _chapuSections = new Dictionary<string, MusicSection>();
       _allSections = new Dictionary<string, MusicSection>();
       BadFiles = new StringBuilder();
-      string appFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-      if (appFolder == null)
-        appFolder = string.Empty;
-      string sectionsFolder = appFolder + "\\Sections";
-      bool sectionsFolderExists = Directory.Exists(sectionsFolder);
-      AppLogger.DebugMasked(string.Format(StringPool.Get(1456), sectionsFolderExists, sectionsFolder), false);
-      if (sectionsFolderExists)
+      string procedure = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+      if (procedure == null)
+        procedure = string.Empty;
+      string str1 = procedure + "\\Sections";
+      bool flag = Directory.Exists(str1);
+      AppLogger.DebugMasked(string.Format(StringPool.Get(1456), (object) flag, (object) str1), false);
+      if (flag)
       {
-        EditSectionWindow.LoadSections(sectionsFolder + "\\General", EditSectionWindow._generalSections);
-        EditSectionWindow.LoadSections(sectionsFolder + StringPool.Get(1532), EditSectionWindow._chapuSections);
-        EditSectionWindow.LoadBasicSections(sectionsFolder);
+        EditSectionWindow.LoadSections(str1 + "\\General", EditSectionWindow._generalSections);
+        EditSectionWindow.LoadSections(str1 + StringPool.Get(1532), EditSectionWindow._chapuSections);
+        EditSectionWindow.LoadBasicSections(str1);
       }
       if (!EditSectionWindow._generalSections.ContainsKey("blankline"))
       {
@@ -84,7 +84,7 @@ namespace CyteTro.Sections
         blankLineSection.AddCell(blankLineCell, ConstantPool.ReadInt32(428), ConstantPool.ReadInt32(432));
         EditSectionWindow._generalSections.Add(blankLineSection.Name, blankLineSection);
       }
-      if (sectionsFolderExists)
+      if (flag)
       {
         if (0 == EditSectionWindow.BadFiles.Length)
           EditSectionWindow.BadFiles = null;
@@ -94,7 +94,7 @@ namespace CyteTro.Sections
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
 
-    public EditSectionWindow(MainWindow mainWindow)
+    public EditSectionWindow(MainWindow viewModel)
     {
       if (EditSectionWindow.BadFiles != null && EditSectionWindow.BadFiles.Length > 0)
       {
@@ -104,8 +104,8 @@ namespace CyteTro.Sections
         MessageBox.Show(this, badFiles, StringPool.Get(1711), MessageBoxButton.OK, MessageBoxImage.Exclamation);
       }
       this.InitializeComponent();
-      this.DataContext = mainWindow;
-      this._mainWindow = mainWindow;
+      this.DataContext = (object) viewModel;
+      this._viewModel = viewModel;
       this.Width = Math.Max(Settings.Default.SectionWindowWidth, this.MinWidth);
       this.Height = Math.Max(Settings.Default.SectionWindowHeight, this.MinHeight);
     }
@@ -170,15 +170,18 @@ namespace CyteTro.Sections
         this.MusicSection = this.GetSelectedBasicSection().Clone(true);
       else
         this.MusicSection = this.GetSelectedSection().Clone(true);
-      this.DialogResult = true;
+      this.DialogResult = new bool?(true);
     }
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
       EditSectionWindow.FillList(this.GeneralTabSectionsListView, EditSectionWindow._generalSections.Keys.OrderBy(name => name), true);
       EditSectionWindow.FillList(this.ChapuTabChapuListView, EditSectionWindow._chapuSections.Keys.OrderBy(name => name), true);
-      EditSectionWindow.FillList(this.AllNamesListView, EditSectionWindow._allSections.Keys.OrderBy(name => name), true);
-      EditSectionWindow.FillList(this.RecentNamesListView, this._mainWindow.openFiles.Select(section => section.Name), true);
+      ListView namesListView = this.AllNamesListView;
+      IEnumerable<string> keys = (IEnumerable<string>) EditSectionWindow._allSections.Keys;
+      IOrderedEnumerable<string> orderedEnumerable = keys.OrderBy(name => name);
+      EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
+      EditSectionWindow.FillList(this.RecentNamesListView, this._viewModel.openFiles.Select(section => section.Name), true);
       this.GeneralBasicChapuAllTabControl.SelectedIndex = 0;
     }
 
@@ -189,7 +192,7 @@ namespace CyteTro.Sections
         items.Clear();
       foreach (string name in names)
       {
-        items.Add(name);
+        items.Add((object) name);
       }
       listView.SelectedIndex = items.Count > 0 ? 0 : -1;
     }
@@ -212,7 +215,7 @@ namespace CyteTro.Sections
       if (e.ChangedButton != MouseButton.Left)
         return;
       this.MusicSection = this.GetSelectedSection().Clone(true);
-      this.DialogResult = true;
+      this.DialogResult = new bool?(true);
     }
 
     private MusicSection GetSelectedSection()
@@ -222,24 +225,27 @@ namespace CyteTro.Sections
       {
         case EditSectionWindow.SectionTab.General:
           if (this.GeneralTabSectionsListView.SelectedIndex < 0)
-            return null;
-          musicSection = EditSectionWindow._generalSections[this.GeneralTabSectionsListView.SelectedItem.ToString()];
+            return (MusicSection) null;
+          string key1 = this.GeneralTabSectionsListView.SelectedItem.ToString();
+          musicSection = EditSectionWindow._generalSections[key1];
           break;
         case EditSectionWindow.SectionTab.Chapu:
           if (this.ChapuTabChapuListView.SelectedIndex < 0)
-            return null;
-          musicSection = EditSectionWindow._chapuSections[this.ChapuTabChapuListView.SelectedItem.ToString()];
+            return (MusicSection) null;
+          string key2 = this.ChapuTabChapuListView.SelectedItem.ToString();
+          musicSection = EditSectionWindow._chapuSections[key2];
           break;
         case EditSectionWindow.SectionTab.Recent:
           if (this.RecentNamesListView.SelectedIndex < 0)
-            return null;
+            return (MusicSection) null;
           string selectedName = this.RecentNamesListView.SelectedItem.ToString();
-          musicSection = this._mainWindow.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
+          musicSection = this._viewModel.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
           break;
         case EditSectionWindow.SectionTab.All:
           if (this.AllNamesListView.SelectedIndex < 0)
-            return null;
-          musicSection = EditSectionWindow._allSections[this.AllNamesListView.SelectedItem.ToString()];
+            return (MusicSection) null;
+          string key3 = this.AllNamesListView.SelectedItem.ToString();
+          musicSection = EditSectionWindow._allSections[key3];
           break;
       }
       return musicSection;
@@ -248,7 +254,7 @@ namespace CyteTro.Sections
     private MusicSection GetSelectedBasicSection()
     {
       if (this.FirstComboBox.SelectedIndex < 0 || this.SecondComboBox.SelectedIndex < 0 || this.ThirdComboBox.SelectedIndex < 0)
-        return null;
+        return (MusicSection) null;
       object[] args = new object[5];
       args[0] = ((ContentControl) this.FirstComboBox.SelectedItem).Content;
       args[1] = ((ContentControl) this.SecondComboBox.SelectedItem).Content;
@@ -258,7 +264,7 @@ namespace CyteTro.Sections
       string key = string.Format("{0}-{1}{2}-{3}{4}", args);
       MusicSection musicSection;
       if (!EditSectionWindow._basicSections.TryGetValue(key, out musicSection))
-        return null;
+        return (MusicSection) null;
       return musicSection;
     }
 
@@ -328,8 +334,11 @@ namespace CyteTro.Sections
     private void HandleAllSearchBoxTextChanged(object sender, TextChangedEventArgs e)
     {
       string searchText = this.AllNamesSearchTextBox.Text.ToLower();
+      ListView namesListView = this.AllNamesListView;
       IEnumerable<EditSectionWindow.SectionName> matches = EditSectionWindow._allNames.Where(entry => entry.LowerName.Contains(searchText));
-      EditSectionWindow.FillList(this.AllNamesListView, matches.Select(entry => entry.Name).OrderBy(name => name), true);
+      IEnumerable<string> enumerable1 = matches.Select(entry => entry.Name);
+      IOrderedEnumerable<string> orderedEnumerable = enumerable1.OrderBy(name => name);
+      EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
     }
 
     /// <summary>
@@ -346,7 +355,7 @@ namespace CyteTro.Sections
     {
       if (!this.AllTabTabItem.IsVisible)
         return;
-      this.Dispatcher.BeginInvoke(new Action(this.FocusSearchBox), DispatcherPriority.SystemIdle);
+      this.Dispatcher.BeginInvoke((Delegate) new Action(this.FocusSearchBox), DispatcherPriority.SystemIdle, new object[0]);
     }
 
     private void FocusSearchBox()
