@@ -29,7 +29,7 @@ namespace CyteTro.Sections
     private static readonly Dictionary<string, MusicSection> _allSections;
     private static readonly EditSectionWindow.SectionName[] _allNames;
     private static StringBuilder BadFiles;
-    private MainWindow _viewModel;
+    private MainWindow _mainWindow;
     private EditSectionWindow.SectionTab _selectedTab;
     private MusicSection _musicSection;
 
@@ -94,7 +94,7 @@ namespace CyteTro.Sections
       EditSectionWindow._allNames = EditSectionWindow._allSections.Keys.Select(name => new EditSectionWindow.SectionName(name)).ToArray();
     }
 
-    public EditSectionWindow(MainWindow viewModel)
+    public EditSectionWindow(MainWindow mainWindow)
     {
       if (EditSectionWindow.BadFiles != null && EditSectionWindow.BadFiles.Length > 0)
       {
@@ -104,8 +104,8 @@ namespace CyteTro.Sections
         MessageBox.Show(this, badFiles, StringPool.Get(1711), MessageBoxButton.OK, MessageBoxImage.Exclamation);
       }
       this.InitializeComponent();
-      this.DataContext = (object) viewModel;
-      this._viewModel = viewModel;
+      this.DataContext = mainWindow;
+      this._mainWindow = mainWindow;
       this.Width = Math.Max(Settings.Default.SectionWindowWidth, this.MinWidth);
       this.Height = Math.Max(Settings.Default.SectionWindowHeight, this.MinHeight);
     }
@@ -181,7 +181,7 @@ namespace CyteTro.Sections
       IEnumerable<string> keys = (IEnumerable<string>) EditSectionWindow._allSections.Keys;
       IOrderedEnumerable<string> orderedEnumerable = keys.OrderBy(name => name);
       EditSectionWindow.FillList(namesListView, (IEnumerable<string>) orderedEnumerable, true);
-      EditSectionWindow.FillList(this.RecentNamesListView, this._viewModel.openFiles.Select(section => section.Name), true);
+      EditSectionWindow.FillList(this.RecentNamesListView, this._mainWindow.openFiles.Select(section => section.Name), true);
       this.GeneralBasicChapuAllTabControl.SelectedIndex = 0;
     }
 
@@ -239,7 +239,7 @@ namespace CyteTro.Sections
           if (this.RecentNamesListView.SelectedIndex < 0)
             return (MusicSection) null;
           string selectedName = this.RecentNamesListView.SelectedItem.ToString();
-          musicSection = this._viewModel.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
+          musicSection = this._mainWindow.openFiles.Find(section => string.Equals(section.Name, selectedName, StringComparison.CurrentCultureIgnoreCase));
           break;
         case EditSectionWindow.SectionTab.All:
           if (this.AllNamesListView.SelectedIndex < 0)
