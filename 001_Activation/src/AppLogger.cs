@@ -208,9 +208,9 @@ public static class AppLogger {
 		}
 	}
 
-	public static void ShowVersionDialog(System.Windows.Window owner, LicenseManager license) {
+	public static void ShowSendLogsWindow(System.Windows.Window owner, LicenseManager license) {
 		// Reports the version of the assembly that called this method, or null if none is found.
-		new KeyEntryWindow(owner, license, Assembly.GetCallingAssembly()?.GetName()?.Version).ShowDialog();
+		new SendLogsWindow(owner, license, Assembly.GetCallingAssembly()?.GetName()?.Version).ShowDialog();
 	}
 
 	public static void ZipLogFolder(string zipPath) {

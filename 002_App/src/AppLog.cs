@@ -245,16 +245,16 @@ public static class AppLog
         HandleException(ex, exit, null);
     }
 
-    public static void ShowAbout(Window owner, LicenseManager licenseManager)
+    public static void ShowSendLogsWindow(Window owner, LicenseManager licenseManager)
     {
-        // GetCallingAssembly names the assembly of the method that called ShowAbout, so the
+        // GetCallingAssembly names the assembly of the method that called ShowSendLogsWindow, so the
         // version shown is the caller's. The version stays null when unavailable.
         Assembly assembly = Assembly.GetCallingAssembly();
         Version version = (assembly != null) ? assembly.GetName()?.Version : null;
-        new KeyEntryWindow(owner, licenseManager, version).ShowDialog();
+        new SendLogsWindow(owner, licenseManager, version).ShowDialog();
     }
 
-    public static void OpenLogFolder(string targetPath)
+    public static void ZipLogFolder(string targetPath)
     {
         // Archives the folder of the first RollingFileAppender's file. With no such appender
         // nothing is written.

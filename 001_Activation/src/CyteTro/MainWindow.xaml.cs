@@ -3293,13 +3293,13 @@ namespace CyteTro
 
         private void SendApplicationLogsCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            // The licence object is disposed in finally even when ShowVersionDialog throws.
+            // The licence object is disposed in finally even when ShowSendLogsWindow throws.
             LicenseManager license = null;
 
             try
             {
                 license = new LicenseManager((ActivationMode)ConstantPool.ReadInt32(3884), AppData.DataFilePath, null);
-                AppLogger.ShowVersionDialog(this, license);
+                AppLogger.ShowSendLogsWindow(this, license);
             }
             catch (Exception ex)
             {

@@ -223,7 +223,7 @@ namespace Activation.Dialogs
 
         private void Button3_Click(object sender, RoutedEventArgs e)
         {
-            AppLogger.ShowVersionDialog(this, null);
+            AppLogger.ShowSendLogsWindow(this, null);
         }
 
         private void Button2_Click(object sender, RoutedEventArgs e)

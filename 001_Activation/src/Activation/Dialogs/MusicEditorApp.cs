@@ -174,7 +174,7 @@ namespace Activation.Dialogs
                         {
                             throw new TrackedException(StringTable.Get(-2074872023), StringTable.Get(-2074872124) + first.Token + StringTable.Get(-2074892989));
                         }
-                        AppLogger.ShowVersionDialog(null, null);
+                        AppLogger.ShowSendLogsWindow(null, null);
                         // Showing the version also exits with code 1 and opens no main window.
                         Shutdown(1);
                         return;

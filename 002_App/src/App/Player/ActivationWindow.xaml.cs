@@ -11,7 +11,7 @@ using Cymevik.Core.Wpf;
 namespace App.Player
 {
     /// <summary>
-    /// Interaction logic for LaunchWindow.xaml
+    /// Interaction logic for ActivationWindow.xaml
     /// </summary>
     public sealed partial class ActivationWindow : Window
     {
@@ -178,7 +178,7 @@ namespace App.Player
         }
         void M_ShowAbout(object sender, RoutedEventArgs e)
         {
-            AppLogger.ShowVersionDialog(this, null);
+            AppLogger.ShowSendLogsWindow(this, null);
         }
         /// <summary>
         /// Checks the key in default storage mode first. Only a key whose status is Valid is then

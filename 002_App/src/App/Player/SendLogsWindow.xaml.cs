@@ -7,50 +7,50 @@ using System.Threading;
 namespace App.Player
 {
     /// <summary>
-    /// Interaction logic for UpdateChecker.xaml
+    /// Interaction logic for SendLogsWindow.xaml
     /// </summary>
-    internal sealed partial class KeyEntryWindow : Window
+    internal sealed partial class SendLogsWindow : Window
     {
-        Version latestVersion;
-        LicenseManager licenseMethods;
+        Version version;
+        LicenseManager license;
 
         /// <summary>
         /// Without an owner, the window centres on the screen.
         /// </summary>
-        public KeyEntryWindow(Window Owner = null, LicenseManager licenseMethods = null, Version latestVersion = null)
+        public SendLogsWindow(Window owner = null, LicenseManager license = null, Version version = null)
         {
             InitializeComponent();
-            if (Owner != null)
+            if (owner != null)
             {
-                this.Owner = Owner;
+                this.Owner = owner;
             }
             else
             {
                 this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
-            this.licenseMethods = licenseMethods;
-            this.latestVersion = latestVersion;
+            this.license = license;
+            this.version = version;
         }
 
         /// <summary>
         /// The report is archived and sent on a worker thread, so the window and its progress
         /// indicator stay live; dialogs go through the dispatcher.
         /// </summary>
-        void M_Check(object sender, RoutedEventArgs e)
+        void OnSubmitClick(object sender, RoutedEventArgs e)
         {
             this.ProgressGrid.Visibility = Visibility.Visible;
             this.ProgressIndicator.IsIndeterminate = true;
 
-            var url = this.KeyBox.Text;
+            var issue = this.IssueBox.Text;
             Task.Factory.StartNew(() =>
             {
                 try
                 {
                     // The temporary file lives only for the open and send calls.
-                    using (var downloadedFile = new TempFile("error-logs", null))
+                    using (var logsZip = new TempFile("error-logs", null))
                     {
-                        AppLogger.ZipLogFolder(downloadedFile.GetFilePath());
-                        AppLogger.SendErrorReport(downloadedFile.GetFilePath(), licenseMethods, latestVersion, url, this);
+                        AppLogger.ZipLogFolder(logsZip.GetFilePath());
+                        AppLogger.SendErrorReport(logsZip.GetFilePath(), license, version, issue, this);
                     }
                 } catch (Exception ex)
                 {
@@ -65,13 +65,13 @@ namespace App.Player
             TaskCreationOptions.None,
             TaskScheduler.Default);
         }
-        void M_BypassValidationButNotWaiting(object sender, TextChangedEventArgs e)
+        void OnInputTextChanged(object sender, TextChangedEventArgs e)
         {
             // Send is enabled from 10 characters: 9 leaves it disabled, 10 enables it.
-            var enableBtn = this.KeyBox.Text.Length >= 10;
-            this.SubmitButton.IsEnabled = enableBtn;
+            var longEnough = this.IssueBox.Text.Length >= 10;
+            this.SubmitButton.IsEnabled = longEnough;
 
-            this.HintLabel.Visibility = enableBtn ? Visibility.Collapsed : Visibility.Visible;
+            this.HintLabel.Visibility = longEnough ? Visibility.Collapsed : Visibility.Visible;
 
             e.Handled = true;
         }

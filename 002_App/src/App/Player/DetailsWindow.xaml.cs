@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace App.Player
 {
     /// <summary>
-    /// Interaction logic for UpdateRequestWindow.xaml
+    /// Interaction logic for DetailsWindow.xaml
     /// </summary>
     public sealed partial class DetailsWindow : Window
     {

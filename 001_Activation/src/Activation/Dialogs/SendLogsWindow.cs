@@ -1,6 +1,6 @@
 namespace Activation.Dialogs
 {
-    sealed class UpdateWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    sealed class SendLogsWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
     {
         private System.Version version;
 
@@ -20,7 +20,7 @@ namespace Activation.Dialogs
 
         private bool contentLoaded;
 
-        public UpdateWindow(System.Windows.Window owner = null, LicenseManager edition = null, System.Version version = null)
+        public SendLogsWindow(System.Windows.Window owner = null, LicenseManager edition = null, System.Version version = null)
         {
             InitializeComponent();
             if (owner != null)
@@ -39,7 +39,7 @@ namespace Activation.Dialogs
         {
             progressPanel.Visibility = System.Windows.Visibility.Visible;
             progressBar.IsIndeterminate = true;
-            string authorization = inputBox.Text;
+            string issue = inputBox.Text;
             System.Threading.Tasks.Task.Factory.StartNew(
                 delegate
                 {
@@ -47,10 +47,8 @@ namespace Activation.Dialogs
                     {
                         using (TempFile tempFile = new TempFile(StringTable.Get(-2074895326), null))
                         {
-                            string authorizationClean = tempFile.GetPath();
-                            AppLogger.ZipLogFolder(authorizationClean);
-                            string authorizationHash = tempFile.GetPath();
-                            AppLogger.SendErrorReport(authorizationHash, edition, version, authorization, this);
+                            AppLogger.ZipLogFolder(tempFile.GetPath());
+                            AppLogger.SendErrorReport(tempFile.GetPath(), edition, version, issue, this);
                         }
                     }
                     catch (System.Exception ex)
