@@ -68,10 +68,10 @@ namespace App.Player
         void OnInputTextChanged(object sender, TextChangedEventArgs e)
         {
             // Send is enabled from 10 characters: 9 leaves it disabled, 10 enables it.
-            var longEnough = this.IssueBox.Text.Length >= 10;
-            this.SubmitButton.IsEnabled = longEnough;
+            var enableBtn = this.IssueBox.Text.Length >= 10;
+            this.SubmitButton.IsEnabled = enableBtn;
 
-            this.HintLabel.Visibility = longEnough ? Visibility.Collapsed : Visibility.Visible;
+            this.HintLabel.Visibility = enableBtn ? Visibility.Collapsed : Visibility.Visible;
 
             e.Handled = true;
         }
