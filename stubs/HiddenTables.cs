@@ -10,11 +10,6 @@ internal static class StringTable
     {
         return id.ToString(CultureInfo.InvariantCulture);
     }
-
-    internal static string a(int id)
-    {
-        return Get(id);
-    }
 }
 
 internal static class StringResolver

@@ -422,7 +422,7 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable {
 		return this.buffer [this.position++];
 	}
 
-	public override long Seek2(long offset, int origin)
+	public override long Seek(long offset, int origin)
 	{
 		if (!this.isOpen)
 		{

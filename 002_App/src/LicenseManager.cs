@@ -155,17 +155,14 @@ public sealed class LicenseManager : IDisposable
         [JsonProperty("Details")]
         public string Details { get; set; }
 
-        /// <summary>
-        /// Serialized under the JSON name "Timestamp" despite the property name.
-        /// </summary>
         [JsonProperty("Timestamp")]
-        public DateTime Timestamp2 { get; set; }
+        public DateTime Timestamp { get; set; }
 
         public ActivationResponse(bool successful, string details)
         {
             Successful = successful;
             Details = ArgumentGuard.Encode(details);
-            Timestamp2 = DateTime.UtcNow;
+            Timestamp = DateTime.UtcNow;
         }
     }
 

@@ -6,16 +6,16 @@ internal static class Startup
     [System.STAThreadAttribute()]
     [System.Diagnostics.DebuggerNonUserCodeAttribute()]
     private static void Main() {
-        dc.tu();
+        ProgramStart.Run();
     }
 }
 
-internal static class dc
+internal static class ProgramStart
 {
     /// <summary>
     /// The program's start: the application, its markup and its message loop.
     /// </summary>
-    internal static void tu()
+    internal static void Run()
     {
         Activation.Dialogs.MusicEditorApp app = new Activation.Dialogs.MusicEditorApp();
         app.InitializeComponent();

@@ -17,7 +17,7 @@ internal abstract partial class StreamBase :
 	public abstract int Read(byte[] buffer, int offset, int count);
 	public abstract void Write(byte[] buffer, int offset, int count);
 	public abstract void SetPosition(long position);
-	public abstract long Seek2(long offset, int origin);
+	public abstract long Seek(long offset, int origin);
 	public abstract void SetLength(long length);
 
 	#region Stream Overrides

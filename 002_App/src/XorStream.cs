@@ -81,7 +81,7 @@ internal sealed class XorStream : StreamBase {
         return bytesRead;
     }
 
-    public override long Seek2(long offset, int origin) {
+    public override long Seek(long offset, int origin) {
         System.IO.SeekOrigin seekOrigin = origin switch
         {
             0 => System.IO.SeekOrigin.Begin,

@@ -17,7 +17,7 @@ public class StreamTests
         Assert.Equal(new byte[] { 1, 2 }, stream.ToArray());
 
         ByteBufferStream other = new ByteBufferStream(new byte[] { 9, 9, 1, 2, 3, 4 }, 2, 4, true);
-        Assert.Equal(3, other.Seek2(-1, 2));
+        Assert.Equal(3, other.Seek(-1, 2));
         Assert.Equal(3, other.GetStreamPosition());
     }
 }

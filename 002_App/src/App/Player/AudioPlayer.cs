@@ -51,13 +51,13 @@ namespace App.Player
         }
 
         /// <summary>Adds a handler for the end of the track.</summary>
-        public void a(EventHandler handler)
+        public void AddEndedHandler(EventHandler handler)
         {
             ended += handler;
         }
 
         /// <summary>Opens a file, replacing the one open before.</summary>
-        public void c(string path)
+        public void Open(string path)
         {
             Close();
             reader = new AudioFileReader(path);
@@ -67,23 +67,23 @@ namespace App.Player
         }
 
         /// <summary>Plays.</summary>
-        public void e()
+        public void Play()
         {
             output?.Play();
             timer.Start();
         }
 
         /// <summary>Pauses.</summary>
-        public void d()
+        public void Pause()
         {
             output?.Pause();
             timer.Stop();
         }
 
         /// <summary>Stops and rewinds.</summary>
-        public void c()
+        public void Stop()
         {
-            d();
+            Pause();
             ChannelPosition = 0;
         }
 
@@ -108,7 +108,7 @@ namespace App.Player
             if (Repeat && (reader.CurrentTime >= SelectionEnd || reader.CurrentTime < SelectionBegin))
                 reader.CurrentTime = SelectionBegin;
             // The control reads the position change under this same hidden name.
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(StringTable.a(1913273729)));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(StringResolver.GetString(1913273729)));
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace App.Player
         public PlayerControl()
         {
             player = new AudioPlayer(Dispatcher, 50);
-            player.a(AudioPlayer_Ended);
+            player.AddEndedHandler(AudioPlayer_Ended);
             player.PropertyChanged += AudioPlayer_PropertyChanged;
 
             InitializeComponent();
@@ -60,7 +60,7 @@ namespace App.Player
         static PlayerControl()
         {
             string[] extensions;
-            extensions = StringTable.a(1913273649).Split(';');
+            extensions = StringResolver.GetString(1913273649).Split(';');
             // Extensions are compared case-insensitively, so ".MP3" matches ".mp3".
             mediaExtensions = new HashSet<string>(extensions, StringComparer.OrdinalIgnoreCase);
         }
@@ -90,7 +90,7 @@ namespace App.Player
 
         private void AudioPlayer_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals(StringTable.a(1913273729), StringComparison.Ordinal))
+            if (e.PropertyName.Equals(StringResolver.GetString(1913273729), StringComparison.Ordinal))
             {
                 var position = GetPosition();
                 if (position != TimeSpan.MinValue)
@@ -159,7 +159,7 @@ namespace App.Player
             }
             catch (Exception exception)
             {
-                AppLogger.ReportElementError(StringTable.a(1913273755), exception, this);
+                AppLogger.ReportElementError(StringResolver.GetString(1913273755), exception, this);
             }
         }
 
@@ -183,7 +183,7 @@ namespace App.Player
         private void MediaElement_MediaFailed(object sender, ExceptionRoutedEventArgs e)
         {
             AppLogger.ReportException(e.ErrorException);
-            MessageBox.Show(StringTable.a(1913272896) + currentFile + StringTable.a(1913272924) + Environment.NewLine + e.ErrorException.Message, StringTable.a(1913272939), MessageBoxButton.OK, MessageBoxImage.Hand);
+            MessageBox.Show(StringResolver.GetString(1913272896) + currentFile + StringResolver.GetString(1913272924) + Environment.NewLine + e.ErrorException.Message, StringResolver.GetString(1913272939), MessageBoxButton.OK, MessageBoxImage.Hand);
             e.Handled = true;
         }
 
@@ -250,7 +250,7 @@ namespace App.Player
         {
             if (string.IsNullOrWhiteSpace(filePath))
             {
-                var dialog = new OpenFileDialog { Filter = StringTable.a(1913272834) };
+                var dialog = new OpenFileDialog { Filter = StringResolver.GetString(1913272834) };
                 var dialogResult = dialog.ShowDialog();
                 // A cancelled dialog aborts. A null result falls through with the dialog's
                 // FileName.
@@ -262,7 +262,7 @@ namespace App.Player
             // that may no longer exist.
             if (!System.IO.File.Exists(filePath))
             {
-                MessageBox.Show(StringTable.a(1913273194), StringTable.a(1913273101), MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(StringResolver.GetString(1913273194), StringResolver.GetString(1913273101), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
             if (isPlaying)
@@ -289,7 +289,7 @@ namespace App.Player
             {
                 mediaElement.Visibility = Visibility.Collapsed;
                 spectrumAnalyzer.Visibility = Visibility.Visible;
-                player.c(filePath);
+                player.Open(filePath);
                 // ChannelLength is in seconds. A 180 s track gives Maximum 3600.
                 positionSlider.Maximum = player.ChannelLength * 1000 / 50;
             }
@@ -357,7 +357,7 @@ namespace App.Player
             }
             else
             {
-                player.e();
+                player.Play();
             }
             isPlaying = true;
         }
@@ -371,7 +371,7 @@ namespace App.Player
             }
             else
             {
-                player.d();
+                player.Pause();
             }
             isPlaying = false;
         }
@@ -388,7 +388,7 @@ namespace App.Player
             }
             else
             {
-                player.c();
+                player.Stop();
             }
             isPlaying = false;
             // Rewind after halting, so the next Play starts from the beginning.
