@@ -100,31 +100,31 @@ namespace App.Player
 
             try
             {
-                DetailsWindow lrw = new DetailsWindow(this, "Free trial expired. Please send an email to this email id to request registration details. Make sure that you explain clearly to customer support that you would like to continue using the free trial. Email id: " + editionInfo.GetDisplayName() + ".", true);
+                DetailsWindow detailsWindow = new DetailsWindow(this, "Free trial expired. Please send an email to this email id to request registration details. Make sure that you explain clearly to customer support that you would like to continue using the free trial. Email id: " + editionInfo.GetDisplayName() + ".", true);
                 // Only OK returns true, and OK is enabled only when name, company and email pass
                 // validation.
-                if (lrw.ShowDialog() == true)
+                if (detailsWindow.ShowDialog() == true)
                 {
-                    WorkerResult dp = ProgressDialog.Show(this, "Trying to send email...", () =>
+                    WorkerResult result = ProgressDialog.Show(this, "Trying to send email...", () =>
                     {
                         try
                         {
-                            var mll = JsonHelper.Serialize(
+                            var requestJson = JsonHelper.Serialize(
                                 new LicenseManager.LicenseRequestData(
                                     new Cymevik.Core.CymevikProductCode(editionInfo.GetProductCode()),
-                                    lrw.GetFullName(),
-                                    lrw.GetCompany(),
-                                    lrw.GetEmail(),
+                                    detailsWindow.GetFullName(),
+                                    detailsWindow.GetCompany(),
+                                    detailsWindow.GetEmail(),
                                     null
                                     ), false);
 
                             // The payload is the UTF-8 bytes of the serialized request.
-                            var dataBytes = System.Text.Encoding.UTF8.GetBytes(mll);
+                            var dataBytes = System.Text.Encoding.UTF8.GetBytes(requestJson);
                             var data = ArgumentGuard.ToBase64String(dataBytes);
                             // The signature is taken over the same serialized text with the
                             // edition salt appended. Changing the serialization or the salt
                             // changes the signature.
-                            var signature = ArgumentGuard.ToBase64String(System.Text.Encoding.UTF8.GetBytes(mll + editionInfo.GetSalt()), true);
+                            var signature = ArgumentGuard.ToBase64String(System.Text.Encoding.UTF8.GetBytes(requestJson + editionInfo.GetSalt()), true);
 
                             var client = new RestClient(LicenseManager.GetServiceUrl());
                             // For a GET, RestSharp sends the data and signature parameters in the
@@ -156,7 +156,7 @@ namespace App.Player
                             {
                                 AppLogger.ErrorMasked("No response from web server", false);
                                 AppLogger.ErrorMasked(responseObj.Details, false);
-                                AppLogger.DebugMasked($"First name: [{lrw.GetFullName()}], last name: [{lrw.GetCompany()}], {lrw.GetEmail()}", false);
+                                AppLogger.DebugMasked($"First name: [{detailsWindow.GetFullName()}], last name: [{detailsWindow.GetCompany()}], {detailsWindow.GetEmail()}", false);
 
                                 this.Dispatcher.Invoke(() => ShowRequestFailed());
                             }
@@ -167,8 +167,8 @@ namespace App.Player
                     }, new DialogOptions(false, false, true, "Sending request..."));
                     // The lambda catches its own exceptions, so a failure here comes from outside
                     // it.
-                    if (dp.HasError()) {
-                        AppLogger.ShowErrorDialog(dp.GetError(), this);
+                    if (result.HasError()) {
+                        AppLogger.ShowErrorDialog(result.GetError(), this);
                     }
                 }
             } catch(Exception ex)

@@ -117,12 +117,10 @@ namespace App.Player
 			{
 			case MessageBoxButton.OK:
 			default:
-				MessageDialog dialog = this;
-				dialog.okButton.Focus();
+				this.okButton.Focus();
 				return;
 			case MessageBoxButton.OKCancel:
-				MessageDialog dialog2 = this;
-				dialog2.okButton.Focus();
+				this.okButton.Focus();
 				this.cancelButton.Visibility = Visibility.Visible;
 				return;
 			case MessageBoxButton.YesNo:
@@ -184,25 +182,25 @@ namespace App.Player
 		/// </summary>
 		private void LoadSystemLabels()
 		{
-			string text = MessageDialog.LoadSystemString(800U);
-			string text2 = MessageDialog.LoadSystemString(801U);
-			string text3 = MessageDialog.LoadSystemString(805U);
-			string text4 = MessageDialog.LoadSystemString(806U);
-			if (!string.IsNullOrWhiteSpace(text))
+			string okText = MessageDialog.LoadSystemString(800U);
+			string cancelText = MessageDialog.LoadSystemString(801U);
+			string yesText = MessageDialog.LoadSystemString(805U);
+			string noText = MessageDialog.LoadSystemString(806U);
+			if (!string.IsNullOrWhiteSpace(okText))
 			{
-				this.okButton.Content = StringResolver.GetString(1913267189) + text;
+				this.okButton.Content = StringResolver.GetString(1913267189) + okText;
 			}
-			if (!string.IsNullOrWhiteSpace(text2))
+			if (!string.IsNullOrWhiteSpace(cancelText))
 			{
-				this.cancelButton.Content = StringResolver.GetString(1913267189) + text2;
+				this.cancelButton.Content = StringResolver.GetString(1913267189) + cancelText;
 			}
-			if (!string.IsNullOrWhiteSpace(text3))
+			if (!string.IsNullOrWhiteSpace(yesText))
 			{
-				this.yesButton.Content = StringResolver.GetString(1913267189) + text3;
+				this.yesButton.Content = StringResolver.GetString(1913267189) + yesText;
 			}
-			if (!string.IsNullOrWhiteSpace(text4))
+			if (!string.IsNullOrWhiteSpace(noText))
 			{
-				this.noButton.Content = StringResolver.GetString(1913267189) + text4;
+				this.noButton.Content = StringResolver.GetString(1913267189) + noText;
 			}
 		}
 
