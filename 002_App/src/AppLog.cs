@@ -176,10 +176,10 @@ public static class AppLog
 
         // IdentifiedException carries its own extra data through GetExtraData, which is used
         // instead of Exception.Data.
-        IdentifiedException dx = ex as IdentifiedException;
-        if (dx != null)
+        IdentifiedException identified = ex as IdentifiedException;
+        if (identified != null)
         {
-            LogDetails(dx);
+            LogDetails(identified);
             return;
         }
         
@@ -305,10 +305,10 @@ public static class AppLog
             }
             else
             {
-                DetailsWindow dia = new DetailsWindow(win, "Description of issue", false);
-                dia.ShowDialog();
+                DetailsWindow detailsWindow = new DetailsWindow(win, "Description of issue", false);
+                detailsWindow.ShowDialog();
 
-                sb.AppendLine("User " + dia.GetFullName() + StringResolver.GetString(1913273399) + dia.GetCompany() + " from license " + dia.GetEmail());
+                sb.AppendLine("User " + detailsWindow.GetFullName() + StringResolver.GetString(1913273399) + detailsWindow.GetCompany() + " from license " + detailsWindow.GetEmail());
                 sb.AppendLine(StringResolver.GetString(1913273407));
                 sb.AppendLine(StringResolver.GetString(1913273557));
             }

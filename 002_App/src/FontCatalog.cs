@@ -38,12 +38,12 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
     /// Keeps the first family under a name and returns false on a duplicate, unlike loading, where
     /// a later family replaces an earlier one.
     /// </summary>
-    public bool TryAddFont(System.Windows.Media.FontFamily a) {
-        string text = VisualTreeUtils.GetFontFamilyName(a);
-        if (fonts.ContainsKey(text)) {
+    public bool TryAddFont(System.Windows.Media.FontFamily family) {
+        string name = VisualTreeUtils.GetFontFamilyName(family);
+        if (fonts.ContainsKey(name)) {
             return false;
         }
-        fonts[text] = a;
+        fonts[name] = family;
         return true;
     }
     private void LoadFonts(System.Collections.Generic.IEnumerable<string> directoryPaths) {
@@ -52,14 +52,14 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
             // An exception from enumerating a folder propagates out of the constructor, after the
             // fonts unpacked so far are deleted; the finally block only logs.
             this.fonts = new System.Collections.Generic.Dictionary<string, System.Windows.Media.FontFamily>();
-            foreach (string text in directoryPaths) {
+            foreach (string path in directoryPaths) {
                 // The trailing separator makes GetFontFamilies treat the path as a folder. An
                 // empty path throws IndexOutOfRangeException here.
-                string text2 = text[text.Length - 1] == System.IO.Path.DirectorySeparatorChar
-                    ? text
-                    : text + System.IO.Path.DirectorySeparatorChar.ToString();
-                System.Collections.Generic.List<System.Windows.Media.FontFamily> list = new System.Collections.Generic.List<System.Windows.Media.FontFamily>(System.Windows.Media.Fonts.GetFontFamilies(text2));
-                foreach (string item in System.IO.Directory.EnumerateFiles(text2, StringResolver.GetString(1913266995), System.IO.SearchOption.TopDirectoryOnly)) {
+                string folder = path[path.Length - 1] == System.IO.Path.DirectorySeparatorChar
+                    ? path
+                    : path + System.IO.Path.DirectorySeparatorChar.ToString();
+                System.Collections.Generic.List<System.Windows.Media.FontFamily> families = new System.Collections.Generic.List<System.Windows.Media.FontFamily>(System.Windows.Media.Fonts.GetFontFamilies(folder));
+                foreach (string item in System.IO.Directory.EnumerateFiles(folder, StringResolver.GetString(1913266995), System.IO.SearchOption.TopDirectoryOnly)) {
                     try {
                         // Created on the first matching file only, then shared by all later
                         // folders.
@@ -76,10 +76,10 @@ public sealed class FontCatalog : System.Collections.Generic.IReadOnlyDictionary
                 // The shared folder holds files from every folder seen so far, so later passes
                 // read the earlier ones again.
                 if (this.tempDirectory != null) {
-                    list.AddRange(System.Windows.Media.Fonts.GetFontFamilies(this.tempDirectory.GetRootPathWithSeparator()));
+                    families.AddRange(System.Windows.Media.Fonts.GetFontFamilies(this.tempDirectory.GetRootPathWithSeparator()));
                 }
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                foreach (System.Windows.Media.FontFamily item2 in list) {
+                foreach (System.Windows.Media.FontFamily item2 in families) {
                     stringBuilder.AppendLine(item2.Source);
                     // A later family with the same name replaces the earlier one.
                     this.fonts[VisualTreeUtils.GetFontFamilyName(item2)] = item2;

@@ -114,11 +114,10 @@ namespace App.Player
 		{
 			get
 			{
-				string text = this.GetAttributeValue<AssemblyProductAttribute>(StringResolver.GetString(1913266515), StringResolver.GetString(1913266525));
-				string text2 = StringResolver.GetString(1913266559);
-				AboutWindow window = this;
+				string product = this.GetAttributeValue<AssemblyProductAttribute>(StringResolver.GetString(1913266515), StringResolver.GetString(1913266525));
+				string placeholder = StringResolver.GetString(1913266559);
 				// The licensed feature name replaces a placeholder in the product text.
-				return text.Replace(text2, window.featureName);
+				return product.Replace(placeholder, this.featureName);
 			}
 		}
 
@@ -166,20 +165,20 @@ namespace App.Player
 		{
 			get
 			{
-				string text = StringResolver.GetString(1913266621);
-				string text2;
+				string label = StringResolver.GetString(1913266621);
+				string value;
 				// DateTime.MaxValue marks a licence with no expiry and shows fixed text instead of
 				// a date.
 				if (this.expiryDate != DateTime.MaxValue)
 				{
 					DateTime dateTime = this.expiryDate.ToLocalTime();
-					text2 = dateTime.ToLongDateString();
+					value = dateTime.ToLongDateString();
 				}
 				else
 				{
-					text2 = StringResolver.GetString(1913273941);
+					value = StringResolver.GetString(1913273941);
 				}
-				return text + text2;
+				return label + value;
 			}
 		}
 
@@ -189,21 +188,21 @@ namespace App.Player
 			{
 				TimeSpan timeSpan;
 				int num;
-				string text = StringResolver.GetString(1913273953);
-				string text2;
+				string label = StringResolver.GetString(1913273953);
+				string value;
 				if (this.expiryDate != DateTime.MaxValue)
 				{
 					timeSpan = this.expiryDate - DateTime.UtcNow;
 					// Days truncates toward zero: 2 days 23 hours left gives 2, and 12 hours past
 					// expiry gives 0. It only goes negative once a full day has passed.
 					num = timeSpan.Days;
-					text2 = num.ToString();
+					value = num.ToString();
 				}
 				else
 				{
-					text2 = StringResolver.GetString(1913273978);
+					value = StringResolver.GetString(1913273978);
 				}
-				return text + text2;
+				return label + value;
 			}
 		}
 
