@@ -14,9 +14,9 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         // take either order, which changes which key bytes each one receives.
         System.Array.Sort<System.Security.Cryptography.SymmetricAlgorithm>(algorithms, (first, second) => second.BlockSize.CompareTo(first.BlockSize));
         this.algorithms = algorithms;
-        int num = 0;
+        int keySize = 0;
         foreach (System.Security.Cryptography.SymmetricAlgorithm symmetricAlgorithm in algorithms) {
-            num += symmetricAlgorithm.KeySize;
+            keySize += symmetricAlgorithm.KeySize;
             symmetricAlgorithm.Mode = System.Security.Cryptography.CipherMode.ECB;
             symmetricAlgorithm.Padding = System.Security.Cryptography.PaddingMode.None;
         }
@@ -28,10 +28,10 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         {
             new System.Security.Cryptography.KeySizes(this.BlockSizeValue, this.BlockSizeValue, 0)
         };
-        this.KeySizeValue = num;
+        this.KeySizeValue = keySize;
         this.LegalKeySizesValue = new System.Security.Cryptography.KeySizes[1]
         {
-            new System.Security.Cryptography.KeySizes(num, num, 0)
+            new System.Security.Cryptography.KeySizes(keySize, keySize, 0)
         };
         this.largestBlockSize = algorithms[0].BlockSize;
         this.Mode = System.Security.Cryptography.CipherMode.ECB;
@@ -122,21 +122,21 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         /// a zero IV of its own block size.
         /// </summary>
         private void EnsureTransforms() {
-            System.Security.Cryptography.SymmetricAlgorithm[] array = this.algorithms;
-            int num3 = array.Length;
+            System.Security.Cryptography.SymmetricAlgorithm[] algorithms = this.algorithms;
+            int count = algorithms.Length;
             if (this.transforms == null) {
-                System.Security.Cryptography.ICryptoTransform[] array2 = new System.Security.Cryptography.ICryptoTransform[num3];
-                int num2 = 0;
-                for (int num5 = 0; num5 < num3; num5++) {
-                    System.Security.Cryptography.SymmetricAlgorithm algorithm = array[num5];
-                    int num6 = algorithm.KeySize / 8;
-                    byte[] bytes = new byte[num6];
-                    System.Buffer.BlockCopy(this.key, num2, bytes, 0, num6);
-                    num2 += num6;
-                    byte[] bytes2 = new byte[algorithm.BlockSize / 8];
-                    array2[num5] = this.isEncrypting ? algorithm.CreateEncryptor(bytes, bytes2) : algorithm.CreateDecryptor(bytes, bytes2);
+                System.Security.Cryptography.ICryptoTransform[] transforms = new System.Security.Cryptography.ICryptoTransform[count];
+                int keyOffset = 0;
+                for (int index = 0; index < count; index++) {
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = algorithms[index];
+                    int keyLength = algorithm.KeySize / 8;
+                    byte[] key = new byte[keyLength];
+                    System.Buffer.BlockCopy(this.key, keyOffset, key, 0, keyLength);
+                    keyOffset += keyLength;
+                    byte[] iv = new byte[algorithm.BlockSize / 8];
+                    transforms[index] = this.isEncrypting ? algorithm.CreateEncryptor(key, iv) : algorithm.CreateDecryptor(key, iv);
                 }
-                this.transforms = array2;
+                this.transforms = transforms;
             }
         }
         /// <summary>
@@ -168,24 +168,24 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         private void EncryptBuffer(byte[] buffer, int offset, int count) {
             // The chain carries on from the previous call, starting from the IV.
             byte[] chain = this.chain ?? (this.chain = (byte[])this.iv.Clone());
-            int num2 = 0;
+            int done = 0;
             foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
-                int num = transform.InputBlockSize;
+                int size = transform.InputBlockSize;
                 // Bytes covered by whole blocks of this cipher, rounded down; this needs a
                 // power-of-two block size. With 16- and 8-byte blocks and 40 bytes, the first
                 // cipher takes 0..31 and the second 32..39.
-                int num3 = count - num2 & ~(num - 1);
-                int num4 = num2 + num3;
-                for (int num5 = num2; num5 < num4; num5 += num) {
-                    int num6 = num5 + offset;
-                    CascadeTransform.XorBlock(buffer, num6, chain, 0, num);
-                    transform.TransformBlock(buffer, num6, num, buffer, num6);
+                int length = count - done & ~(size - 1);
+                int end = done + length;
+                for (int block = done; block < end; block += size) {
+                    int position = block + offset;
+                    CascadeTransform.XorBlock(buffer, position, chain, 0, size);
+                    transform.TransformBlock(buffer, position, size, buffer, position);
                     // Each ciphertext block becomes the chain value, and a smaller cipher later
                     // uses only its first bytes.
-                    System.Buffer.BlockCopy(buffer, num6, chain, 0, num);
+                    System.Buffer.BlockCopy(buffer, position, chain, 0, size);
                 }
-                num2 = num4;
-                if (num4 == count) {
+                done = end;
+                if (end == count) {
                     break;
                 }
             }
@@ -193,22 +193,22 @@ internal sealed class CascadeCipher : System.Security.Cryptography.SymmetricAlgo
         private void DecryptBuffer(byte[] buffer, int offset, int count) {
             byte[] chain = this.chain ?? (this.chain = (byte[])this.iv.Clone());
             byte[] saved = new byte[chain.Length];
-            int num3 = 0;
+            int done = 0;
             foreach (System.Security.Cryptography.ICryptoTransform transform in this.transforms) {
-                int num = transform.InputBlockSize;
-                int num4 = count - num3 & ~(num - 1);
-                int num5 = num3 + num4;
-                for (int num6 = num3; num6 < num5; num6 += num) {
-                    int num7 = num6 + offset;
+                int size = transform.InputBlockSize;
+                int length = count - done & ~(size - 1);
+                int end = done + length;
+                for (int block = done; block < end; block += size) {
+                    int position = block + offset;
                     // The ciphertext is saved before decrypting in place because it is the next
                     // chain value.
-                    System.Buffer.BlockCopy(buffer, num7, saved, 0, num);
-                    transform.TransformBlock(buffer, num7, num, buffer, num7);
-                    CascadeTransform.XorBlock(buffer, num7, chain, 0, num);
-                    System.Buffer.BlockCopy(saved, 0, chain, 0, num);
+                    System.Buffer.BlockCopy(buffer, position, saved, 0, size);
+                    transform.TransformBlock(buffer, position, size, buffer, position);
+                    CascadeTransform.XorBlock(buffer, position, chain, 0, size);
+                    System.Buffer.BlockCopy(saved, 0, chain, 0, size);
                 }
-                num3 = num5;
-                if (num5 == count) {
+                done = end;
+                if (end == count) {
                     break;
                 }
             }
