@@ -500,24 +500,24 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable {
 			// invalid Length
 			throw new ArgumentOutOfRangeException();
 		}
-		int _i = this.origin + (int)value;
+		int newEnd = this.origin + (int)value;
 		// If we're expanding the buffer, attempt to do it and clear out the values
-		if (!this.EnsureCapacity (_i))
+		if (!this.EnsureCapacity (newEnd))
 		{
 			// If no new array was allocated, stale bytes between the old and new end are zeroed. A
 			// new array is already zero.
-			if (_i > this.end)
+			if (newEnd > this.end)
 			{
-				System.Array.Clear (this.buffer, this.end, _i - this.end);
+				System.Array.Clear (this.buffer, this.end, newEnd - this.end);
 			}
 		}
 		// On shrinking, the old bytes stay in the array beyond end.
-		this.end = _i;
+		this.end = newEnd;
 		// If we've shrunk the thing we might have to readjust the position.
-		if (this.position > _i)
+		if (this.position > newEnd)
 		{
 			// The position is clamped so it never lies past the new end after shrinking.
-			this.position = _i;
+			this.position = newEnd;
 		}
 	}
 

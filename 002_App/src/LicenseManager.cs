@@ -477,9 +477,9 @@ public sealed class LicenseManager : IDisposable
 
     public string PingServiceError()
     {
-        var tex = cryptoLicense.PingLicenseService();
+        var exception = cryptoLicense.PingLicenseService();
         // An empty string means the ping reported no exception.
-        return tex != null ? tex.ToString() : string.Empty;
+        return exception != null ? exception.ToString() : string.Empty;
     }
 
     public LicenseStatus ApplyLicenseUpdate(

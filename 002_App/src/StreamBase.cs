@@ -48,19 +48,19 @@ internal abstract partial class StreamBase :
 	/// </summary>
 	public virtual int ReadByte()
 	{
-	    byte[] _b = new byte[1];
-		if (this.Read(_b, 0, 1) == 0)
+	    byte[] single = new byte[1];
+		if (this.Read(single, 0, 1) == 0)
 		{
 			return -1;
 		}
-		return _b[0];
+		return single[0];
 	}
 
 	public virtual void WriteByte(byte value)
 	{
-		var _b = new byte[1];
-		_b[0] = value;
-		this.Write(_b, 0, 1);
+		var single = new byte[1];
+		single[0] = value;
+		this.Write(single, 0, 1);
 	}
 
 	#endregion

@@ -63,11 +63,11 @@ internal sealed class XorStream : StreamBase {
         // The position is truncated to uint, and a copy is XORed so the caller's buffer is left
         // unchanged.
         uint position = (uint)GetStreamPosition();
-        byte[] array = new byte[count];
+        byte[] masked = new byte[count];
         for (uint index = 0u; index < count; index++) {
-            array[index] = XorByte(buffer[index + offset], position + index);
+            masked[index] = XorByte(buffer[index + offset], position + index);
         }
-        GetBaseStream().Write(array, 0, count);
+        GetBaseStream().Write(masked, 0, count);
     }
 
     public override int Read(byte[] buffer, int offset, int count) {
